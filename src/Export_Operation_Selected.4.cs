@@ -1,0 +1,15 @@
+using System.Windows.Forms;
+using Aspose.Words;
+using Aspose.Email.Outlook;
+using Aspose.Email;
+
+namespace BelsaNor
+{
+    public partial class Export_Operation_Selected : Form
+    {
+        public string funToReturnExtendedPath(string strPath)
+        {
+            return "";
+        }
+    }
+}
