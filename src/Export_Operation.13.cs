@@ -9,7 +9,6 @@ using Microsoft.Win32;
 using System.IO;
 using BelsaNor;
 using Aspose.Cells;
-using Aspose.Words.Drawing;
 using Aspose.Email;
 using Aspose.Email.Mapi;
 using Aspose.Email.Storage.Mbox;

@@ -13,7 +13,6 @@ using Redemption;
 using System.Diagnostics;
 using System.IO;
 using Aspose.Cells;
-using Aspose.Words.Saving;
 using Aspose.Words;
 
 namespace BelsaNor

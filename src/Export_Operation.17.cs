@@ -8,7 +8,6 @@
  * editions the bytes read are then added to a stored usage figure.
  */
 using Aspose.Email;
-using Aspose.Email.Live.Demos.UI;
 using Aspose.Email.Storage.Pst;
 using Microsoft.Win32;
 using System;

@@ -6,9 +6,7 @@ using Microsoft.Win32;
 using Aspose.Email.Mapi;
 using Redemption;
 using System.Diagnostics;
-using VelveTra.Email_Parsing;
 using Aspose.Words;
-using Aspose.Words.Settings;
 
 namespace BelsaNor
 {

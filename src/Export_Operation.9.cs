@@ -17,16 +17,11 @@ using System.Security.Cryptography.X509Certificates;
 using System.Resources;
 using System.Drawing.Imaging;
 using System.Security.Cryptography;
-using KAttachment_Extracter_Egypt.Addons;
 using System.Diagnostics;
 using Redemption;
-using OutlookImplementation;
-using KAttachment_Extracter_Egypt.Addons.Files;
 using Aspose.Email.Storage.Pst;
 using System.Drawing.Drawing2D;
-using Aspose.Cells.Rendering;
 using Microsoft.Win32;
-using PROJECT_LAUNCHEUP.Addons.PRODUCT_ACTIVATION_FORM;
 
 namespace BelsaNor
 {

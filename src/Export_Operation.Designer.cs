@@ -117,7 +117,7 @@ namespace BelsaNor
 			catch (global::System.Exception ex)
 			{
 				this.WriteLog(global::System.DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-				if (this.m_BoolLogReport)
+				if (m_BoolLogReport)
 				{
 					this.WriteLogOuter(global::System.DateTime.Now.ToString() + "___" + ex.Message + "\n______________________________________\n");
 				}

@@ -5,8 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Aspose.Words;
-using Aspose.Words.Loading;
-using Aspose.Words.Layout;
 using Redemption;
 using Aspose.Email;
 

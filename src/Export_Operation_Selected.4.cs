@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using Aspose.Words;
-using Aspose.Email.Outlook;
 using Aspose.Email;
 
 namespace BelsaNor

@@ -1,6 +1,5 @@
 using Aspose.Cells;
 using Aspose.Email.Mapi;
-using Aspose.Words.Lists;
 
 using Redemption;
 

@@ -2,7 +2,6 @@
 using Aspose.Email.Mapi;
 using Redemption;
 using Aspose.Email;
-using Aspose.Email.Outlook;
 using Aspose.Words;
 using System;
 using System.IO;
@@ -11,14 +10,11 @@ using System.Resources;
 using System.Runtime;
 using System.Reflection;
 using System.Xml.Serialization;
-using Excel = Microsoft.Office.Interop.Excel;
 using Office = System.Reflection.Missing;
 using System.Diagnostics;
 using System.Windows.Forms;
 using System.Threading.Tasks;
-using Outlook = Microsoft.Office.Interop.Outlook;
 using Aspose.Cells;
-using Microsoft.Office.Interop.Outlook;
 #endregion
 namespace BelsaNor
 {

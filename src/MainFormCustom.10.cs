@@ -6,7 +6,6 @@ using Redemption;
 using Microsoft.Win32;
 using Aspose.Cells;
 using Aspose.Words;
-using Aspose.Words.Tables;
 namespace BelsaNor
 {
     public partial class MainFormCustom : Form
@@ -383,6 +382,7 @@ namespace BelsaNor
         }
         public bool FunToCheckFilterContactItemOutlook(RDOContactItem m)//FOR CONTACT ITEM
         {
+            m_ErrorCode = false;
             bool boolSetVal = false;
             try
             {
@@ -644,6 +644,7 @@ namespace BelsaNor
         }
         public bool FunToCheckFilterCalendarItemOutlook(RDOAppointmentItem m)//FOR CALENDAR ITEM
         {
+            m_ErrorCode = false;
             bool boolSetVal = false;
             try
             {

@@ -15,6 +15,7 @@ namespace BelsaNor
     {
         public bool FunToCheckFilterTaskItemOutlook(RDOTaskItem m)
         {
+            m_ErrorCode = false;
             bool ReturnResult = false;
             try
             {

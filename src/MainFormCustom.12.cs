@@ -83,6 +83,7 @@ namespace BelsaNor
                         else
                             return false;
                     }
+                    else return false;
                 }
                 if (ClassForValueStore.boolviewFilterCC == true)
                 {
@@ -112,6 +113,7 @@ namespace BelsaNor
                         else
                             return false;
                     }
+                    else return false;
                 }
                 if (ClassForValueStore.boolviewFilterBCC == true)
                 {
@@ -141,6 +143,7 @@ namespace BelsaNor
                         else
                             return false;
                     }
+                    else return false;
                 }
                 if (ClassForValueStore.boolviewFilterSubject == true)
                 {
@@ -339,6 +342,7 @@ namespace BelsaNor
                             else
                                 return false;
                         }
+                        else return false;
                     }
                     if (ClassForValueStore.boolviewFilterCC == true)
                     {
@@ -368,6 +372,7 @@ namespace BelsaNor
                             else
                                 return false;
                         }
+                        else return false;
                     }
                     if (ClassForValueStore.boolviewFilterBCC == true)
                     {
@@ -398,6 +403,7 @@ namespace BelsaNor
                             else
                                 return false;
                         }
+                        else return false;
                     }
                     if (ClassForValueStore.boolviewFilterSubject == true)
                     {

@@ -1,5 +1,4 @@
 using Aspose.Cells;
-using Aspose.Cells.Drawing;
 using Aspose.Email.Storage.Pst;
 using System;
 using System.Linq;
@@ -13,7 +12,6 @@ using ComboBox = System.Windows.Forms.ComboBox;
 using Button = System.Windows.Forms.Button;
 using Point = System.Drawing.Point;
 using Aspose.Email.Storage;
-using Aspose.Email.Outlook;
 
 namespace BelsaNor
 {
@@ -27,7 +25,7 @@ namespace BelsaNor
                 if (type == "EML Folder")
                 {
                     List<TreeNode> listOfTrNode = funToCollectNode(pathRoot, path, type);
-                    string[] strFolderName = path.Split(new[] { "\\" }, StringSplitOptions.None);
+                    string[] strFolderName = path.Split(new[] { "\\", "/" }, StringSplitOptions.None);
                     string strRefinedName = strFolderName[strFolderName.Length - 1];
                     string strEditNodeName = funToEditNodeName(strRefinedName, path);
                     if (listOfTrNode.Count > 0)
@@ -110,7 +108,7 @@ namespace BelsaNor
                 else if (type == "EMLX Folder")
                 {
                     List<TreeNode> listOfTrNode = funToCollectNode(pathRoot, path, type);
-                    string[] strFolderName = path.Split(new[] { "\\" }, StringSplitOptions.None);
+                    string[] strFolderName = path.Split(new[] { "\\", "/" }, StringSplitOptions.None);
                     string strRefinedName = strFolderName[strFolderName.Length - 1];
                     string strEditNodeName = funToEditNodeName(strRefinedName, path);
                     if (listOfTrNode.Count > 0)
@@ -196,7 +194,7 @@ namespace BelsaNor
                 else if (type == "MSG Folder")
                 {
                     List<TreeNode> listOfTrNode = funToCollectNode(pathRoot, path, type);
-                    string[] strFolderName = path.Split(new[] { "\\" }, StringSplitOptions.None);
+                    string[] strFolderName = path.Split(new[] { "\\", "/" }, StringSplitOptions.None);
                     string strRefinedName = strFolderName[strFolderName.Length - 1];
                     string strEditNodeName = funToEditNodeName(strRefinedName, path);
                     if (listOfTrNode.Count > 0)

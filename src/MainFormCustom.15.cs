@@ -8,7 +8,6 @@ using System.Threading;
 using Aspose.Email;
 using Aspose.Email.Storage.Pst;
 using Microsoft.Win32;
-using Common_All;
 using System.IO.MemoryMappedFiles;
 using BelsaNor;
 using System.Xml.Linq;
@@ -89,6 +88,8 @@ namespace BelsaNor
                         catch (Exception erre)
                         {
                             String strErr = erre.Message;
+                            m_instanceBool = false;
+                            progressDialog.Invoke(new Action(() => { progressDialog.Close(); }));
                         }
                     });
                     tID.Start();
@@ -375,7 +376,7 @@ namespace BelsaNor
                     {
                         if (MessageBox.Show(this, "Do you want to remove the selected Folder for EML?\n" + oFS.Path, "Sample EML Viewer", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                         {
-                            if (m_ViewType == "EML Folder Search")
+                            if (m_ViewType == "EML File")
                             {
                                 if (oFS.RootID == m_ViewRootID)
                                 {
@@ -410,7 +411,7 @@ namespace BelsaNor
                     {
                         if (MessageBox.Show(this, "Do you want to remove the selected Folder for EMLX?\n" + oFS.Path, "Sample EML Viewer", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                         {
-                            if (m_ViewType == "EMLX Folder Search")
+                            if (m_ViewType == "EMLX File")
                             {
                                 if (oFS.RootID == m_ViewRootID)
                                 {
@@ -445,7 +446,7 @@ namespace BelsaNor
                     {
                         if (MessageBox.Show(this, "Do you want to remove the selected Folder for MSG?\n" + oFS.Path, "Sample EML Viewer", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                         {
-                            if (m_ViewType == "MSG Folder Search")
+                            if (m_ViewType == "MSG File")
                             {
                                 if (oFS.RootID == m_ViewRootID)
                                 {

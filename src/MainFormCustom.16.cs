@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Diagnostics;
 using Aspose.Cells;
-using Aspose.Email.Outlook;
 using Aspose.Email;
 using Aspose.Email.Storage.Pst;
 using System.IO;
@@ -13,18 +12,10 @@ namespace BelsaNor
     public partial class MainFormCustom : Form
     {
         PersonalStorage m_PS;
-        TriStateTreeView treeView1;
         private Panel panelMainLower;
         private Panel panelMainBack;
         private ToolStripMenuItem sToolStripMenuItem;
         private Button buttonRemoveAll;
-        public static string m_ViewType;
-        public static string m_TempDirectory;
-        public static string m_ViewRootID;
-        public static string m_ViewStoreID;
-        public static string m_ViewFile;
-        public static List<TreeNode> m_List;
-        public static List<TreeNode> m_ListRoot;
         private ToolStripMenuItem toolStripMenuItemExport;
         private DataGridView dataGridView1;
         private Label labelViewedFolder;
@@ -299,7 +290,7 @@ namespace BelsaNor
                                             }
                                             else if (fgs.Type == "EML File")
                                             {
-                                                    if (m_ViewType == "EML Folder Search" && fgs.RootID == m_ViewRootID)
+                                                    if (m_ViewType == "EML File" && fgs.RootID == m_ViewRootID)
                                                     {
                                                         if (File.Exists(m_TempDirectory + "\\Preview.html"))
                                                         {
@@ -329,7 +320,7 @@ namespace BelsaNor
                                             }
                                             else if (fgs.Type == "EMLX File")
                                             {
-                                                    if (m_ViewType == "EMLX Folder Search" && fgs.RootID == m_ViewRootID)
+                                                    if (m_ViewType == "EMLX File" && fgs.RootID == m_ViewRootID)
                                                     {
                                                         if (File.Exists(m_TempDirectory + "\\Preview.html"))
                                                         {
@@ -359,7 +350,7 @@ namespace BelsaNor
                                             }
                                             else if (fgs.Type == "MSG File")
                                             {
-                                                    if (m_ViewType == "MSG Folder Search" && fgs.RootID == m_ViewRootID)
+                                                    if (m_ViewType == "MSG File" && fgs.RootID == m_ViewRootID)
                                                     {
                                                         if (File.Exists(m_TempDirectory + "\\Preview.html"))
                                                         {

@@ -1,11 +1,5 @@
 using Aspose.Words;
-using Aspose.Words.Saving;
-using CefSharp;
-using CefSharp.WinForms;
-using VelveTra;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using Redemption;
-using BelsaNor.MainClass;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -401,7 +395,8 @@ namespace BelsaNor
                                 m_instanceBool = true;
                                 try
                                 {
-                                    List<global::Aspose.Email.MailMessage> MailList = funToReadMBOX(fidSet.Path);
+                                    string[] files = m_ViewType.Equals("MBOX File") ? null : (fidSet.files ?? new string[0]); // folder nodes list files[], one message each, rows tagged with the path
+                                    List<global::Aspose.Email.MailMessage> MailList = files == null ? funToReadMBOX(fidSet.Path) : new List<global::Aspose.Email.MailMessage>(new global::Aspose.Email.MailMessage[files.Length]);
                                     List<global::Aspose.Email.MailMessage> listMail = new List<global::Aspose.Email.MailMessage>();
                                     List<int> index = new List<int>();
                                     int MailListCount = MailList.Count;
@@ -411,7 +406,7 @@ namespace BelsaNor
                                         {
                                             try
                                             {
-                                                if (FunToCheckFilterMailItemAll(global::Aspose.Email.Mapi.MapiMessage.FromMailMessage(MailList[i])))
+                                                if (FunToCheckFilterMailItemAll(global::Aspose.Email.Mapi.MapiMessage.FromMailMessage(MailList[i] = MailList[i] ?? global::Aspose.Email.MailMessage.Load(files[i], new global::Aspose.Email.EmlLoadOptions()))))
                                                 {
                                                     listMail.Add(MailList[i]);
                                                     index.Add(i);
@@ -443,7 +438,7 @@ namespace BelsaNor
                                         {
                                             for (int i = 0; i < listMail.Count; i++)
                                             {
-                                                toAddEMLItem(listMail[i], index[i], "");
+                                                toAddEMLItem(listMail[i], index[i], files == null ? "" : files[index[i]]);
                                             }
                                         }
                                     }

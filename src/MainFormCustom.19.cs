@@ -22,10 +22,8 @@ using System.Runtime.CompilerServices;
 using System.ComponentModel;
 using Aspose.Words;
 using BelsaNor;
-using Aspose.Email.Clients;
 using System.Runtime;
 using System.Net.Mail;
-using Aspose.Email.Clients.Exchange;
 using System.Security.Cryptography;
 
 namespace BelsaNor
@@ -237,9 +235,9 @@ namespace BelsaNor
         }
 
         /// <summary>
-        /// The button's ImageIndex acts as the toggle state. Index 0 or 1 sets index 3 and checks
+        /// The button's ImageIndex acts as the toggle state. Index 0 or 1 sets index 2 and checks
         /// every tree node, and any other index sets 0 and unchecks them all. Example: a click from
-        /// 0 checks everything and shows 3, and the next click from 3 unchecks everything and shows
+        /// 0 checks everything and shows 2, and the next click from 2 unchecks everything and shows
         /// 0.
         /// </summary>
         private void button1_Click(object sender, EventArgs e)
@@ -250,7 +248,7 @@ namespace BelsaNor
                 {
                     try
                     {
-                        buttonSelectAll.ImageIndex = 3;
+                        buttonSelectAll.ImageIndex = 2;
                         CheckUncheckTreeNode(treeView1.Nodes, true);
                         return;
                     }

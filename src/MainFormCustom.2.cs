@@ -17,7 +17,6 @@ using Aspose.Email.Storage.Pst;
 using System.Collections.Generic;
 using System.Linq;
 using Aspose.Email;
-using BelsaNor.Class_File;
 
 namespace BelsaNor
 {

@@ -1,7 +1,5 @@
-using Aspose.Cells.Drawing;
 using Aspose.Email.Mapi;
 using Aspose.Words;
-using Aspose.Words.Saving;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -88,12 +86,14 @@ namespace BelsaNor
                 string path = m_TempDirectory + "\\Preview.html";
 
                 msg.Save(ms, Aspose.Email.SaveOptions.DefaultMsgUnicode);
+                ms.Position = 0;
                 MapiMessage msg3 = MapiMessage.Load(ms);
                 MemoryStream outlook = new MemoryStream();
                 var htmlSaveOption = new Aspose.Email.MhtSaveOptions();
                 htmlSaveOption.MhtFormatOptions = Aspose.Email.MhtFormatOptions.RenderTaskFields | Aspose.Email.MhtFormatOptions.NoEncodeCharacters | Aspose.Email.MhtFormatOptions.WriteHeader;
                 htmlSaveOption.PreserveOriginalBoundaries = true;
                 msg3.Save(outlook, htmlSaveOption);
+                outlook.Position = 0;
                 Aspose.Words.Document doc = new Aspose.Words.Document(outlook);
                 doc.Save(path, Aspose.Words.SaveFormat.Html);
             }

@@ -8,7 +8,6 @@ using Aspose.Email.Tools.Search;
 using Aspose.Email.Storage.Pst;
 using Aspose.Email.Storage.Olm;
 using System.Security.Policy;
-using Aspose.Email.Tools.Verification;
 using System.Linq;
 using Redemption;
 
@@ -623,7 +622,7 @@ namespace BelsaNor
                             if (MapiMessageItem.MessageClass == "IPM.Contact")
                             {
                                 MapiContact mapiContact = (MapiContact)MapiMessageItem.ToMapiMessageItem();
-                                string htmlFilePath = "Preview.html";
+                                string htmlFilePath = m_TempDirectory + "\\Preview.html";
                                 if (File.Exists(htmlFilePath) == false)
                                 {
                                     TextWriter writer = new StreamWriter(htmlFilePath);
@@ -730,7 +729,7 @@ namespace BelsaNor
                                 htmlSaveOptions1.MailMessageSaveType = MailMessageSaveType.HtmlFormat;
                                 htmlSaveOptions1.HtmlFormatOptions = HtmlFormatOptions.WriteHeader;
                                 htmlSaveOptions1.ResourceRenderingMode = ResourceRenderingMode.SaveToFile;
-                                MapiMessageItem.Save("Preview.html", htmlSaveOptions1);
+                                MapiMessageItem.Save(m_TempDirectory + "\\Preview.html", htmlSaveOptions1);
                             }
                             string HtmlPath = Path.Combine(BaseDirectory + "\\" + m_TempDirectory, "Preview.html");
                             wB.Invoke(new Action(() =>

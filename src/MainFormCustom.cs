@@ -1,9 +1,6 @@
 using Aspose.Email;
 using Aspose.Email.Storage.Olm;
 using Aspose.Email.Storage.Pst;
-using Aspose.Words.Themes;
-using AttachmentExtracter;
-using RDOSessionRecurExceptionEvent;
 using Redemption;
 using System;
 using System.Collections.Generic;
@@ -21,14 +18,10 @@ namespace BelsaNor
 {
     public partial class MainFormCustom : Form
     {
-        PersonalStorage m_PS;
         OlmStorage m_OLM;
 
         private TriStateTreeView treeView1;
 
-        Button buttonSelectAll;
-        public static RDOSession m_NS;
-        public static string m_ChoosedProfile;
 
         public void ExpandingNode(TreeNode tRoot)
         {

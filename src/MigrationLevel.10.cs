@@ -27,9 +27,7 @@ using Redemption;
 using System.Globalization;
 using Aspose.Email.Storage.Pst;
 using Aspose.Email;
-using Aspose.Email.Outlook.Pst;
 using Aspose.Email.Mapi;
-using Aspose.Email.Tools.Verification;
 using Aspose.Words;
 using Aspose.Email.Storage.Olm;
 

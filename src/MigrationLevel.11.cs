@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Aspose.Cells;
-using Aspose.Cells.Rendering;
 using Aspose.Email;
 using Aspose.Email.Storage.Pst;
 using Aspose.Email.Mapi;

@@ -20,12 +20,9 @@ using System.Security.AccessControl;
 using Aspose.Email;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement;
 using Aspose.Words;
-using Aspose.Words.Drawing;
-using Aspose.Words.DocumentVariables;
 using System.Runtime.InteropServices;
 using Aspose.Email.Storage.Pst;
 using System.Security.Principal;
-using Aspose.Email.Exceptions;
 using System.Reflection;
 
 

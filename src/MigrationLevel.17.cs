@@ -5,12 +5,9 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Aspose.Email;
 using Aspose.Email.Mapi;
-using Aspose.Email.Contacts;
 using Aspose.Email.Storage.Pst;
-using Aspose.Email.Live.Office;
 using Microsoft.Win32;
 using Aspose.Cells;
-using Aspose.Words.Tables;
 
 
 namespace BelsaNor

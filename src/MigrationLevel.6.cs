@@ -1003,7 +1003,7 @@ namespace BelsaNor
                 {
                     // Contacts and distribution lists share m_BoolContact and the label Contact,
                     // so one setting switches both on or off.
-                    if (this.m_BoolContact)
+                    if (m_BoolContact)
                     {
                         // If the cast fails, contactItem is null and the Email1Address read throws
                         // to the outer catch, so nothing is collected from this item.
@@ -1043,7 +1043,7 @@ namespace BelsaNor
                 else if (((dynamic)item).MessageClass.ToUpper().Contains("IPM.distlist".ToUpper()))
                 {
                     // Distribution lists use the same m_BoolContact flag as contacts.
-                    if (this.m_BoolContact)
+                    if (m_BoolContact)
                     {
                         // A failed cast leaves distItem null, and the Recipients read in the next
                         // test throws to the outer catch.
@@ -1193,7 +1193,7 @@ namespace BelsaNor
                 {
                     // Appointments are collected only when m_BoolCalendar is set. This branch has
                     // no sender part.
-                    if (this.m_BoolCalendar)
+                    if (m_BoolCalendar)
                     {
                         // The cast happens inline. If it gives null, reading Recipients throws to
                         // the outer catch. There is no Type filter, so recipients of every kind
@@ -2171,7 +2171,7 @@ namespace BelsaNor
                     // Reached only by class strings that contain IPM.TASK but not IPM.TASKREQUEST,
                     // because the branch above takes those first. Tasks are collected only when
                     // m_BoolTask is set.
-                    if (this.m_BoolTask)
+                    if (m_BoolTask)
                     {
                         // The cast happens inline. There is no sender part and no Type filter, so
                         // every recipient is labelled Task. A null cast result throws on

@@ -1,15 +1,11 @@
 using Aspose.Cells;
 using Aspose.Email.Mapi;
 using Aspose.Words;
-using Aspose.Words.Saving;
-using KernelOutlookMigration;
 using Microsoft.Win32;
-using MigrationServiceCoreClasses;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
-using static MigrationServiceCoreClasses.GraphHelper;
 
 namespace BelsaNor
 {
