@@ -26,7 +26,7 @@ namespace BelsaNor
             if (listBoxProfiles.Items.Count > 0)
                 listBoxProfiles.SelectedIndex = 0;
             else
-                labelFolder.Text = "No profile found in " + RDOSession.ProfilesFolder + ". Make a folder there holding .pst files.";
+                labelFolder.Text = "No profile found in " + RDOSession.ProfilesFolder + ". Make a sub-folder there holding .pst files.";
             buttonOK.Enabled = listBoxProfiles.Items.Count > 0;
         }
 

@@ -1118,6 +1118,10 @@ namespace BelsaNor
 
                     }
                 }
+                else if (id.Type.Equals("OLM"))
+                {
+                    funToListOLM(id);
+                }
                 else if (id.Type.Equals("MBOX File"))
                 {
                     if (id.Type.Equals("MBOX File"))

@@ -113,31 +113,39 @@ namespace BelsaNor
             string path = funToChooseFolder();
             if (path != null)
             {
-                int nBefore = treeView1.Nodes.Count;
-                funToAddNodeFilled(path, path, type);
-                funToAfterAdd(nBefore);
+                funToAddFolder(path, type);
             }
+        }
+
+        internal void funToAddFolder(string path, string type)
+        {
+            int nBefore = treeView1.Nodes.Count;
+            if (type == "MBOX Root Folder")
+            {
+                funToAddNodeFilledMBOX(path, path);
+            }
+            else
+            {
+                funToAddNodeFilled(path, path, type);
+            }
+            funToAfterAdd(nBefore);
         }
 
         private void toolStripMenuItemAddEMLFolder_Click(object sender, EventArgs e) { funToAddFolder("EML Folder"); }
         private void toolStripMenuItemAddEMLXFolder_Click(object sender, EventArgs e) { funToAddFolder("EMLX Folder"); }
         private void toolStripMenuItemAddMSGFolder_Click(object sender, EventArgs e) { funToAddFolder("MSG Folder"); }
 
-        private void toolStripMenuItemAddMBOXFolder_Click(object sender, EventArgs e)
-        {
-            string path = funToChooseFolder();
-            if (path != null)
-            {
-                int nBefore = treeView1.Nodes.Count;
-                funToAddNodeFilledMBOX(path, path);
-                funToAfterAdd(nBefore);
-            }
-        }
+        private void toolStripMenuItemAddMBOXFolder_Click(object sender, EventArgs e) { funToAddFolder("MBOX Root Folder"); }
 
         private void toolStripMenuItemAddMBOX_Click(object sender, EventArgs e)
         {
+            funToAddMBOXFiles(funToChooseFiles("MBOX Files (*.mbox;*.mbx;*.*)|*.mbox;*.mbx;*.*", true));
+        }
+
+        internal void funToAddMBOXFiles(string[] files)
+        {
             int nBefore = treeView1.Nodes.Count;
-            foreach (string file in funToChooseFiles("MBOX Files (*.mbox;*.mbx;*.*)|*.mbox;*.mbx;*.*", true))
+            foreach (string file in files)
             {
                 TreeNode trtoAdd = funToNewNode(funToEditNodeName(Path.GetFileName(file), file), "MBOX File", file, "", file, 2);
                 trtoAdd.ToolTipText = "(MBOX File) " + file;
@@ -149,8 +157,12 @@ namespace BelsaNor
         // Single EML, EMLX and MSG files: one root per kind, holding the chosen files of that kind.
         private void toolStripMenuItemAddFiles_Click(object sender, EventArgs e)
         {
+            funToAddFiles(funToChooseFiles("Mail Files (*.eml;*.emlx;*.msg)|*.eml;*.emlx;*.msg", true));
+        }
+
+        internal void funToAddFiles(string[] files)
+        {
             int nBefore = treeView1.Nodes.Count;
-            string[] files = funToChooseFiles("Mail Files (*.eml;*.emlx;*.msg)|*.eml;*.emlx;*.msg", true);
             foreach (string ext in new[] { ".eml", ".emlx", ".msg" })
             {
                 string[] kind = files.Where(f => Path.GetExtension(f).ToLower() == ext).ToArray();
@@ -169,8 +181,13 @@ namespace BelsaNor
 
         private void toolStripMenuItemAddPST_Click(object sender, EventArgs e)
         {
+            funToAddPST(funToChooseFiles("Outlook Data Files (*.pst;*.ost)|*.pst;*.ost", true));
+        }
+
+        internal void funToAddPST(string[] files)
+        {
             int nBefore = treeView1.Nodes.Count;
-            foreach (string file in funToChooseFiles("Outlook Data Files (*.pst;*.ost)|*.pst;*.ost", true))
+            foreach (string file in files)
             {
                 try
                 {
@@ -207,8 +224,13 @@ namespace BelsaNor
         // An OLM root is the file; its folders carry RootID = the path of their parent folders, each ending in '\'.
         private void toolStripMenuItemAddOLM_Click(object sender, EventArgs e)
         {
+            funToAddOLM(funToChooseFiles("OLM Files (*.olm)|*.olm", true));
+        }
+
+        internal void funToAddOLM(string[] files)
+        {
             int nBefore = treeView1.Nodes.Count;
-            foreach (string file in funToChooseFiles("OLM Files (*.olm)|*.olm", true))
+            foreach (string file in files)
             {
                 try
                 {
@@ -238,6 +260,50 @@ namespace BelsaNor
                 }
             }
             funToAfterAdd(nBefore);
+        }
+
+        // Lists the first 1000 items of an OLM folder; backItems/ForwordItems page through the rest.
+        private void funToListOLM(FolderIdGetSet id)
+        {
+            m_ViewType = "OLM";
+            m_ViewFile = id.Path;
+            m_ViewFolder = id.Id;
+            m_ViewRootID = id.RootID;
+            dataGridView1.Invoke(new Action(() =>
+            {
+                dataGridView1.Columns.Add(new DataGridViewImageColumn { HeaderText = "", Width = 24, Resizable = DataGridViewTriState.False });
+                dataGridView1.Columns.Add(new DataGridViewImageColumn { HeaderText = "", Width = 24, Resizable = DataGridViewTriState.False });
+                foreach (string header in new[] { "FROM", "SUBJECT", "RECEIVED" })
+                {
+                    dataGridView1.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = header, AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill });
+                }
+                dataGridView1.Columns[1].DefaultCellStyle.NullValue = null;
+            }));
+            m_OLM = OlmStorage.FromFile(id.Path);
+            try
+            {
+                OlmFolder folder = null;
+                foreach (string str in (id.RootID + id.Id).Split('\\'))
+                {
+                    folder = folder == null ? m_OLM.GetFolder(str, true) : folder.GetSubFolder(str, true);
+                }
+                int count = folder.MessageCount;
+                m_ViewInitial = 0;
+                m_ViewLast = Math.Min(count, 1000);
+                m_LastAddition = m_ViewLast;
+                buttonBack.Invoke(new Action(() => { buttonBack.Enabled = false; }));
+                buttonForward.Invoke(new Action(() => { buttonForward.Enabled = count > 1000; }));
+                labelCountShow.Invoke(new Action(() => { labelCountShow.Text = (count > 0 ? "1" : "0") + " to " + m_ViewLast.ToString() + " items of " + count.ToString(); }));
+                foreach (OlmMessageInfo m in folder.EnumerateMessages(0, 1000))
+                {
+                    toAddOLMMSG(m);
+                }
+            }
+            finally
+            {
+                m_OLM.Dispose();
+                m_OLM = null;
+            }
         }
 
         public void toOLMAddSubFolder(TreeNode tNode, OlmStorage olm)

@@ -118,7 +118,7 @@ namespace BelsaNor
                         {
                             m_OLM = OlmStorage.FromFile(ffgFld.Path.ToString());
 
-                            string[] SubOLMFooterPathArr = ffgFld.RootID.Substring(0, ffgFld.RootID.Length - 1).Split('\\');
+                            string[] SubOLMFooterPathArr = (ffgFld.RootID + ffgFld.Id).Split('\\');
 
                             OlmFolder SubOlmFolder = null;
                             foreach (string str in SubOLMFooterPathArr)
@@ -151,7 +151,7 @@ namespace BelsaNor
                                         ffgFldInGrp.Path = ffgFld.Path;
                                         ffgFldInGrp.StoreId = "";
                                         ffgFldInGrp.Type = "OLM";
-                                        ffgFldInGrp.RootID = ffgFld.RootID;
+                                        ffgFldInGrp.RootID = ffgFld.RootID + ffgFld.Id + "\\";
 
                                         tvolmSub.Tag = ffgFldInGrp;
 

@@ -62,7 +62,7 @@ namespace Redemption
         public string SenderEmailAddress => Msg.SenderEmailAddress;
         public RDOAddressEntry Sender => new RDOAddressEntry(Msg.SenderName, Msg.SenderEmailAddress, Msg.SenderSmtpAddress);
         public string SentOnBehalfOfName => Msg.SenderName;
-        public string SentOnBehalfOfEmailAddress => Msg.SentRepresentingSmtpAddress ?? Msg.SentRepresentingEmailAddress;
+        public string SentOnBehalfOfEmailAddress => string.IsNullOrEmpty(Msg.SentRepresentingSmtpAddress) ? Msg.SentRepresentingEmailAddress : Msg.SentRepresentingSmtpAddress;
         public string ReceivedByName => "";
         public string ReceivedOnBehalfOfName => "";
         public string To => Msg.DisplayTo;

@@ -52,15 +52,13 @@ namespace BelsaNor.Tests
             return MapiMessage.FromMailMessage(MailMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(eml)), new EmlLoadOptions()));
         }
 
-        static MapiMessage Item(Email e)
+        // save is the item type's own Save(Stream) (it hides Email.Save, which would write IPM.Note).
+        static MapiMessage Item(Action<Stream> save)
         {
-            using (e)
-            {
-                MemoryStream ms = new MemoryStream();
-                e.Save(ms);
-                ms.Position = 0;
-                return MapiMessage.Load(ms);
-            }
+            MemoryStream ms = new MemoryStream();
+            save(ms);
+            ms.Position = 0;
+            return MapiMessage.Load(ms);
         }
 
         static Sender Ann => new Sender("ann@example.com", "Ann Sender", AddressType.Smtp, MessageFormat.TextAndHtml, false, true);
@@ -76,11 +74,13 @@ namespace BelsaNor.Tests
                 inbox.AddMessage(Mail("First mail"));
                 inbox.AddMessage(Mail("Second mail"));
                 inbox.AddSubFolder("Projects", "IPF.Note").AddMessage(Mail("Nested mail"));
-                pst.RootFolder.AddSubFolder("Contacts", "IPF.Contact").AddMessage(Item(new Contact(Ann, "Carl Contact", false, false) { GivenName = "Carl", SurName = "Contact" }));
-                pst.RootFolder.AddSubFolder("Calendar", "IPF.Appointment").AddMessage(Item(new Appointment(Ann, "Team meeting", false)
-                { MeetingStart = new DateTime(2026, 12, 2, 9, 0, 0), MeetingEnd = new DateTime(2026, 12, 2, 10, 0, 0), Location = "Room 1" }));
+                pst.RootFolder.AddSubFolder("Contacts", "IPF.Contact").AddMessage(Item(new Contact(Ann, "Carl Contact", false, false) { GivenName = "Carl", SurName = "Contact" }.Save));
+                FolderInfo calendar = pst.RootFolder.AddSubFolder("Calendar", "IPF.Appointment");
+                calendar.AddMessage(Item(new Appointment(Ann, "Team meeting", false)
+                { MeetingStart = new DateTime(2026, 12, 2, 9, 0, 0), MeetingEnd = new DateTime(2026, 12, 2, 10, 0, 0), Location = "Room 1" }.Save));
+                calendar.AddSubFolder("Holidays", "IPF.Appointment");
                 pst.RootFolder.AddSubFolder("Tasks", "IPF.Task").AddMessage(Item(new Task(Ann, "Write report", false)
-                { StartDate = new DateTime(2026, 12, 3), DueDate = new DateTime(2026, 12, 4) }));
+                { StartDate = new DateTime(2026, 12, 3), DueDate = new DateTime(2026, 12, 4) }.Save));
             }
             using (PersonalStorage pst = PersonalStorage.Create(Path.Combine(profile, "Archive.pst"), FileFormatVersion.Unicode))
             {
@@ -119,6 +119,7 @@ namespace BelsaNor.Tests
 
                 form.ExpandingNode(mailbox);
                 Assert.AreEqual("Projects", mailbox.Nodes[0].Nodes.Cast<TreeNode>().Single().Text);
+                Assert.AreEqual("Holidays", mailbox.Nodes[2].Nodes.Cast<TreeNode>().Single().Text);
 
                 DataGridView grid = (DataGridView)Field(form, "dataGridView1");
                 string preview = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), MainFormCustom.m_TempDirectory, "Preview.html");
@@ -130,7 +131,7 @@ namespace BelsaNor.Tests
                 CollectionAssert.AreEquivalent(new[] { "First mail", "Second mail" }, Cells(grid, 3));
                 Assert.AreEqual("Ann Sender", Cells(grid, 2)[0]);
                 Assert.IsTrue(File.Exists(preview), "the preview of the first item is written by RDOMail.SaveAs");
-                StringAssert.Contains("mail", File.ReadAllText(preview));
+                StringAssert.Contains(Cells(grid, 3)[0], File.ReadAllText(preview));
 
                 string[][] expected = { new[] { "Contacts", "Carl Contact" }, new[] { "Calendar", "Team meeting" }, new[] { "Tasks", "Write report" } };
                 foreach (string[] e in expected)
