@@ -900,7 +900,7 @@ namespace BelsaNor
                             break;
                         }
 
-                        string[] splLID = ((FolderIdGetSet)trCh.Tag).Path.Split('\\');
+                        string[] splLID = ((FolderIdGetSet)trCh.Tag).Path.Split('\\', '/');
 
                         string strNameId = splLID[splLID.Length - 1];
 

@@ -282,7 +282,7 @@ namespace BelsaNor
                                 break;
                             FolderIdGetSet objSubNode1 = (FolderIdGetSet)objTr.Tag;
 
-                            string[] subPath = objSubNode1.Path.Split('\\');
+                            string[] subPath = objSubNode1.Path.Split('\\', '/');
                             string archiveName = subPath[subPath.Length - 1];
 
                             ExportRecurseEMLXFolder(dDir + "\\" + archiveName, objTr);

@@ -278,7 +278,7 @@ namespace BelsaNor
                     foreach (TreeNode item in tr.Nodes)
                     {
                         if (m_bool) { break; }
-                        string[] str1Arr = ((FolderIdGetSet)item.Tag).Path.Split('\\');
+                        string[] str1Arr = ((FolderIdGetSet)item.Tag).Path.Split('\\', '/');
                         string strName = str1Arr[str1Arr.Length - 1];
                         ExportRecurseMSGFolder(dDir + "\\" + strName, item);
                     }

@@ -53,7 +53,7 @@ namespace BelsaNor
                         string filepath = MainFormCustom.m_TempDirectory + "\\" + "TempFile.mht";
                         MhtSaveOptions mhtSaveOptions = new MhtSaveOptions();
                         mhtSaveOptions.MhtFormatOptions = (MhtFormatOptions.WriteHeader | MhtFormatOptions.RenderTaskFields);
-                        test.Save(memory, mhtSaveOptions);
+                        test.Save(memory, mhtSaveOptions); memory.Position = 0;
                         Document doc = new Document(memory);
                         doc.Save(myFile, SaveFormat.Html);
                     }

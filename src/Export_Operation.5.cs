@@ -42,7 +42,7 @@ namespace BelsaNor
                     {
                         opt.HtmlFormatOptions = Aspose.Email.HtmlFormatOptions.DisplayAsOutlook | Aspose.Email.HtmlFormatOptions.WriteHeader;
                         opt.ResourceRenderingMode = Aspose.Email.ResourceRenderingMode.SaveToFile;
-                        message.Save(strm1, opt);
+                        message.Save(strm1, opt); strm1.Position = 0;
                         Aspose.Words.Document doc = new Aspose.Words.Document(strm1);
                         doc.Save(myFile, Aspose.Words.SaveFormat.Mhtml);
                     }
@@ -50,7 +50,7 @@ namespace BelsaNor
                     {
                         opt.HtmlFormatOptions = Aspose.Email.HtmlFormatOptions.RenderVCardInfo | Aspose.Email.HtmlFormatOptions.WriteHeader;
                         opt.ResourceRenderingMode = Aspose.Email.ResourceRenderingMode.SaveToFile;
-                        message.Save(strm1, opt);
+                        message.Save(strm1, opt); strm1.Position = 0;
                         Aspose.Words.Document doc = new Aspose.Words.Document(strm1);
                         doc.Save(myFile, Aspose.Words.SaveFormat.Mhtml);
                     }
@@ -64,7 +64,7 @@ namespace BelsaNor
                     {
                         opt.HtmlFormatOptions = Aspose.Email.HtmlFormatOptions.RenderCalendarEvent | Aspose.Email.HtmlFormatOptions.WriteHeader;
                         opt.ResourceRenderingMode = Aspose.Email.ResourceRenderingMode.SaveToFile;
-                        message.Save(strm1, opt);
+                        message.Save(strm1, opt); strm1.Position = 0;
                         Aspose.Words.Document doc = new Aspose.Words.Document(strm1);
                         doc.Save(myFile, Aspose.Words.SaveFormat.Mhtml);
                     }

@@ -65,7 +65,7 @@ namespace BelsaNor
 
                         MemoryStream ms = new MemoryStream();
 
-                        MsgSave.Save(ms, new MhtSaveOptions { MhtFormatOptions = MhtFormatOptions.WriteHeader | MhtFormatOptions.RenderTaskFields });
+                        MsgSave.Save(ms, new MhtSaveOptions { MhtFormatOptions = MhtFormatOptions.WriteHeader | MhtFormatOptions.RenderTaskFields }); ms.Position = 0;
 
                         var document = new Aspose.Words.Document(ms);
 

@@ -45,7 +45,7 @@ namespace BelsaNor
                     {
                         saveOption.HtmlFormatOptions = Aspose.Email.HtmlFormatOptions.WriteHeader | Aspose.Email.HtmlFormatOptions.RenderVCardInfo;
                         saveOption.ResourceRenderingMode = ResourceRenderingMode.EmbedIntoHTML;
-                        message.Save(MS, saveOption);
+                        message.Save(MS, saveOption); MS.Position = 0;
                         Document docload = new Document(MS);
                         docload.Save(myFile, Aspose.Words.SaveFormat.Mhtml);
                     }
@@ -53,7 +53,7 @@ namespace BelsaNor
                     {
                         saveOption.HtmlFormatOptions = Aspose.Email.HtmlFormatOptions.WriteHeader | Aspose.Email.HtmlFormatOptions.RenderCalendarEvent;
                         saveOption.ResourceRenderingMode = ResourceRenderingMode.EmbedIntoHTML;
-                        message.Save(MS, saveOption);
+                        message.Save(MS, saveOption); MS.Position = 0;
                         Document docload = new Document(MS);
                         docload.Save(myFile, Aspose.Words.SaveFormat.Mhtml);
 
@@ -68,7 +68,7 @@ namespace BelsaNor
                     {
                         saveOption.HtmlFormatOptions = Aspose.Email.HtmlFormatOptions.WriteHeader | Aspose.Email.HtmlFormatOptions.DisplayAsOutlook;
                         saveOption.ResourceRenderingMode = ResourceRenderingMode.EmbedIntoHTML;
-                        message.Save(MS, saveOption);
+                        message.Save(MS, saveOption); MS.Position = 0;
                         Document docload = new Document(MS);
                         docload.Save(myFile, Aspose.Words.SaveFormat.Mhtml);
                     }

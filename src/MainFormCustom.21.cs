@@ -21,6 +21,7 @@ namespace BelsaNor
             splitContainer2.SplitterDistance = 260;
             splitContainer1.SplitterDistance = splitContainer1.Height / 2;
             splitContainerButtonHalf.SplitterDistance = 300;
+            panelMainLower.Visible = false;
         }
 
         public void WriteLog(string strLog)

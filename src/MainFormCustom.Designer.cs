@@ -193,9 +193,9 @@ namespace BelsaNor
             // panelMainLower: tree | (buttons, grid, preview)
             // 
             this.panelMainLower.Dock = DockStyle.Fill;
-            this.panelMainLower.Visible = false;
             this.panelMainLower.Controls.Add(this.splitContainer2);
             this.splitContainer2.Dock = DockStyle.Fill;
+            this.splitContainer2.FixedPanel = FixedPanel.Panel1;
             this.splitContainer2.Panel1.Controls.Add(this.panelTreeview);
             this.splitContainer2.Panel2.Controls.Add(this.splitContainer1);
             this.splitContainer2.Panel2.Controls.Add(this.panelViewTop);
