@@ -589,7 +589,7 @@ namespace BelsaNor
                 if (type == 0)
                 {
                     MailMessage msg_item = (MailMessage)item;
-                    string attachmentPath = str + @"\Attachments_Stored";
+                    string attachmentPath = funToMakeDirAcceptable(str + @"\Attachments_Stored");
                     if (!Directory.Exists(attachmentPath))
                         Directory.CreateDirectory(attachmentPath);
                     foreach (var att in msg_item.Attachments)
@@ -618,7 +618,7 @@ namespace BelsaNor
                 else
                 {
                     MapiMessage msg_item = (MapiMessage)item;
-                    string attachmentPath = str + @"\Attachments_Stored";
+                    string attachmentPath = funToMakeDirAcceptable(str + @"\Attachments_Stored");
                     if (!Directory.Exists(attachmentPath))
                         Directory.CreateDirectory(attachmentPath);
 

@@ -23,7 +23,7 @@ namespace BelsaNor
         /// </summary>
         /// <param name="fI">fI</param>
         /// <param name="strfull">strfull</param>
-        public void FunForPstToMboxRecurse(FolderInfo fI, string strfull)
+        public void FunForPstToMboxRecurse(FolderInfo fI, string strfull, bool recursive)
         {
             string[] arry = strfull.Split(new System.Char[] { '\\' });
             string strPath = "";
@@ -85,17 +85,7 @@ namespace BelsaNor
                 }
 				
                 string strFilePathDir = strToCreateDirectory(strPath, iTotal);
-                string strDBPath = strFilePathDir + "\\" + fI.DisplayName + ".mbox";
-                if (strDBPath.Contains(":") || strDBPath.Contains("/") || strDBPath.Contains("?") || strDBPath.Contains("*") || strDBPath.Contains("<") || strDBPath.Contains(">") || strDBPath.Contains("|"))
-                {
-                    strDBPath = strDBPath.Replace("?", "");
-                    strDBPath = strDBPath.Replace("/", "");
-                    strDBPath = strDBPath.Replace("*", "");
-                    strDBPath = strDBPath.Replace("<", "");
-                    strDBPath = strDBPath.Replace(">", "");
-                    strDBPath = strDBPath.Replace("|", "");
-                    strDBPath = strDBPath.Replace(":", "");
-                }
+                string strDBPath = strFilePathDir + "\\" + string.Concat(fI.DisplayName.Split(':', '/', '?', '*', '<', '>', '|')) + ".mbox";
                 MboxrdStorageWriter mbox = new MboxrdStorageWriter(strDBPath, false);
 
                 progressBar1.Invoke(new Action(() => progressBar1.Maximum = iTotal));
@@ -192,7 +182,7 @@ namespace BelsaNor
                     WriteLogOuter(DateTime.Now.ToString() + "___" + Ex.Message + "\n" + "______________________________________" + "\n");
                 }
             }
-            if (fI.HasSubFolders)
+            if (recursive && fI.HasSubFolders)
             {
                 foreach (FolderInfo FI in fI.GetSubFolders())
                 {
@@ -201,7 +191,7 @@ namespace BelsaNor
                         break;
                     }
                     string strPathLocal = strPath + "\\" + FI.DisplayName.Replace(":", "");
-                    FunForPstToMboxRecurse(FI, strPathLocal);
+                    FunForPstToMboxRecurse(FI, strPathLocal, recursive);
                 }
             }
         }
@@ -772,7 +762,7 @@ namespace BelsaNor
                                 break;
                             }
                             string strPathLocal = strPath + "\\" + FI.DisplayName.Replace(":", "");
-                            ExportRecursePstToMBOX(FI, strPathLocal, recursive);
+                            FunForPstToMboxRecurse(FI, strPathLocal, recursive);
                         }
                     }
                     else
@@ -808,7 +798,7 @@ namespace BelsaNor
                                     break;
                                 }
                                 string strPathLocal = strPath + "\\" + FI.DisplayName.Replace(":", "");
-                                ExportRecursePstToMBOX(FI, strPathLocal, recursive);
+                                FunForPstToMboxRecurse(FI, strPathLocal, recursive);
                             }
                         }
                     }
@@ -819,7 +809,7 @@ namespace BelsaNor
                     FolderInfo FI = null;
                     if (m_PS.TryToGetFolderById(FIdGS.Id, out FI))
                     {
-                        ExportRecursePstToMBOX(FI, strPath, recursive);
+                        FunForPstToMboxRecurse(FI, strPath, recursive);
                     }
                 }
                 m_PS.Dispose();

@@ -102,7 +102,7 @@ namespace BelsaNor
                             label1.Invoke(new Action(() => label1.Text = "Exporting item No.- " + count.ToString() + " of " + strFilesArray.Length.ToString()));
                             if (m_BoolFilterFrom || m_BoolFilterTo)
                             {
-                                if (funToFilterDate(mailMeassageObj, "mail"))
+                                if (funToFilterDate(MailMsg, "mail"))
                                 {
                                     mboxPatch.WriteMessage(MailMsg);
                                 }

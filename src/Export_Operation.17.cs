@@ -396,7 +396,6 @@ namespace BelsaNor
             Controls.Add(label1);
             Controls.Add(progressBar1);
             FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
-            Icon = (System.Drawing.Icon)componentResourceManager.GetObject("$this.Icon");
             MaximizeBox = false;
             MinimizeBox = false;
             Name = "Export_Operation";

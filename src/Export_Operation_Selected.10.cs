@@ -539,7 +539,7 @@ namespace BelsaNor
                 if (type == 0)
                 {
                     MailMessage mailMessage = (MailMessage)item;
-                    var str1 = str + "\\Attachments_Stored";
+                    var str1 = funToMakeDirAcceptable(str + "\\Attachments_Stored");
                     if (!Directory.Exists(str1))
                         Directory.CreateDirectory(str1);
                     foreach (Attachment file in mailMessage.Attachments)
@@ -573,7 +573,7 @@ namespace BelsaNor
                 else
                 {
                     MapiMessage mailMessage = (MapiMessage)item;
-                    var str1 = str + "\\Attachments_Stored";
+                    var str1 = funToMakeDirAcceptable(str + "\\Attachments_Stored");
                     if (!Directory.Exists(str1))
                         Directory.CreateDirectory(str1);
                     foreach (MapiAttachment att in mailMessage.Attachments)
@@ -914,7 +914,6 @@ namespace BelsaNor
             this.Controls.Add(this.button1);
             this.Controls.Add(this.label1);
             this.Controls.Add(this.progressBar1);
-            this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.Name = "Export_Operation_Selected";

@@ -118,7 +118,7 @@ namespace BelsaNor
                 if (m_ToremoveNode != null)
                 {
                     FolderIdGetSet oFS = (FolderIdGetSet)m_ToremoveNode.Tag;
-                    if (oFS.Type == "OST/PST")
+                    if (oFS.Type == "OST/PST" || oFS.Type == "OLM")
                     {
                         if (MessageBox.Show(this, "Do you want to remove the selected file?\n" + oFS.Path, "Sample EML Viewer", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                         {

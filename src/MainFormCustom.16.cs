@@ -52,7 +52,7 @@ namespace BelsaNor
                                         if (tnTagArr.Checked)
                                         {
                                             FolderIdGetSet fgs = (FolderIdGetSet)tnTagArr.Tag;
-                                            if (fgs.Type == "OST/PST")
+                                            if (fgs.Type == "OST/PST" || fgs.Type == "OLM")
                                             {
                                                     if (m_ViewFile == fgs.Path)
                                                     {
