@@ -240,9 +240,10 @@ namespace BelsaNor
         {
             try
             {
+                strPath = funToMakeDirAcceptable(strPath);
                 int iTotalLength = strPath.Length;
                 int iFinalType = strPath.LastIndexOf(".");
-                int iFinalDirectory = strPath.LastIndexOf("\\");
+                int iFinalDirectory = strPath.LastIndexOf(Path.DirectorySeparatorChar);
                 string strDirectoryPath = strPath.Substring(0, iFinalDirectory);
                 int iTotalLength1 = strPath.Length;
                 int iFileNameLength = iTotalLength1 - (iFinalDirectory + 1);
@@ -264,11 +265,11 @@ namespace BelsaNor
                 {
                     strFileName = strFileName.Substring(0, 260 - (strDirectoryPath.Length + strFileType.Length + 2));
                 }
-                strPath = strDirectoryPath + "\\" + strFileName + strFileType;
+                strPath = strDirectoryPath + Path.DirectorySeparatorChar + strFileName + strFileType;
                 int i = 1;
                 while (File.Exists(strPath))
                 {
-                    strPath = strDirectoryPath + "\\" + strFileName + "(" + i.ToString() + ")" + strFileType;
+                    strPath = strDirectoryPath + Path.DirectorySeparatorChar + strFileName + "(" + i.ToString() + ")" + strFileType;
                     if (strPath.Length > 248 && strPath.Contains("\\\\?\\") == false)
                         strPath = @"\\?\" + strPath;
                     i++;

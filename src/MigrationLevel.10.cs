@@ -2251,7 +2251,7 @@ namespace BelsaNor
                                         // in per-folder mode.
                                         if (ExtractEmailAddresses.m_BoolOmitStructure)
                                         {
-                                            save_email_addresses(fname);
+                                            if (m_SaveFormat == "outlook") save_email_addressescsv(fname); else save_email_addresses(fname);
                                         }
                                     }
                                 }

@@ -511,7 +511,7 @@ namespace BelsaNor
                         {
                             break;
                         }
-                        String[] strName = ((FolderIdGetSet)node.Tag).Path.Split('\\');
+                        String[] strName = ((FolderIdGetSet)node.Tag).Path.Split('\\', '/');
                         String temp = strName[strName.Length - 1];
                         ExportRecurseEMLXFolder(dDir + "\\" + temp, node);
                     }
@@ -749,7 +749,7 @@ namespace BelsaNor
                         {
                             break;
                         }
-                        String[] strName = ((FolderIdGetSet)node.Tag).Path.Split('\\');
+                        String[] strName = ((FolderIdGetSet)node.Tag).Path.Split('\\', '/');
                         String temp = strName[strName.Length - 1];
                         ExportRecurseEMLFolder(dDir + "\\" + temp, node);
                     }

@@ -667,7 +667,7 @@ public partial class MigrationLevel : Form
 				{
 					break;
 				}
-				string[] pathParts = ((FolderIdGetSet)node.Tag).Path.Split('\\');
+				string[] pathParts = ((FolderIdGetSet)node.Tag).Path.Split('\\', '/');
 				string folderName = pathParts[pathParts.Length - 1];
 				ExportRecurseMSGFolder(dDir + "\\" + folderName, node);
 			}

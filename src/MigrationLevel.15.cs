@@ -900,7 +900,7 @@ namespace BelsaNor
                     }
                     if (ExtractEmailAddresses.m_BoolOmitStructure == true)
                     {
-                        save_email_addresses(dirname);
+                        if (m_SaveFormat == "outlook") save_email_addressescsv(dirname); else save_email_addresses(dirname);
                     }
                 }
             }

@@ -739,7 +739,7 @@ namespace BelsaNor
                         if (m_bool)
                             break;
                         FolderIdGetSet figs = (FolderIdGetSet)childNode.Tag;
-                        string[] strSplit = figs.Path.Split('\\');
+                        string[] strSplit = figs.Path.Split('\\', '/');
                         string fName = strSplit[strSplit.Length - 1];
                         ExportRecurseEMLFolderAdd(dDir + "\\" + fName, (TreeNode)childNode);
                     }

@@ -377,7 +377,7 @@ namespace BelsaNor
                         {
                             if (m_bool)
                                 break;
-                            string[] get_path = ((FolderIdGetSet)trd.Tag).Path.Split('\\');
+                            string[] get_path = ((FolderIdGetSet)trd.Tag).Path.Split('\\', '/');
                             string getFileName = get_path[get_path.Length - 1];
                             ExportRecurseEMLXFolderAdd(dDir + "\\" + getFileName, trd);
                         }

@@ -498,7 +498,7 @@ namespace BelsaNor
                         // The child's output folder is dDir plus the last segment of the child's
                         // source path. For example, dDir "D:\Out\Inbox" and child path
                         // "C:\Mail\Inbox\Work" give "D:\Out\Inbox\Work".
-                        string[] nameSplit = ((FolderIdGetSet)objTN.Tag).Path.Split('\\');
+                        string[] nameSplit = ((FolderIdGetSet)objTN.Tag).Path.Split('\\', '/');
                         string subfold = nameSplit[nameSplit.Length - 1];
 
                         ExportRecurseMSGFolderAdd(dDir + "\\" + subfold, objTN);

@@ -184,8 +184,8 @@ namespace BelsaNor
                             // with a .dib extension; no other OLE attachment is saved. This call
                             // has no try of its own, so an exception here goes to the outer catch
                             // and ends processing of the item.
-                            item2.Attachments[i].SaveAsFile(strTempDownload +
-                                                            "\\Picture (Device Independent Bitmap).dib");
+                            FunToSaveAttachmentUnique(strTempDownload +
+                                                            "\\Picture (Device Independent Bitmap).dib", "Outlook", item2.Attachments[i]);
                         }
                     }
                 }
@@ -288,8 +288,8 @@ namespace BelsaNor
                         {
                             // Bitmap pictures in post items are written to the same fixed .dib
                             // name as in every other branch.
-                            item2.Attachments[i].SaveAsFile(strTempDownload +
-                                                            "\\Picture (Device Independent Bitmap).dib");
+                            FunToSaveAttachmentUnique(strTempDownload +
+                                                            "\\Picture (Device Independent Bitmap).dib", "Outlook", item2.Attachments[i]);
                         }
                 }
                 else if (item.MessageClass.ToUpper().Contains("IPM.contact".ToUpper()))
@@ -381,8 +381,8 @@ namespace BelsaNor
                         {
                             // A contact's bitmap picture uses the same fixed file name as a bitmap
                             // from any other item type.
-                            item2.Attachments[i].SaveAsFile(strTempDownload +
-                                                            "\\Picture (Device Independent Bitmap).dib");
+                            FunToSaveAttachmentUnique(strTempDownload +
+                                                            "\\Picture (Device Independent Bitmap).dib", "Outlook", item2.Attachments[i]);
                         }
                 }
                 else if (item.MessageClass.ToUpper().Contains("IPM.distlist".ToUpper()))
@@ -476,8 +476,8 @@ namespace BelsaNor
                         {
                             // The bitmap picture is saved without its own error handling, as in
                             // the other branches.
-                            item2.Attachments[i].SaveAsFile(strTempDownload +
-                                                            "\\Picture (Device Independent Bitmap).dib");
+                            FunToSaveAttachmentUnique(strTempDownload +
+                                                            "\\Picture (Device Independent Bitmap).dib", "Outlook", item2.Attachments[i]);
                         }
                 }
                 else if (item.MessageClass.ToUpper().Contains("IPM.document".ToUpper()))
@@ -568,8 +568,8 @@ namespace BelsaNor
                         {
                             // Bitmap pictures inside document items are handled the same way as
                             // elsewhere.
-                            item2.Attachments[i].SaveAsFile(strTempDownload +
-                                                            "\\Picture (Device Independent Bitmap).dib");
+                            FunToSaveAttachmentUnique(strTempDownload +
+                                                            "\\Picture (Device Independent Bitmap).dib", "Outlook", item2.Attachments[i]);
                         }
                 }
                 else if (item.MessageClass.ToUpper().Contains("IPM.appointment".ToUpper()))
@@ -662,8 +662,8 @@ namespace BelsaNor
                         {
                             // An appointment's bitmap picture goes to the fixed .dib name in the
                             // folder.
-                            item2.Attachments[i].SaveAsFile(strTempDownload +
-                                                            "\\Picture (Device Independent Bitmap).dib");
+                            FunToSaveAttachmentUnique(strTempDownload +
+                                                            "\\Picture (Device Independent Bitmap).dib", "Outlook", item2.Attachments[i]);
                         }
                 }
                 else if (item.MessageClass.ToUpper().Contains("IPM.meeting".ToUpper()))
@@ -753,8 +753,8 @@ namespace BelsaNor
                         else if (item2.Attachments[i].DisplayName == "Picture (Device Independent Bitmap)")
                         {
                             // A meeting's bitmap picture is saved to the same fixed name.
-                            item2.Attachments[i].SaveAsFile(strTempDownload +
-                                                            "\\Picture (Device Independent Bitmap).dib");
+                            FunToSaveAttachmentUnique(strTempDownload +
+                                                            "\\Picture (Device Independent Bitmap).dib", "Outlook", item2.Attachments[i]);
                         }
                 }
                 else if (item.MessageClass.ToUpper().Contains("IPM.taskrequest".ToUpper()))
@@ -845,8 +845,8 @@ namespace BelsaNor
                         else if (item2.Attachments[i].DisplayName == "Picture (Device Independent Bitmap)")
                         {
                             // Task-request bitmap pictures go to the same fixed .dib file.
-                            item2.Attachments[i].SaveAsFile(strTempDownload +
-                                                            "\\Picture (Device Independent Bitmap).dib");
+                            FunToSaveAttachmentUnique(strTempDownload +
+                                                            "\\Picture (Device Independent Bitmap).dib", "Outlook", item2.Attachments[i]);
                         }
                 }
                 else if (item.MessageClass.ToUpper().Contains("IPM.task".ToUpper()))
@@ -936,8 +936,8 @@ namespace BelsaNor
                         else if (item2.Attachments[i].DisplayName == "Picture (Device Independent Bitmap)")
                         {
                             // A task's bitmap picture is written to the fixed .dib name.
-                            item2.Attachments[i].SaveAsFile(strTempDownload +
-                                                            "\\Picture (Device Independent Bitmap).dib");
+                            FunToSaveAttachmentUnique(strTempDownload +
+                                                            "\\Picture (Device Independent Bitmap).dib", "Outlook", item2.Attachments[i]);
                         }
                 }
                 else if (item.MessageClass.ToUpper().Contains("IPM.report".ToUpper()))
@@ -1026,8 +1026,8 @@ namespace BelsaNor
                         else if (item2.Attachments[i].DisplayName == "Picture (Device Independent Bitmap)")
                         {
                             // A report's bitmap picture is saved to the same fixed file name.
-                            item2.Attachments[i].SaveAsFile(strTempDownload +
-                                                            "\\Picture (Device Independent Bitmap).dib");
+                            FunToSaveAttachmentUnique(strTempDownload +
+                                                            "\\Picture (Device Independent Bitmap).dib", "Outlook", item2.Attachments[i]);
                         }
                 }
                 else if (item.MessageClass.ToUpper().Contains("IPM.journal".ToUpper()) ||
@@ -1118,8 +1118,8 @@ namespace BelsaNor
                         else if (item2.Attachments[i].DisplayName == "Picture (Device Independent Bitmap)")
                         {
                             // A journal's bitmap picture goes to the same fixed .dib name.
-                            item2.Attachments[i].SaveAsFile(strTempDownload +
-                                                            "\\Picture (Device Independent Bitmap).dib");
+                            FunToSaveAttachmentUnique(strTempDownload +
+                                                            "\\Picture (Device Independent Bitmap).dib", "Outlook", item2.Attachments[i]);
                         }
                 }
             }

@@ -20,7 +20,7 @@ namespace BelsaNor
         Form objTop;
         internal Task m_Job;
 
-        static readonly Regex m_EmailPattern = new Regex("[^\\s<>;,:\"'()\\[\\]]+@[^\\s<>;,:\"'()\\[\\]]+\\.[^\\s<>;,:\"'()\\[\\].]+");
+        static readonly Regex m_EmailPattern = new Regex("[^\\s<>;,:\"()\\[\\]]+@[^\\s<>;,:\"'()\\[\\]]+\\.[^\\s<>;,:\"'()\\[\\].]+");
 
         public MigrationLevel()
         {

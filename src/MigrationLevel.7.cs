@@ -15,9 +15,9 @@ namespace BelsaNor
             string strPass = "";
             try
             {
+                strDownload = strDownload.Replace('\\', System.IO.Path.DirectorySeparatorChar);
 
-
-                if (Export_Operation.m_BoolEmptyFolder)
+                if (MainFormCustom.m_Choosed == "Email" ? ExtractEmailAddresses.m_BoolEmptyFolder : ExtractAttachments.m_BoolEmptyFolder)
                 {
                     if (iTotal > 0)
                     {

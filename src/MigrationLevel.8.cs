@@ -385,7 +385,7 @@ namespace BelsaNor
                     {
                         continue;
                     }
-                    string saveType = (ExtractAttachments.m_BoolFilter && !ExtractAttachments.m_BoolInclude) ? "OST/PST" : "MAILMESSAGE";
+                    string saveType = "MAILMESSAGE";
                     try
                     {
                         string safeName = Extract2SafeFileName(attachment.Name);

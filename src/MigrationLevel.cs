@@ -521,6 +521,7 @@ namespace BelsaNor
 		{
 			try
 			{
+				strPath = strPath.Replace('\\', Path.DirectorySeparatorChar);
 				string directoryName = GetDirectoryName(strPath);
 				string fileNameWithoutExtension = GetFileNameWithoutExtension(strPath);
 				string fileName = Path.GetFileName(strPath);
@@ -559,7 +560,7 @@ namespace BelsaNor
 					{
 						int maxLength = 0;
 						string shortName;
-						if (longExtension == null || longExtension.Equals(""))
+						if (longExtension != null && !longExtension.Equals(""))
 						{
 							maxLength = 22;
 							shortName = longFileName.Substring(0, maxLength - 8) + "(Sorted)" + longExtension;

@@ -1,0 +1,239 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Aspose.Email;
+using Aspose.Email.Mapi;
+using Aspose.Email.Storage.Pst;
+using NUnit.Framework;
+
+namespace BelsaNor.Tests
+{
+    // Extract attachments and extract e-mail addresses: MigrationLevel run as the option dialogs set it up, on sources written here.
+    [TestFixture, Apartment(ApartmentState.STA)]
+    public class ExtractTests
+    {
+        string dir, output, log;
+        TreeView tree;
+
+        [SetUp]
+        public void SetUp()
+        {
+            dir = Path.Combine(Path.GetTempPath(), "ExtractTests_" + Guid.NewGuid().ToString("N"));
+            output = Path.Combine(dir, "Out");
+            Directory.CreateDirectory(output);
+            log = Path.Combine(dir, "log.txt");
+            MainFormCustom.m_logFilePath = log;
+            MainFormCustom.m_MainPath = output;
+            tree = new TreeView();
+            ExtractAttachments.m_BoolFilter = false;
+            ExtractAttachments.m_BoolEmptyFolder = false;
+            ExtractAttachments.m_BoolFolderOpen = false;
+            ExtractEmailAddresses.m_BoolOmitStructure = false;
+            ExtractEmailAddresses.m_BoolEmptyFolder = false;
+            ExtractEmailAddresses.m_BoolFolderOpen = false;
+            foreach (List<string> bucket in new[] { MigrationLevel.EAFrom, MigrationLevel.EATo, MigrationLevel.EACC, MigrationLevel.EABCC, MigrationLevel.EAContact, MigrationLevel.EACalendar, MigrationLevel.EATask, MigrationLevel.EAJornal })
+                bucket.Clear();
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            MainFormCustom.m_logFilePath = "";
+            tree.Dispose();
+            try { Directory.Delete(dir, true); } catch (IOException) { }
+        }
+
+        static string Eml(string from, string to, string cc, string subject, params string[] attachments)
+        {
+            StringBuilder eml = new StringBuilder("From: " + from + "\r\nTo: " + to + "\r\n" + (cc == "" ? "" : "Cc: " + cc + "\r\n") +
+                "Subject: " + subject + "\r\nDate: Tue, 01 Dec 2026 10:00:00 +0000\r\nMIME-Version: 1.0\r\n" +
+                "Content-Type: multipart/mixed; boundary=\"b1\"\r\n\r\n--b1\r\nContent-Type: text/plain; charset=utf-8\r\n\r\nBody of " + subject + "\r\n");
+            foreach (string name in attachments)
+            {
+                eml.Append("--b1\r\nContent-Type: application/octet-stream; name=\"" + name + "\"\r\nContent-Disposition: attachment; filename=\"" + name +
+                    "\"\r\nContent-Transfer-Encoding: base64\r\n\r\n" + Convert.ToBase64String(Encoding.UTF8.GetBytes(subject + ":" + name)) + "\r\n");
+            }
+            return eml.Append("--b1--\r\n").ToString();
+        }
+
+        static readonly string[] Mails =
+        {
+            Eml("Ann Sender <ann@example.com>", "Bob <bob@example.com>, carol@example.com", "Dan <dan@example.com>", "First", "report.pdf", "notes.TXT"),
+            Eml("bob@example.com", "Ann <ANN@example.com>", "", "Second", "report.pdf", "sheet.xlsx"),
+            Eml("Erin <erin@example.com>", "\"Doe, Carol\" <Carol@Example.com>", "Ann <ann@example.com>", "Third"),
+        };
+
+        // A checked root node as the main window's tree holds it.
+        TreeNode Root(string text, string type, string path, string id = "")
+        {
+            TreeNode root = new TreeNode(text) { StateImageIndex = 1, Tag = new FolderIdGetSet { Name = text, Type = type, Path = path, Id = id, RootID = path, StoreId = "" } };
+            tree.Nodes.Add(root);
+            return root;
+        }
+
+        TreeNode EmlFolder()
+        {
+            string source = Path.Combine(dir, "Mail");
+            Directory.CreateDirectory(source);
+            for (int i = 0; i < Mails.Length; i++) File.WriteAllText(Path.Combine(source, "mail" + i + ".eml"), Mails[i]);
+            return Root("Mail", "EML Folder", source);
+        }
+
+        TreeNode Pst()
+        {
+            string file = Path.Combine(dir, "Mail.pst");
+            string rootId;
+            using (PersonalStorage pst = PersonalStorage.Create(file, FileFormatVersion.Unicode))
+            {
+                FolderInfo inbox = pst.RootFolder.AddSubFolder("Inbox", "IPF.Note");
+                foreach (string eml in Mails) inbox.AddMessage(MapiMessage.FromMailMessage(MailMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(eml)), new EmlLoadOptions())));
+                rootId = pst.RootFolder.EntryIdString;
+            }
+            return Root("Mail.pst", "OST/PST", file, rootId);
+        }
+
+        // Opens the progress window as the dialogs do and waits for its worker, pumping the messages it invokes.
+        MigrationLevel Run(string choosed, TreeNode root, Action<MigrationLevel> setup = null)
+        {
+            MainFormCustom.m_Choosed = choosed;
+            MainFormCustom.m_ListRoot = new List<TreeNode> { root };
+            MainFormCustom.m_List = new List<TreeNode> { root };
+            MigrationLevel ml = new MigrationLevel();
+            setup?.Invoke(ml);
+            ml.Show();
+            DateTime end = DateTime.Now.AddSeconds(60);
+            while ((ml.m_Job == null || !ml.m_Job.IsCompleted) && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(5);
+            }
+            Assert.That(ml.m_Job.IsCompleted, "the job did not finish");
+            Assert.That(ml.Controls["button1"].Text, Is.EqualTo("Done"), Log);
+            ml.Dispose();
+            return ml;
+        }
+
+        string Log => File.Exists(log) ? File.ReadAllText(log) : "";
+
+        string[] Files(string folder) => Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n).ToArray();
+
+        [TestCase("EML Folder")]
+        [TestCase("OST/PST")]
+        public void ExtractAttachmentsSavesFilteredFilesUnderTheFolderLayout(string type)
+        {
+            ExtractAttachments.m_BoolFilter = true;
+            ExtractAttachments.m_BoolInclude = true;
+            ExtractAttachments.m_BoolExclude = false;
+            ExtractAttachments.m_ExtFilter = ExtractAttachments.funToParseExtensions("pdf, *.txt");
+            Run("Attachment", type == "EML Folder" ? EmlFolder() : Pst());
+
+            string folder = type == "EML Folder" ? Path.Combine(output, "Mail") : Path.Combine(output, "Mail.pst", "Inbox");
+            Assert.That(Directory.Exists(folder), Log);
+            Assert.That(Files(folder), Is.EqualTo(new[] { "notes.TXT", "report(1).pdf", "report.pdf" }), Log);
+            string[] reports = { File.ReadAllText(Path.Combine(folder, "report.pdf")), File.ReadAllText(Path.Combine(folder, "report(1).pdf")) };
+            Assert.That(reports.OrderBy(r => r), Is.EqualTo(new[] { "First:report.pdf", "Second:report.pdf" }));
+        }
+
+        [Test]
+        public void ExtractEmailAddressesListsEachAddressOnceInTheOutlookCsv()
+        {
+            Run("Email", EmlFolder(), ml =>
+            {
+                ml.m_BoolFrom = ml.m_BoolTo = ml.m_BoolCC = ml.m_BoolBCC = true;
+                ml.m_SaveFormat = "outlook";
+            });
+
+            string csv = Path.Combine(output, "EmailAddresses.csv");
+            Assert.That(File.Exists(csv), Log);
+            string[] lines = File.ReadAllLines(csv);
+            Assert.That(lines[0], Is.EqualTo("\"E-mail Address\",\"Categories\""));
+            Assert.That(lines.Skip(1).Select(l => l.ToLowerInvariant()), Is.EquivalentTo(new[]
+            {
+                "\"ann@example.com\",\"from\"", "\"bob@example.com\",\"from\"", "\"erin@example.com\",\"from\"",
+                "\"carol@example.com\",\"to\"", "\"dan@example.com\",\"cc\"",
+            }), Log);
+        }
+
+        [Test]
+        public void ExtractEmailAddressesPerFolderWritesATextListInEachOutputFolder()
+        {
+            ExtractEmailAddresses.m_BoolOmitStructure = true;
+            Run("Email", EmlFolder(), ml =>
+            {
+                ml.m_BoolFrom = true;
+                ml.m_SaveFormat = "text";
+            });
+
+            string[] lines = File.ReadAllLines(Path.Combine(output, "Mail", "EmailAddresses.txt"));
+            Assert.That(lines[0], Is.EqualTo("From:"), Log);
+            Assert.That(lines.Skip(1).Take(3), Is.EquivalentTo(new[] { "ann@example.com", "bob@example.com", "erin@example.com" }));
+            Assert.That(lines.Skip(4), Is.EqualTo(new[] { "" }));
+            Assert.That(File.Exists(Path.Combine(output, "EmailAddresses.txt")), Is.False);
+        }
+
+        // Include keeps only the listed extensions, exclude keeps all the others; both ignore case and need the dot.
+        [TestCase(true, "PDF", new[] { "report(1).pdf", "report.pdf" })]
+        [TestCase(false, ".pdf;.xlsx", new[] { "notes.TXT" })]
+        [TestCase(false, "txt", new[] { "report(1).pdf", "report.pdf", "sheet.xlsx" })]
+        public void ExtensionFilter(bool include, string extensions, string[] expected)
+        {
+            ExtractAttachments.m_BoolFilter = true;
+            ExtractAttachments.m_BoolInclude = include;
+            ExtractAttachments.m_BoolExclude = !include;
+            ExtractAttachments.m_ExtFilter = ExtractAttachments.funToParseExtensions(extensions);
+            Run("Attachment", EmlFolder());
+            Assert.That(Files(Path.Combine(output, "Mail")), Is.EqualTo(expected), Log);
+        }
+
+        [Test]
+        public void ExtensionsAreParsedToTheFormGetExtensionReturns()
+        {
+            Assert.That(ExtractAttachments.funToParseExtensions(" pdf, *.DOCX;.txt  . *"), Is.EqualTo(new[] { ".pdf", ".DOCX", ".txt" }));
+            Assert.That(MigrationLevel.GetExtension("C:\\Mail.v2\\report.PDF"), Is.EqualTo(".PDF"));
+            Assert.That(MigrationLevel.GetExtension("C:\\Mail.v2\\README"), Is.EqualTo(""));
+            Assert.That(MigrationLevel.GetExtension("/tmp/Mail.v2\\archive.tar.gz"), Is.EqualTo(".gz"));
+            Assert.That(MigrationLevel.GetFileNameWithoutExtension("C:\\Mail.v2\\report.PDF"), Is.EqualTo("report"));
+            Assert.That(MigrationLevel.GetDirectoryName("/tmp/out\\Inbox\\report.pdf"), Is.EqualTo("/tmp/out\\Inbox"));
+        }
+
+        // Same-named attachments are kept apart with (1), (2); a name too long for the path is shortened but keeps its extension.
+        [Test]
+        public void UniqueNaming()
+        {
+            MapiAttachment attachment = MapiMessage.FromMailMessage(MailMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(Mails[0])), new EmlLoadOptions())).Attachments[0];
+            MigrationLevel ml = new MigrationLevel();
+            for (int i = 0; i < 3; i++) ml.FunToSaveAttachmentUnique(output + "\\report.pdf", "MSG", attachment);
+            Assert.That(Files(output), Is.EqualTo(new[] { "report(1).pdf", "report(2).pdf", "report.pdf" }), Log);
+
+            string deep = Path.Combine(output, new string('d', 200 - output.Length));
+            Directory.CreateDirectory(deep);
+            string longName = "Quarterly results of the northern region, final version.pdf";
+            ml.FunToSaveAttachmentUnique(deep + "\\" + longName, "MSG", attachment);
+            Assert.That(Files(deep), Is.EqualTo(new[] { longName.Substring(0, 14) + "(Sorted).pdf" }), Log);
+            ml.Dispose();
+        }
+
+        // Addresses are taken out of display lists and "Name <address>" forms, once each whatever their case, under the first kind found.
+        [Test]
+        public void AddressesAreDeduplicatedAndGroupedByKind()
+        {
+            MigrationLevel ml = new MigrationLevel();
+            ml.add_address_to_list("Ann <ann@example.com>; \"Doe, Bob\" <bob@example.com>", "To");
+            ml.add_address_to_list("ANN@example.com", "From");
+            ml.add_address_to_list("Carol Only", "Cc");
+            ml.add_address_to_list("bob@example.com", "Cc");
+            ml.add_address_to_list("o'neil@example.co.uk.", "Contact");
+            ml.save_email_addresses(output);
+            ml.save_email_addressescsv(output);
+            Assert.That(File.ReadAllText(Path.Combine(output, "EmailAddresses.txt")).Replace("\r\n", "\n"),
+                Is.EqualTo("From:\nANN@example.com\n\nTo:\nbob@example.com\n\nContact:\no'neil@example.co.uk\n\n"));
+            Assert.That(File.ReadAllText(Path.Combine(output, "EmailAddresses.csv")), Is.EqualTo(
+                "\"E-mail Address\",\"Categories\"\r\n\"ANN@example.com\",\"From\"\r\n\"bob@example.com\",\"To\"\r\n\"o'neil@example.co.uk\",\"Contact\"\r\n"));
+            ml.Dispose();
+        }
+    }
+}
