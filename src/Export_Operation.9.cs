@@ -662,6 +662,9 @@ namespace BelsaNor
                              else if (root.Type.Equals("MSG File")) {
                                  this.ExportMSGSearchToPST(trrr);
                              }
+                             else if (root.Type.Equals("OLM")) {
+                                 this.ExportRecursiveOlmToPST(trrr, root.Path, true);
+                             }
                          }
                  	}
                      else {

@@ -355,7 +355,7 @@ namespace BelsaNor
                             {
                                 // OLM archives are located by node Id and file path, in the same
                                 // way as PST.
-                                ExportRecursiveOLMAdd(tr2, objGS.Id, objGS.Path);
+                                ExportRecursiveOLMAdd(tr2, objGS.RootID + objGS.Id + "\\", objGS.Path);
                             }
                             else if (objGS.Type.Equals("MBOX File"))
                             {
@@ -1893,7 +1893,7 @@ namespace BelsaNor
                                     // walked level by level. With Inbox\Projects\ as the id,
                                     // GetFolder opens Inbox, then GetSubFolder opens Projects.
                                     // Both calls pass true as their second argument.
-                                    foreach (var item in objGS.RootID.Substring(0, objGS.RootID.Length - 1).Split('\\'))
+                                    foreach (var item in (objGS.RootID + objGS.Id).Split('\\'))
                                     {
                                         if (objOlmFolder == null)
                                         {

@@ -127,6 +127,17 @@ namespace BelsaNor
             {
                 ExtractRecursiveOutlook(tr, objGS.Id, objGS.StoreId);
             }
+            else if (objGS.Type.Equals("OLM"))
+            {
+                if (tr.Parent != null)
+                {
+                    Extract2FromOlmFolder(tr, objGS);
+                }
+                foreach (TreeNode child in tr.Nodes)
+                {
+                    Extract2CheckedNode(child, (FolderIdGetSet)child.Tag);
+                }
+            }
             else if (objGS.Type.Equals("EML File"))
             {
                 ExportSearchEMLFolder(tr);
@@ -345,7 +356,7 @@ namespace BelsaNor
 
             m_OLM = OlmStorage.FromFile(objGS.Path);
             OlmFolder folder = null;
-            foreach (string part in objGS.RootID.Substring(0, objGS.RootID.Length - 1).Split(new char[] { '\\' }))
+            foreach (string part in (objGS.RootID + objGS.Id).Split(new char[] { '\\' }))
             {
                 folder = folder == null ? m_OLM.GetFolder(part, true) : folder.GetSubFolder(part, true);
             }

@@ -20,7 +20,7 @@ namespace BelsaNor.Tests
     {
         string dir;
         MainFormCustom form;
-        readonly List<string> answered = new List<string>();
+        readonly HashSet<Form> answered = new HashSet<Form>();
         System.Windows.Forms.Timer answerer;
 
         [SetUp]
@@ -51,8 +51,7 @@ namespace BelsaNor.Tests
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
                 {
                     Button b = Descendants(f).OfType<Button>().FirstOrDefault(c => c.Text.Replace("&", "") == button);
-                    if (f is MainFormCustom || f is WaitForm || b == null) continue;
-                    answered.Add(string.Join(" ", Descendants(f).Select(c => c.Text)));
+                    if (f is MainFormCustom || f is WaitForm || b == null || !answered.Add(f)) continue;
                     b.PerformClick();
                 }
             };

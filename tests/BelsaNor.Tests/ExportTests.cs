@@ -18,7 +18,7 @@ namespace BelsaNor.Tests
     [TestFixture, Apartment(ApartmentState.STA)]
     public class ExportTests
     {
-        string dir, mails, output;
+        string dir, mails, output, tempDirectory;
         readonly TreeView tree = new TreeView(); // FullPath needs the nodes in a tree
 
         [SetUp]
@@ -31,6 +31,7 @@ namespace BelsaNor.Tests
             Directory.CreateDirectory(output);
             File.WriteAllText(Path.Combine(mails, "a.eml"), Eml("Alpha report", "Mon, 08 Jan 2024 10:00:00 +0000"));
             File.WriteAllText(Path.Combine(mails, "b.eml"), Eml("Beta report", "Wed, 20 Mar 2024 10:00:00 +0000"));
+            tempDirectory = MainFormCustom.m_TempDirectory;
             MainFormCustom.m_TempDirectory = dir;
             MainFormCustom.m_MainPath = output;
             MainFormCustom.m_logFilePath = Path.Combine(dir, "log.txt");
@@ -45,6 +46,7 @@ namespace BelsaNor.Tests
             if (File.Exists(MainFormCustom.m_logFilePath))
                 TestContext.WriteLine(File.ReadAllText(MainFormCustom.m_logFilePath));
             MainFormCustom.m_logFilePath = "";
+            MainFormCustom.m_TempDirectory = tempDirectory;
             tree.Nodes.Clear();
             try { Directory.Delete(dir, true); } catch (IOException) { }
         }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -18,6 +20,7 @@ namespace BelsaNor.Tests
     {
         string dir, output, log;
         TreeView tree;
+        MainFormCustom main;
 
         [SetUp]
         public void SetUp()
@@ -44,6 +47,8 @@ namespace BelsaNor.Tests
         {
             MainFormCustom.m_logFilePath = "";
             tree.Dispose();
+            main?.Dispose();
+            main = null;
             try { Directory.Delete(dir, true); } catch (IOException) { }
         }
 
@@ -64,7 +69,7 @@ namespace BelsaNor.Tests
         {
             Eml("Ann Sender <ann@example.com>", "Bob <bob@example.com>, carol@example.com", "Dan <dan@example.com>", "First", "report.pdf", "notes.TXT"),
             Eml("bob@example.com", "Ann <ANN@example.com>", "", "Second", "report.pdf", "sheet.xlsx"),
-            Eml("Erin <erin@example.com>", "\"Doe, Carol\" <Carol@Example.com>", "Ann <ann@example.com>", "Third"),
+            Eml("Erin <erin@example.com>", "\"Doe, Carol\" <Carol@Example.com>", "Ann <ann@example.com>", "Third", "agenda.pdf"),
         };
 
         // A checked root node as the main window's tree holds it.
@@ -75,13 +80,41 @@ namespace BelsaNor.Tests
             return root;
         }
 
+        // The first two mails in the folder, the third in its sub-folder Projects.
         TreeNode EmlFolder()
         {
             string source = Path.Combine(dir, "Mail");
-            Directory.CreateDirectory(source);
-            for (int i = 0; i < Mails.Length; i++) File.WriteAllText(Path.Combine(source, "mail" + i + ".eml"), Mails[i]);
-            return Root("Mail", "EML Folder", source);
+            Directory.CreateDirectory(Path.Combine(source, "Projects"));
+            for (int i = 0; i < Mails.Length; i++) File.WriteAllText(Path.Combine(source, (i == 2 ? "Projects/" : "") + "mail" + i + ".eml"), Mails[i]);
+            TreeNode root = Root("Mail", "EML Folder", source);
+            root.Nodes.Add(new TreeNode("Projects") { StateImageIndex = 1, Tag = new FolderIdGetSet { Name = "Projects", Type = "EML Folder", Path = Path.Combine(source, "Projects"), Id = "", RootID = source, StoreId = "" } });
+            return root;
         }
+
+        // An OLM archive added through the main window's own code, every node checked.
+        TreeNode Olm()
+        {
+            string file = Path.Combine(dir, "Mail.olm");
+            using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create))
+            {
+                for (int i = 0; i < Mails.Length; i++)
+                    using (StreamWriter w = new StreamWriter(zip.CreateEntry((i == 2 ? "Inbox/Projects/" : "Inbox/") + "mail" + i + ".eml").Open())) w.Write(Mails[i]);
+            }
+            main = new MainFormCustom();
+            main.funToAddOLM(new[] { file });
+            TreeView mainTree = (TreeView)typeof(MainFormCustom).GetField("treeView1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(main);
+            TreeNode root = mainTree.Nodes[0];
+            Check(root);
+            return root;
+        }
+
+        static void Check(TreeNode node)
+        {
+            node.StateImageIndex = 1;
+            foreach (TreeNode child in node.Nodes) Check(child);
+        }
+
+        TreeNode Source(string type) => type == "EML Folder" ? EmlFolder() : type == "OLM" ? Olm() : Pst();
 
         TreeNode Pst()
         {
@@ -90,7 +123,8 @@ namespace BelsaNor.Tests
             using (PersonalStorage pst = PersonalStorage.Create(file, FileFormatVersion.Unicode))
             {
                 FolderInfo inbox = pst.RootFolder.AddSubFolder("Inbox", "IPF.Note");
-                foreach (string eml in Mails) inbox.AddMessage(MapiMessage.FromMailMessage(MailMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(eml)), new EmlLoadOptions())));
+                FolderInfo projects = inbox.AddSubFolder("Projects", "IPF.Note");
+                for (int i = 0; i < Mails.Length; i++) (i == 2 ? projects : inbox).AddMessage(MapiMessage.FromMailMessage(MailMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(Mails[i])), new EmlLoadOptions())));
                 rootId = pst.RootFolder.EntryIdString;
             }
             return Root("Mail.pst", "OST/PST", file, rootId);
@@ -123,17 +157,19 @@ namespace BelsaNor.Tests
 
         [TestCase("EML Folder")]
         [TestCase("OST/PST")]
+        [TestCase("OLM")]
         public void ExtractAttachmentsSavesFilteredFilesUnderTheFolderLayout(string type)
         {
             ExtractAttachments.m_BoolFilter = true;
             ExtractAttachments.m_BoolInclude = true;
             ExtractAttachments.m_BoolExclude = false;
             ExtractAttachments.m_ExtFilter = ExtractAttachments.funToParseExtensions("pdf, *.txt");
-            Run("Attachment", type == "EML Folder" ? EmlFolder() : Pst());
+            Run("Attachment", Source(type));
 
-            string folder = type == "EML Folder" ? Path.Combine(output, "Mail") : Path.Combine(output, "Mail.pst", "Inbox");
+            string folder = type == "EML Folder" ? Path.Combine(output, "Mail") : Path.Combine(output, "Mail." + (type == "OLM" ? "olm" : "pst"), "Inbox");
             Assert.That(Directory.Exists(folder), Log);
             Assert.That(Files(folder), Is.EqualTo(new[] { "notes.TXT", "report(1).pdf", "report.pdf" }), Log);
+            Assert.That(Files(Path.Combine(folder, "Projects")), Is.EqualTo(new[] { "agenda.pdf" }), Log);
             string[] reports = { File.ReadAllText(Path.Combine(folder, "report.pdf")), File.ReadAllText(Path.Combine(folder, "report(1).pdf")) };
             Assert.That(reports.OrderBy(r => r), Is.EqualTo(new[] { "First:report.pdf", "Second:report.pdf" }));
         }
@@ -158,35 +194,46 @@ namespace BelsaNor.Tests
             }), Log);
         }
 
-        [Test]
-        public void ExtractEmailAddressesPerFolderWritesATextListInEachOutputFolder()
+        [TestCase("EML Folder", "text")]
+        [TestCase("OLM", "outlook")]
+        public void ExtractEmailAddressesPerFolderWritesAListInEachOutputFolder(string type, string format)
         {
             ExtractEmailAddresses.m_BoolOmitStructure = true;
-            Run("Email", EmlFolder(), ml =>
+            Run("Email", Source(type), ml =>
             {
                 ml.m_BoolFrom = true;
-                ml.m_SaveFormat = "text";
+                ml.m_SaveFormat = format;
             });
 
-            string[] lines = File.ReadAllLines(Path.Combine(output, "Mail", "EmailAddresses.txt"));
-            Assert.That(lines[0], Is.EqualTo("From:"), Log);
-            Assert.That(lines.Skip(1).Take(3), Is.EquivalentTo(new[] { "ann@example.com", "bob@example.com", "erin@example.com" }));
-            Assert.That(lines.Skip(4), Is.EqualTo(new[] { "" }));
-            Assert.That(File.Exists(Path.Combine(output, "EmailAddresses.txt")), Is.False);
+            string folder = Path.Combine(output, type == "OLM" ? "Mail.olm/Inbox" : "Mail");
+            if (format == "text")
+            {
+                string[] lines = File.ReadAllLines(Path.Combine(folder, "EmailAddresses.txt"));
+                Assert.That(lines[0], Is.EqualTo("From:"), Log);
+                Assert.That(lines.Skip(1), Is.EquivalentTo(new[] { "ann@example.com", "bob@example.com", "" }));
+                Assert.That(File.ReadAllLines(Path.Combine(folder, "Projects", "EmailAddresses.txt")), Is.EqualTo(new[] { "From:", "erin@example.com", "" }), Log);
+            }
+            else
+            {
+                Assert.That(File.ReadAllLines(Path.Combine(folder, "EmailAddresses.csv")).Skip(1), Is.EquivalentTo(new[] { "\"ann@example.com\",\"From\"", "\"bob@example.com\",\"From\"" }), Log);
+                Assert.That(File.ReadAllLines(Path.Combine(folder, "Projects", "EmailAddresses.csv")).Skip(1), Is.EqualTo(new[] { "\"erin@example.com\",\"From\"" }), Log);
+            }
+            Assert.That(Directory.GetFiles(output), Is.Empty);
         }
 
         // Include keeps only the listed extensions, exclude keeps all the others; both ignore case and need the dot.
-        [TestCase(true, "PDF", new[] { "report(1).pdf", "report.pdf" })]
-        [TestCase(false, ".pdf;.xlsx", new[] { "notes.TXT" })]
-        [TestCase(false, "txt", new[] { "report(1).pdf", "report.pdf", "sheet.xlsx" })]
-        public void ExtensionFilter(bool include, string extensions, string[] expected)
+        [TestCase("EML Folder", true, "PDF", new[] { "report(1).pdf", "report.pdf" })]
+        [TestCase("EML Folder", false, ".pdf;.xlsx", new[] { "notes.TXT" })]
+        [TestCase("EML Folder", false, "txt", new[] { "report(1).pdf", "report.pdf", "sheet.xlsx" })]
+        [TestCase("OLM", false, "txt", new[] { "report(1).pdf", "report.pdf", "sheet.xlsx" })]
+        public void ExtensionFilter(string type, bool include, string extensions, string[] expected)
         {
             ExtractAttachments.m_BoolFilter = true;
             ExtractAttachments.m_BoolInclude = include;
             ExtractAttachments.m_BoolExclude = !include;
             ExtractAttachments.m_ExtFilter = ExtractAttachments.funToParseExtensions(extensions);
-            Run("Attachment", EmlFolder());
-            Assert.That(Files(Path.Combine(output, "Mail")), Is.EqualTo(expected), Log);
+            Run("Attachment", Source(type));
+            Assert.That(Files(Path.Combine(output, type == "OLM" ? "Mail.olm/Inbox" : "Mail")), Is.EqualTo(expected), Log);
         }
 
         [Test]

@@ -24,10 +24,16 @@ namespace BelsaNor.Tests
         {
             dir = Path.Combine(Path.GetTempPath(), "flt" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            foreach (FieldInfo f in typeof(ClassForValueStore).GetFields().Where(f => f.FieldType == typeof(bool)))
-                f.SetValue(null, false); // as buttonSettingView_Click_1 does for a "New" view
-            ClassForValueStore.M_FilterStatus = "New";
+            NewView();
             main = new MainFormCustom();
+        }
+
+        // Listing another folder sets "New", and the filter button then clears every flag (buttonSettingView_Click_1).
+        static void NewView()
+        {
+            foreach (FieldInfo f in typeof(ClassForValueStore).GetFields().Where(f => f.FieldType == typeof(bool)))
+                f.SetValue(null, false);
+            ClassForValueStore.M_FilterStatus = "New";
         }
 
         [TearDown]
@@ -69,16 +75,20 @@ namespace BelsaNor.Tests
         // A PST folder of the given class holding .msg items written with MsgKit; m_PS is set as the PST view sets it.
         List<MessageInfo> Pst(string containerClass, params MsgKit.Email[] items)
         {
-            PersonalStorage ps = PersonalStorage.Create(Path.Combine(dir, Guid.NewGuid().ToString("N") + ".pst"), FileFormatVersion.Unicode);
-            FolderInfo folder = ps.RootFolder.AddSubFolder("Items", containerClass);
-            for (int i = 0; i < items.Length; i++)
+            string pst = Path.Combine(dir, Guid.NewGuid().ToString("N") + ".pst");
+            using (PersonalStorage created = PersonalStorage.Create(pst, FileFormatVersion.Unicode))
             {
-                string path = Path.Combine(dir, Guid.NewGuid().ToString("N") + ".msg");
-                using (items[i]) items[i].Save(path);
-                folder.AddMessage(MapiMessage.Load(path, new MsgLoadOptions()));
+                FolderInfo folder = created.RootFolder.AddSubFolder("Items", containerClass);
+                for (int i = 0; i < items.Length; i++)
+                {
+                    string path = Path.Combine(dir, Guid.NewGuid().ToString("N") + ".msg");
+                    using (items[i]) ((dynamic)items[i]).Save(path); // Contact/Appointment/Task hide Email.Save
+                    folder.AddMessage(MapiMessage.Load(path, new MsgLoadOptions()));
+                }
             }
+            PersonalStorage ps = PersonalStorage.FromFile(pst, false);
             SetStore(ps);
-            return folder.GetContents().ToList();
+            return ps.RootFolder.GetSubFolder("Items").GetContents().ToList();
         }
 
         static MsgKit.Sender Me => new MsgKit.Sender("owner@example.com", "Owner");
@@ -181,12 +191,14 @@ namespace BelsaNor.Tests
             Assert.That(mails.Where(main.FunToCheckFilterMailItemAll).Select(m => m.Subject), Is.EqualTo(new[] { "first", "last" }), "mail date");
 
             // Start/end checks compare strictly: an all-day item starting on the first day and a task due on the last day stay in.
+            NewView();
             var appointments = Pst("IPF.Appointment",
                 Appointment("Alice", "all day", new DateTime(2024, 6, 10), new DateTime(2024, 6, 11)),
                 Appointment("Alice", "day before", new DateTime(2024, 6, 9, 12, 0, 0), new DateTime(2024, 6, 9, 13, 0, 0)));
             Drive(new FilterCalendarItem(), d => { Pick(d.dateTimePickerStartFrom, new DateTime(2024, 6, 10)); Pick(d.dateTimePickerStartTo, new DateTime(2024, 6, 10)); }, d => d.buttonApply);
             Assert.That(appointments.Where(main.FunToCheckFilterCalendarItemPST).Select(m => m.Subject), Is.EqualTo(new[] { "all day" }), "appointment start");
 
+            NewView();
             var tasks = Pst("IPF.Task", Task("Alice", "due friday", new DateTime(2024, 6, 3), new DateTime(2024, 6, 14)));
             Drive(new FilterTaskItem(), d => { Pick(d.dateTimePickerEndFrom, new DateTime(2024, 6, 14)); Pick(d.dateTimePickerEndTo, new DateTime(2024, 6, 14)); }, d => d.buttonApply);
             Assert.That(tasks.Where(main.FunToCheckFilterTaskItemPST).Select(m => m.Subject), Is.EqualTo(new[] { "due friday" }), "task due");
@@ -201,7 +213,7 @@ namespace BelsaNor.Tests
                 Eml("b", "a@example.com", "carol@example.com", "Bob <bob@example.com>", "cc bob", new DateTime(2024, 6, 10, 9, 0, 0)),
                 Eml("c", "a@example.com", null, null, "no recipients", new DateTime(2024, 6, 10, 9, 0, 0)),
             };
-            Drive(new FilterMailItem(), d => d.textBoxTo.Text = "bob", d => d.buttonApply);
+            Drive(new FilterMailItem(), d => { d.textBoxFrom.Text = "a@example.com"; d.textBoxTo.Text = "bob"; }, d => d.buttonApply);
             Assert.That(mails.Where(main.FunToCheckFilterMailItemAll).Select(m => m.Subject), Is.EqualTo(new[] { "to bob" }), "To");
             Drive(new FilterMailItem(), d => { d.textBoxTo.Text = ""; d.textBoxCC.Text = "BOB@EXAMPLE"; }, d => d.buttonApply);
             Assert.That(mails.Where(main.FunToCheckFilterMailItemAll).Select(m => m.Subject), Is.EqualTo(new[] { "cc bob" }), "CC");
