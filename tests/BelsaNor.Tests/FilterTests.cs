@@ -219,6 +219,50 @@ namespace BelsaNor.Tests
             Assert.That(mails.Where(main.FunToCheckFilterMailItemAll).Select(m => m.Subject), Is.EqualTo(new[] { "cc bob" }), "CC");
         }
 
+        // The whole job on an MBOX folder node (its files[] are EML messages): filter button, dialog, re-listed grid, reset.
+        [Test]
+        public void FilterButton_OnMboxFolder_KeepsMatchingRows_AndResetListsAllAgain()
+        {
+            const BindingFlags np = BindingFlags.NonPublic | BindingFlags.Instance;
+            Func<string, object> field = n => typeof(MainFormCustom).GetField(n, np).GetValue(main);
+            var grid = (DataGridView)field("dataGridView1");
+            string[] files = { "a", "b", "c" }.Select(n => Path.Combine(dir, n + ".eml")).ToArray();
+            Eml("a", "Alice <alice@example.com>", "bob@example.com", null, "one", new DateTime(2024, 6, 10, 9, 0, 0));
+            Eml("b", "Carol <carol@example.com>", "bob@example.com", null, "two", new DateTime(2024, 6, 11, 9, 0, 0));
+            Eml("c", "Alice <alice@example.com>", "bob@example.com", null, "three", new DateTime(2024, 6, 12, 9, 0, 0));
+            var node = new TreeNode("mbox") { Tag = new FolderIdGetSet { Name = "mbox", Type = "MBOX Folder", Path = dir, RootID = dir, files = files } };
+            ((TreeView)field("treeView1")).Nodes.Add(node);
+            main.Show();
+            typeof(MainFormCustom).GetField("m_Treebases", np).SetValue(main, new TreeViewEventArgs(node));
+            var lister = new Thread(main.NodeDualclick);
+            lister.Start();
+            while (lister.IsAlive) { Application.DoEvents(); Thread.Sleep(10); }
+            Assert.That(grid.Rows.Count, Is.EqualTo(3));
+
+            Action<Action<FilterMailItem>, bool> filter = (fill, reset) =>
+            {
+                var timer = new System.Windows.Forms.Timer { Interval = 50 };
+                timer.Tick += (s, e) =>
+                {
+                    FilterMailItem d = Application.OpenForms.OfType<FilterMailItem>().FirstOrDefault(f => f.Visible);
+                    if (d == null) return;
+                    timer.Stop();
+                    fill(d);
+                    (reset ? d.buttonReset : d.buttonApply).PerformClick();
+                };
+                timer.Start();
+                typeof(MainFormCustom).GetMethod("buttonSettingView_Click_1", np).Invoke(main, new object[] { null, EventArgs.Empty });
+                timer.Dispose();
+            };
+            filter(d => d.textBoxFrom.Text = "carol", false);
+            Assert.That(grid.Rows.Cast<DataGridViewRow>().Select(r => r.Tag), Is.EqualTo(new[] { files[1] }), "rows keep the path the preview loads");
+            Assert.That(((Label)field("labelCountShow")).Text, Is.EqualTo("1 to 1 items of 1"));
+            filter(d => { }, true);
+            Assert.That(grid.Rows.Count, Is.EqualTo(3), "reset");
+            filter(d => d.textBoxSubject.Text = "no such subject", false);
+            Assert.That(grid.Rows.Count, Is.EqualTo(0), "nothing matches");
+        }
+
         [Test]
         public void Reset_AndEmptyApply_AskForTheWholeFolder()
         {
