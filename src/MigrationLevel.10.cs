@@ -1889,8 +1889,8 @@ namespace BelsaNor
                                     // extraction calls below read from.
                                     m_OLM = OlmStorage.FromFile(objGS.Path);
                                     Aspose.Email.Storage.Olm.OlmFolder objOlmFolder = null;
-                                    // RootID minus its last character is split on backslashes and
-                                    // walked level by level. With Inbox\Projects\ as the id,
+                                    // The parent path (RootID) and the folder name (Id) are split on
+                                    // backslashes and walked level by level. With Inbox\ and Projects,
                                     // GetFolder opens Inbox, then GetSubFolder opens Projects.
                                     // Both calls pass true as their second argument.
                                     foreach (var item in (objGS.RootID + objGS.Id).Split('\\'))
@@ -2246,9 +2246,7 @@ namespace BelsaNor
                                                 }
                                             }
                                         }
-                                        // OLM folders are always saved through
-                                        // save_email_addresses, whatever the save format, and only
-                                        // in per-folder mode.
+                                        // Saved in the chosen format, only in per-folder mode.
                                         if (ExtractEmailAddresses.m_BoolOmitStructure)
                                         {
                                             if (m_SaveFormat == "outlook") save_email_addressescsv(fname); else save_email_addresses(fname);

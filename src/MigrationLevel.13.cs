@@ -34,16 +34,16 @@ namespace BelsaNor
                                     objTop.Invoke(new Action(() => MessageBox.Show(objTop, "No data found, so there is nothing to display.", "Kernel EML Viewer", MessageBoxButtons.OK, MessageBoxIcon.Information)));
                                 }
                                 m_BoolFolderOpened = false;
-                                this.Dispose();
+                                this.Close();
                             }
                             else
                             {
-                                this.Dispose();
+                                this.Close();
                             }
                         }
                         else
                         {
-                            this.Dispose();
+                            this.Close();
                         }
                     }
                     else if (MainFormCustom.m_Choosed == "Attachment")
@@ -58,11 +58,11 @@ namespace BelsaNor
                             {
                                 objTop.Invoke(new Action(() => MessageBox.Show(objTop, "No data found, so there is nothing to display.", "Kernel EML Viewer", MessageBoxButtons.OK, MessageBoxIcon.Information)));
                             }
-                            m_BoolFolderOpened = false; this.Dispose();
+                            m_BoolFolderOpened = false; this.Close();
                         }
                         else
                         {
-                            this.Dispose();
+                            this.Close();
                         }
                     }
                     else if (MainFormCustom.m_Choosed == "Attachment_Selected")
@@ -77,16 +77,16 @@ namespace BelsaNor
                             {
                                 objTop.Invoke(new Action(() => MessageBox.Show(objTop, "No data found, so there is nothing to display.", "Kernel EML Viewer", MessageBoxButtons.OK, MessageBoxIcon.Information)));
                             }
-                            m_BoolFolderOpened = false; this.Dispose();
+                            m_BoolFolderOpened = false; this.Close();
                         }
                         else
                         {
-                            this.Dispose();
+                            this.Close();
                         }
                     }
                     else
                     {
-                        this.Dispose();
+                        this.Close();
                     }
                 }
                 else

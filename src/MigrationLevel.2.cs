@@ -180,10 +180,8 @@ namespace BelsaNor
                         else if (item2.Attachments[i].DisplayName == "Picture (Device Independent Bitmap)")
                         {
                             // An OLE attachment whose DisplayName is exactly "Picture (Device
-                            // Independent Bitmap)" is written to a fixed file name in the folder
-                            // with a .dib extension; no other OLE attachment is saved. This call
-                            // has no try of its own, so an exception here goes to the outer catch
-                            // and ends processing of the item.
+                            // Independent Bitmap)" is saved under that name with a .dib extension,
+                            // numbered like the other attachments; no other OLE attachment is saved.
                             FunToSaveAttachmentUnique(strTempDownload +
                                                             "\\Picture (Device Independent Bitmap).dib", "Outlook", item2.Attachments[i]);
                         }

@@ -226,7 +226,7 @@ namespace BelsaNor.Tests
             const BindingFlags np = BindingFlags.NonPublic | BindingFlags.Instance;
             Func<string, object> field = n => typeof(MainFormCustom).GetField(n, np).GetValue(main);
             var grid = (DataGridView)field("dataGridView1");
-            string[] files = { "a", "b", "c" }.Select(n => Path.Combine(dir, n + ".eml")).ToArray();
+            string[] files = new[] { "a", "b", "c" }.Select(n => Path.Combine(dir, n + ".eml")).ToArray();
             Eml("a", "Alice <alice@example.com>", "bob@example.com", null, "one", new DateTime(2024, 6, 10, 9, 0, 0));
             Eml("b", "Carol <carol@example.com>", "bob@example.com", null, "two", new DateTime(2024, 6, 11, 9, 0, 0));
             Eml("c", "Alice <alice@example.com>", "bob@example.com", null, "three", new DateTime(2024, 6, 12, 9, 0, 0));
@@ -239,20 +239,21 @@ namespace BelsaNor.Tests
             while (lister.IsAlive) { Application.DoEvents(); Thread.Sleep(10); }
             Assert.That(grid.Rows.Count, Is.EqualTo(3));
 
+            // A timer drives the dialog the filter button opens and answers (and counts) any message box.
+            Action<FilterMailItem> pending = null;
+            int boxes = 0;
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+                    if (f is FilterMailItem d && d.Visible && pending != null) { Action<FilterMailItem> p = pending; pending = null; p(d); }
+                    else if (!(f is MainFormCustom || f is WaitForm || f is FilterMailItem) && f.Controls.OfType<Button>().FirstOrDefault() is Button b) { boxes++; b.PerformClick(); }
+            };
+            timer.Start();
             Action<Action<FilterMailItem>, bool> filter = (fill, reset) =>
             {
-                var timer = new System.Windows.Forms.Timer { Interval = 50 };
-                timer.Tick += (s, e) =>
-                {
-                    FilterMailItem d = Application.OpenForms.OfType<FilterMailItem>().FirstOrDefault(f => f.Visible);
-                    if (d == null) return;
-                    timer.Stop();
-                    fill(d);
-                    (reset ? d.buttonReset : d.buttonApply).PerformClick();
-                };
-                timer.Start();
+                pending = d => { fill(d); (reset ? d.buttonReset : d.buttonApply).PerformClick(); };
                 typeof(MainFormCustom).GetMethod("buttonSettingView_Click_1", np).Invoke(main, new object[] { null, EventArgs.Empty });
-                timer.Dispose();
             };
             filter(d => d.textBoxFrom.Text = "carol", false);
             Assert.That(grid.Rows.Cast<DataGridViewRow>().Select(r => r.Tag), Is.EqualTo(new[] { files[1] }), "rows keep the path the preview loads");
@@ -261,6 +262,8 @@ namespace BelsaNor.Tests
             Assert.That(grid.Rows.Count, Is.EqualTo(3), "reset");
             filter(d => d.textBoxSubject.Text = "no such subject", false);
             Assert.That(grid.Rows.Count, Is.EqualTo(0), "nothing matches");
+            timer.Dispose();
+            Assert.That(boxes, Is.EqualTo(0), "no error box");
         }
 
         [Test]
