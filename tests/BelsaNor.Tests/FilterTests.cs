@@ -18,6 +18,7 @@ namespace BelsaNor.Tests
     {
         string dir;
         MainFormCustom main;
+        System.Windows.Forms.Timer driver;
 
         [SetUp]
         public void SetUp()
@@ -39,8 +40,11 @@ namespace BelsaNor.Tests
         [TearDown]
         public void TearDown()
         {
+            driver?.Dispose();
             SetStore(null);
             main.Dispose();
+            NewView();
+            MainFormCustom.m_BoolFilter = MainFormCustom.m_ResetFilter = false;
             try { Directory.Delete(dir, true); } catch (IOException) { }
         }
 
@@ -93,6 +97,8 @@ namespace BelsaNor.Tests
 
         static MsgKit.Sender Me => new MsgKit.Sender("owner@example.com", "Owner");
 
+        // MsgKit stores the times it is given as UTC; the replacement reads them back as local times.
+
         static MsgKit.Contact Contact(string name, string address, string email, string phone)
         {
             var c = new MsgKit.Contact(Me, name);
@@ -105,14 +111,14 @@ namespace BelsaNor.Tests
 
         static MsgKit.Appointment Appointment(string organizer, string subject, DateTime start, DateTime end)
         {
-            var a = new MsgKit.Appointment(new MsgKit.Sender(organizer + "@example.com", organizer), subject) { MeetingStart = start, MeetingEnd = end, Location = "Room 1" };
+            var a = new MsgKit.Appointment(new MsgKit.Sender(organizer + "@example.com", organizer), subject) { MeetingStart = start.ToUniversalTime(), MeetingEnd = end.ToUniversalTime(), Location = "Room 1" };
             a.BodyText = "Agenda of " + subject;
             return a;
         }
 
         static MsgKit.Task Task(string owner, string subject, DateTime start, DateTime due)
         {
-            return new MsgKit.Task(Me, subject) { Owner = owner, StartDate = start, DueDate = due, BodyText = "Steps of " + subject };
+            return new MsgKit.Task(Me, subject) { Owner = owner, StartDate = start.ToUniversalTime(), DueDate = due.ToUniversalTime(), BodyText = "Steps of " + subject };
         }
 
         [Test]
@@ -242,14 +248,14 @@ namespace BelsaNor.Tests
             // A timer drives the dialog the filter button opens and answers (and counts) any message box.
             Action<FilterMailItem> pending = null;
             int boxes = 0;
-            var timer = new System.Windows.Forms.Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
+            driver = new System.Windows.Forms.Timer { Interval = 50 };
+            driver.Tick += (s, e) =>
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
                     if (f is FilterMailItem d && d.Visible && pending != null) { Action<FilterMailItem> p = pending; pending = null; p(d); }
                     else if (!(f is MainFormCustom || f is WaitForm || f is FilterMailItem) && f.Controls.OfType<Button>().FirstOrDefault() is Button b) { boxes++; b.PerformClick(); }
             };
-            timer.Start();
+            driver.Start();
             Action<Action<FilterMailItem>, bool> filter = (fill, reset) =>
             {
                 pending = d => { fill(d); (reset ? d.buttonReset : d.buttonApply).PerformClick(); };
@@ -262,7 +268,6 @@ namespace BelsaNor.Tests
             Assert.That(grid.Rows.Count, Is.EqualTo(3), "reset");
             filter(d => d.textBoxSubject.Text = "no such subject", false);
             Assert.That(grid.Rows.Count, Is.EqualTo(0), "nothing matches");
-            timer.Dispose();
             Assert.That(boxes, Is.EqualTo(0), "no error box");
         }
 
