@@ -57,7 +57,7 @@ namespace BelsaNor
             TreeNode trChild = e.Node.FirstNode;
             if (trChild != null && trChild.FirstNode == null && trChild.Tag is FolderIdGetSet fgs && (fgs.Type == "Outlook" || fgs.Type == "OLM"))
             {
-                new Thread(() => ExpandingNode(e.Node)).Start();
+                new Thread(() => ExpandingNode(e.Node)) { IsBackground = true }.Start();
             }
         }
 

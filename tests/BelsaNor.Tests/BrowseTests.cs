@@ -36,6 +36,8 @@ namespace BelsaNor.Tests
         [TearDown]
         public void TearDown()
         {
+            // A folder expanded by a test loads its next level on a worker that comes back to the tree after 200 ms.
+            for (DateTime end = DateTime.Now.AddMilliseconds(500); DateTime.Now < end; Thread.Sleep(20)) Application.DoEvents();
             answerer?.Dispose();
             answerer = null;
             form.Dispose();
