@@ -257,8 +257,8 @@ namespace Aspose.Email.Storage.Pst
 
         public string AddMessage(MapiMessage message) => pst.AddMessage(this, message);
 
-        // The display names from the root folder down, each after a '\' ("\Top of Personal Folders\Inbox").
-        public string RetrieveFullPath() => (parent == null ? "" : parent.RetrieveFullPath()) + "\\" + DisplayName;
+        // The display names below the root folder, each after a '\' ("\Inbox\Projects"); the root's own path is "".
+        public string RetrieveFullPath() => parent == null ? "" : parent.RetrieveFullPath() + "\\" + DisplayName;
 
         public void ChangeContainerClass(string containerClass) { pst.Change(); ContainerClass = containerClass ?? ""; }
     }
