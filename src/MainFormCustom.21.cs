@@ -24,9 +24,10 @@ namespace BelsaNor
             panelMainLower.Visible = false;
         }
 
-        public void WriteLog(string strLog)
+        // The program's log; MigrationLevel writes to it too.
+        public static void WriteLog(string strLog)
         {
-            if (m_logFilePath != "")
+            if (!string.IsNullOrEmpty(m_logFilePath))
             {
                 File.AppendAllText(m_logFilePath, strLog);
             }
@@ -283,11 +284,7 @@ namespace BelsaNor
             m_OLM = OlmStorage.FromFile(id.Path);
             try
             {
-                OlmFolder folder = null;
-                foreach (string str in (id.RootID + id.Id).Split('\\'))
-                {
-                    folder = folder == null ? m_OLM.GetFolder(str, true) : folder.GetSubFolder(str, true);
-                }
+                OlmFolder folder = funToGetOlmFolder(m_OLM, id);
                 int count = folder.MessageCount;
                 m_ViewInitial = 0;
                 m_ViewLast = Math.Min(count, 1000);
@@ -307,14 +304,21 @@ namespace BelsaNor
             }
         }
 
-        public void toOLMAddSubFolder(TreeNode tNode, OlmStorage olm)
+        // The folder of an OLM node: its RootID (the parent folders, each ending in '\') and then its own name.
+        private static OlmFolder funToGetOlmFolder(OlmStorage olm, FolderIdGetSet fgs)
         {
-            FolderIdGetSet fgs = (FolderIdGetSet)tNode.Tag;
             OlmFolder folder = null;
             foreach (string str in (fgs.RootID + fgs.Id).Split('\\'))
             {
                 folder = folder == null ? olm.GetFolder(str, true) : folder.GetSubFolder(str, true);
             }
+            return folder;
+        }
+
+        public void toOLMAddSubFolder(TreeNode tNode, OlmStorage olm)
+        {
+            FolderIdGetSet fgs = (FolderIdGetSet)tNode.Tag;
+            OlmFolder folder = funToGetOlmFolder(olm, fgs);
             foreach (OlmFolder sub in folder.SubFolders)
             {
                 TreeNode tnSub = funToNewNode(sub.Name, "OLM", fgs.Path, sub.Name, fgs.RootID + fgs.Id + "\\", 8);

@@ -25,25 +25,9 @@ namespace BelsaNor
                     {
                         RDOStore store = m_NS.Stores[Count];
                         RDOFolder root = store.RootFolder;
-                        TreeNode tnStore = new TreeNode(store.Name.Trim());
-
-                        int img = funToReturnImageType(root, "Outlook");
-
-                        tnStore.ImageIndex = img;
-                        tnStore.SelectedImageIndex = img;
-
-                        FolderIdGetSet ffgStore = new FolderIdGetSet();
-                        ffgStore.Name = store.Name;
-                        ffgStore.Id = root.EntryID;
-                        ffgStore.Path = store.Name;
-                        ffgStore.StoreId = root.StoreID;
-                        ffgStore.Type = "Outlook";
-                        ffgStore.RootID = root.StoreID;
-                        tnStore.Tag = ffgStore;
+                        TreeNode tnStore = funToNewOutlookNode(store.Name, root, root.StoreID);
                         tnStore.ContextMenuStrip = cmsRemove;
-                        tnStore.StateImageIndex = buttonSelectAll.ImageIndex == 2 ? 1 : 0;
-                        tnStore.Checked = buttonSelectAll.ImageIndex == 2;
-                        tnStore.Nodes.AddRange(funToReturnOutlookNodes(root, ffgStore.RootID));
+                        tnStore.Nodes.AddRange(funToReturnOutlookNodes(root, root.StoreID));
 
                         treeView1.Invoke(new Action(() =>
                         {
@@ -109,24 +93,7 @@ namespace BelsaNor
                 try
                 {
                     RDOFolder fldChild = fldChildcount[Count];
-                    TreeNode tnSub2 = new TreeNode(fldChild.Name.Trim());
-
-                    int img = funToReturnImageType(fldChild, "Outlook");
-
-                    tnSub2.ImageIndex = img;
-                    tnSub2.SelectedImageIndex = img;
-
-                    FolderIdGetSet ffgFldInGrp = new FolderIdGetSet();
-                    ffgFldInGrp.Name = fldChild.Name;
-                    ffgFldInGrp.Id = fldChild.EntryID;
-                    ffgFldInGrp.Path = fldChild.Name;
-                    ffgFldInGrp.StoreId = fldChild.StoreID;
-                    ffgFldInGrp.Type = "Outlook";
-                    ffgFldInGrp.RootID = rootID;
-                    tnSub2.Tag = ffgFldInGrp;
-                    tnSub2.StateImageIndex = buttonSelectAll.ImageIndex == 2 ? 1 : 0;
-                    tnSub2.Checked = buttonSelectAll.ImageIndex == 2;
-                    ArrTvGroup[Count - 1] = tnSub2;
+                    ArrTvGroup[Count - 1] = funToNewOutlookNode(fldChild.Name, fldChild, rootID);
                 }
                 catch (Exception Ex)
                 {
@@ -138,6 +105,17 @@ namespace BelsaNor
                 }
             }
             return toReturnFilledNode(ArrTvGroup);
+        }
+
+        // An Outlook folder node, named name, through the shared node builder (no context menu, the folder's own store id).
+        TreeNode funToNewOutlookNode(string name, RDOFolder folder, string rootID)
+        {
+            TreeNode tn = funToNewNode(name.Trim(), "Outlook", name, folder.EntryID, rootID, funToReturnImageType(folder, "Outlook"));
+            tn.ContextMenuStrip = null;
+            FolderIdGetSet fgs = (FolderIdGetSet)tn.Tag;
+            fgs.Name = name;
+            fgs.StoreId = folder.StoreID;
+            return tn;
         }
 
         /// <summary>

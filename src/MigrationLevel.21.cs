@@ -64,10 +64,7 @@ namespace BelsaNor
 
         public static void WriteLog(string strLog)
         {
-            if (!string.IsNullOrEmpty(MainFormCustom.m_logFilePath))
-            {
-                File.AppendAllText(MainFormCustom.m_logFilePath, strLog);
-            }
+            MainFormCustom.WriteLog(strLog);
         }
 
         string funToIV() { return CForLaunchUp.funToIV(); }
