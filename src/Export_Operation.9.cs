@@ -815,7 +815,7 @@ namespace BelsaNor
                                          this.ExportRecursiveOlmToPST(treeNode, root1.Path, true);
                                      }
                                      else if (MainFormCustom.m_Choosed == "MBOX") {
-                                         this.ExportRecursiveOlmToMBOX(treeNode, root1.Id, root1.Path, true);
+                                         this.ExportRecursiveOlmToMBOX(treeNode, root1.RootID + root1.Id + "\\", root1.Path, true);
                                      }
                                  }
                              }

@@ -273,8 +273,8 @@ namespace BelsaNor
             m_ViewRootID = id.RootID;
             dataGridView1.Invoke(new Action(() =>
             {
-                dataGridView1.Columns.Add(new DataGridViewImageColumn { HeaderText = "", Width = 24, Resizable = DataGridViewTriState.False });
-                dataGridView1.Columns.Add(new DataGridViewImageColumn { HeaderText = "", Width = 24, Resizable = DataGridViewTriState.False });
+                dataGridView1.Columns.Add(new DataGridViewImageColumn { HeaderText = "", FillWeight = 13.82308f, Width = 24, Resizable = DataGridViewTriState.False });
+                dataGridView1.Columns.Add(new DataGridViewImageColumn { HeaderText = "", FillWeight = 13.82308f, Width = 24, Resizable = DataGridViewTriState.False });
                 foreach (string header in new[] { "FROM", "SUBJECT", "RECEIVED" })
                 {
                     dataGridView1.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = header, AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill });
@@ -301,6 +301,12 @@ namespace BelsaNor
             {
                 m_OLM.Dispose();
                 m_OLM = null;
+            }
+            // The first row is previewed by the row-click code; an empty folder gets NodeDualclick's blank page.
+            if (dataGridView1.Rows.Count > 0)
+            {
+                m_allbases = new DataGridViewCellEventArgs(0, 0);
+                Celldualclick();
             }
         }
 

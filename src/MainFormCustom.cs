@@ -154,6 +154,8 @@ namespace BelsaNor
                                         ffgFldInGrp.RootID = ffgFld.RootID + ffgFld.Id + "\\";
 
                                         tvolmSub.Tag = ffgFldInGrp;
+                                        tvolmSub.StateImageIndex = buttonSelectAll.ImageIndex == 2 ? 1 : 0;
+                                        tvolmSub.Checked = buttonSelectAll.ImageIndex == 2;
 
                                         ArrTvGroup[Count1] = tvolmSub;
                                         Count1++;

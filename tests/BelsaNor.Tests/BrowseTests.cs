@@ -166,10 +166,30 @@ namespace BelsaNor.Tests
             if (type == "EML Folder") Assert.AreEqual("Sub", root.Nodes[0].Text);
             CollectionAssert.AreEquivalent(names, Subjects);
             Assert.AreEqual("1 to 2 items of 2", CountLabel);
-            if (type != "OLM")
+            StringAssert.Contains(Subjects[0], File.ReadAllText(PreviewFile));
+        }
+
+        // A third-level OLM folder, loaded when its grandparent expands, gets a checkbox; an empty OLM folder blanks the preview.
+        [Test]
+        public void OlmSubFoldersCanBeCheckedAndAnEmptyOneBlanksThePreview()
+        {
+            string file = Path.Combine(dir, "Mail.olm");
+            using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create))
             {
-                StringAssert.Contains(Subjects[0], File.ReadAllText(PreviewFile));
+                foreach (string entry in new[] { "Inbox/First mail.eml", "Inbox/Projects/Archive2023/Old mail.eml" })
+                    using (StreamWriter w = new StreamWriter(zip.CreateEntry(entry).Open())) w.Write(Eml(Path.GetFileNameWithoutExtension(entry)));
             }
+            form.funToAddOLM(new[] { file });
+            TreeNode inbox = Tree.Nodes[0].Nodes.Cast<TreeNode>().First(n => n.Text.StartsWith("Inbox"));
+            form.ExpandingNode(inbox);
+            TreeNode archive = inbox.Nodes[0].Nodes.Cast<TreeNode>().Single();
+            Assert.AreEqual("Archive2023", archive.Text);
+            Assert.AreEqual(0, archive.StateImageIndex);
+
+            Select(inbox);
+            Select(inbox.Nodes[0]);
+            Assert.AreEqual(0, Grid.Rows.Count);
+            StringAssert.DoesNotContain("First mail", File.ReadAllText(PreviewFile));
         }
 
         [Test]

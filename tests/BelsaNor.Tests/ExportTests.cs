@@ -167,6 +167,27 @@ namespace BelsaNor.Tests
             Assert.That(File.ReadAllText(files[0]), Does.Contain("Subject: Alpha report").And.Contain("Subject: Beta report"));
         }
 
+        // A checked OLM sub-folder alone goes to one .mbox; the folder is found by its parents' path (RootID) and its name (Id).
+        [Test]
+        public void OlmSubFolderToMbox()
+        {
+            string source = Path.Combine(dir, "Mail.olm");
+            using (ZipArchive zip = ZipFile.Open(source, ZipArchiveMode.Create))
+            {
+                zip.CreateEntryFromFile(Path.Combine(mails, "a.eml"), "Inbox/a.eml");
+                zip.CreateEntryFromFile(Path.Combine(mails, "b.eml"), "Inbox/Projects/b.eml");
+            }
+            TreeNode root = Node("Mail.olm", "OLM", source), inbox = Node("Inbox", "OLM", source, "Inbox"), projects = Node("Projects", "OLM", source, "Projects");
+            root.StateImageIndex = inbox.StateImageIndex = 2;
+            ((FolderIdGetSet)inbox.Tag).RootID = "";
+            ((FolderIdGetSet)projects.Tag).RootID = "Inbox\\";
+            root.Nodes.Add(inbox);
+            inbox.Nodes.Add(projects);
+            string[] files = Export("MBOX", root);
+            Assert.That(files, Is.EqualTo(new[] { Path.Combine(output, "Mail.olm", "Inbox", "Projects", "Projects.mbox") }));
+            Assert.That(File.ReadAllText(files[0]), Does.Contain("Subject: Beta report").And.Not.Contain("Alpha"));
+        }
+
         // The user's way: the dialog takes the format and folder, opens Export_Operation, whose Load runs the export
         // off the UI thread; Done closes it.
         [Test]
