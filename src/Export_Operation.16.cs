@@ -302,7 +302,7 @@ namespace BelsaNor
                 else
                 {
                     OlmFolder folder = null;
-                    string[] foldersToWalk = tr.FullPath.Substring(0, tr.FullPath.Length).Split('\\');
+                    string[] foldersToWalk = tr.FullPath.Substring(tr.FullPath.IndexOf('\\') + 1).Split('\\');
                     foreach (string f in foldersToWalk)
                     {
                         if (folder == null)

@@ -117,9 +117,9 @@ namespace BelsaNor
                      }
                      // PST target: each root gets its own output folder and one or more new PST
                      // files, and its source type chooses the method that fills them. Every other
-                     // target, MBOX and the per-message formats alike, goes to the per-node branch
-                     // after this one.
-                     if (MainFormCustom.m_Choosed == "PST") {
+                     // target, MBOX and the per-message formats alike, and an OLM root with any
+                     // target go to the per-node branch after this one.
+                     if (MainFormCustom.m_Choosed == "PST" && !root.Type.Equals("OLM")) {
                                      // The output folder mirrors the tree path under m_MainPath.
                                      // Colons are dropped from the tree path, then every
                                      // backslash-separated segment is trimmed and the path is
@@ -661,9 +661,6 @@ namespace BelsaNor
                              }
                              else if (root.Type.Equals("MSG File")) {
                                  this.ExportMSGSearchToPST(trrr);
-                             }
-                             else if (root.Type.Equals("OLM")) {
-                                 this.ExportRecursiveOlmToPST(trrr, root.Path, true);
                              }
                          }
                  	}

@@ -167,9 +167,9 @@ namespace BelsaNor.Tests
             Assert.That(File.ReadAllText(files[0]), Does.Contain("Subject: Alpha report").And.Contain("Subject: Beta report"));
         }
 
-        // A checked OLM sub-folder alone goes to one .mbox; the folder is found by its parents' path (RootID) and its name (Id).
+        // A checked OLM sub-folder alone goes to one .mbox, or to one PST named after it; the whole archive checked gives one PST.
         [Test]
-        public void OlmSubFolderToMbox()
+        public void OlmSubFolderToMboxAndPst()
         {
             string source = Path.Combine(dir, "Mail.olm");
             using (ZipArchive zip = ZipFile.Open(source, ZipArchiveMode.Create))
@@ -186,6 +186,19 @@ namespace BelsaNor.Tests
             string[] files = Export("MBOX", root);
             Assert.That(files, Is.EqualTo(new[] { Path.Combine(output, "Mail.olm", "Inbox", "Projects", "Projects.mbox") }));
             Assert.That(File.ReadAllText(files[0]), Does.Contain("Subject: Beta report").And.Not.Contain("Alpha"));
+
+            Directory.Delete(output, true);
+            files = Export("PST", root);
+            Assert.That(files, Is.EqualTo(new[] { Path.Combine(output, "Mail.olm", "Inbox", "Projects", "Projects.pst") }));
+            using (PersonalStorage pst = PersonalStorage.FromFile(files[0]))
+                Assert.That(pst.RootFolder.GetSubFolders().Select(f => f.DisplayName + ":" + f.ContentCount), Is.EqualTo(new[] { "Projects:1" }));
+
+            Directory.Delete(output, true);
+            root.StateImageIndex = 1;
+            files = Export("PST", root);
+            Assert.That(files, Is.EqualTo(new[] { Path.Combine(output, "Mail.olm", "Mail.olm.pst") }));
+            using (PersonalStorage pst = PersonalStorage.FromFile(files[0]))
+                Assert.That(pst.RootFolder.GetSubFolder("Inbox").GetSubFolder("Projects").GetContents().Select(m => m.Subject), Is.EqualTo(new[] { "Beta report" }));
         }
 
         // The user's way: the dialog takes the format and folder, opens Export_Operation, whose Load runs the export
