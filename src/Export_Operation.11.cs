@@ -271,6 +271,11 @@ namespace BelsaNor
                         k++;
                     }
 
+                    if (mboxrdStorageWriterth != null)
+                    {
+                        mboxrdStorageWriterth.Dispose();
+                    }
+
                     if(!CForLaunchUp.m_bFreeVersion && !CForLaunchUp.m_bExpiredVersion && totalSize > 0)
                     {
                         RegistryKey rk_dflt0 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\KERNEL0C5A-974A-4F4S-973H-EMLDBA90FDEVK0102", true);
@@ -293,13 +298,11 @@ namespace BelsaNor
                         }
                     }
 
-                    if (mboxrdStorageWriterth != null)
-                    {
-                        mboxrdStorageWriterth.Dispose();
-                    }
                 }
                 catch (Exception ex)
                 {
+                    this.WriteLog(System.DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+
                     if (m_BoolLogReport)
                     {
                         this.WriteLogOuter(System.DateTime.Now.ToString() + "___" + ex.Message + "\n______________________________________\n");
@@ -575,6 +578,11 @@ namespace BelsaNor
                         k++;
                     }
 
+                    if (mboxrdStorageWriterth != null)
+                    {
+                        mboxrdStorageWriterth.Dispose();
+                    }
+
                     if (!CForLaunchUp.m_bFreeVersion && !CForLaunchUp.m_bExpiredVersion && totalSize > 0)
                     {
                         RegistryKey rk_dflt0 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\KERNEL0C5A-974A-4F4S-973H-EMLDBA90FDEVK0102", true);
@@ -597,10 +605,6 @@ namespace BelsaNor
                         }
                     }
 
-                    if (mboxrdStorageWriterth != null)
-                    {
-                        mboxrdStorageWriterth.Dispose();
-                    }
                 }
                 catch (Exception ex)
                 {
