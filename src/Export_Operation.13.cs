@@ -604,7 +604,7 @@ namespace BelsaNor
                         blRet = false;
                     }
                 }
-                else if (sLineL2.Contains("--"))
+                else if (sLineL2 != null && sLineL2.Contains("--"))
                 {
                     if (sLineL1 == "")
                     {
@@ -627,7 +627,7 @@ namespace BelsaNor
                         blRet = false;
                     }
                 }
-                else if (sLineL3.Contains("--"))
+                else if (sLineL3 != null && sLineL3.Contains("--"))
                 {
                     if (sLineL1 == "")
                     {
@@ -797,6 +797,11 @@ namespace BelsaNor
                                             }
                                             catch (Exception rty)
                                             {
+                                                WriteLog(DateTime.Now.ToString() + "___" + rty.Message + "\n" + rty.StackTrace + "\n______________________________________\n\n\n");
+                                                if (m_BoolLogReport)
+                                                {
+                                                    WriteLogOuter(DateTime.Now.ToString() + "___" + rty.Message + "\n______________________________________\n");
+                                                }
                                             }
                                         }
                                         stream.Dispose();
