@@ -637,26 +637,23 @@ namespace BelsaNor
                         }
                         if (strFileName != "" && strFileName.Contains(".") == false)
                         {
-                            if (att.MimeTag != null)
+                            string[] typeParts = (att.MimeTag ?? "").Split('/');
+                            string strExtension = strFileName;
+                            if (typeParts != null && typeParts.Length == 2 && !typeParts[1].Equals(""))
                             {
-                                string[] typeParts = att.MimeTag.Split('/');
-                                string strExtension = "";
-                                if (typeParts != null && typeParts.Length == 2 && !typeParts[1].Equals(""))
-                                {
-                                    strExtension = strFileName + "." + typeParts[1];
-                                }
-                                string attachmentPathTemp = Path.Combine(attachmentPath, FunToReturnAttachmentFileName(strExtension));
-                                attachmentPathTemp = FunToReturnAcceptedPath(attachmentPathTemp);
-                                try
-                                {
-                                    att.Save(attachmentPathTemp);
-                                }
-                                catch (Exception ex)
-                                {
-                                    WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                    if (m_BoolLogReport)
-                                        WriteLogOuter(DateTime.Now.ToString() + "___" + ex.Message + "\n" + "______________________________________\n");
-                                }
+                                strExtension = strFileName + "." + typeParts[1];
+                            }
+                            string attachmentPathTemp = Path.Combine(attachmentPath, FunToReturnAttachmentFileName(strExtension));
+                            attachmentPathTemp = FunToReturnAcceptedPath(attachmentPathTemp);
+                            try
+                            {
+                                att.Save(attachmentPathTemp);
+                            }
+                            catch (Exception ex)
+                            {
+                                WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                                if (m_BoolLogReport)
+                                    WriteLogOuter(DateTime.Now.ToString() + "___" + ex.Message + "\n" + "______________________________________\n");
                             }
                         }
                         
