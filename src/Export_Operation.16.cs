@@ -51,7 +51,7 @@ namespace BelsaNor
                     Directory.CreateDirectory(strFolderPath);
                 }
                 string strEWBName = tr.Text;
-                if ((strEWBName.Contains(":")) || (strEWBName.Contains("/")) || (strEWBName.Contains("?")) || (strEWBName.Contains("*")) || (strEWBName.Contains("<")) || (strEWBName.Contains(">")))
+                if ((strEWBName.Contains(":")) || (strEWBName.Contains("/")) || (strEWBName.Contains("?")) || (strEWBName.Contains("*")) || (strEWBName.Contains("<")) || (strEWBName.Contains(">")) || (strEWBName.Contains("|")) || (strEWBName.Contains("\"")))
                 {
                     strEWBName = strEWBName.Replace("?", "");
                     strEWBName = strEWBName.Replace("/", "");
@@ -60,11 +60,14 @@ namespace BelsaNor
                     strEWBName = strEWBName.Replace(">", "");
                     strEWBName = strEWBName.Replace("|", "");
                     strEWBName = strEWBName.Replace(":", "");
+                    strEWBName = strEWBName.Replace("\"", "");
                 }
                 string[] strFilesArray = Directory.GetFiles(objGS.Path, "*.eml", SearchOption.TopDirectoryOnly);
                 if ((strFilesArray != null) && (strFilesArray.Length != 0))
                 {
                     MboxrdStorageWriter mboxPatch = new MboxrdStorageWriter(strFolderPath + "\\" + strEWBName + ".mbox", false);
+                    try
+                    {
                     MboxLoadOptions mboxLoadOptions = new MboxLoadOptions();
                     mboxLoadOptions.LeaveOpen = false;
                     mboxLoadOptions.PreferredTextEncoding = Encoding.Unicode;
@@ -136,7 +139,11 @@ namespace BelsaNor
                         registryKey.SetValue("v12", value);
                         registryKey2.SetValue("v12", value);
                     }
-                    mboxPatch.Dispose();
+                    }
+                    finally
+                    {
+                        mboxPatch.Dispose();
+                    }
                 }
             }
             catch (Exception ex)
@@ -265,6 +272,7 @@ namespace BelsaNor
       
         public void ExportRecursiveOlmToPST(TreeNode tr, string path, bool recursive)
         {
+            PersonalStorage personalStorage = null;
             try
             {
                 string[] strPath = (MainFormCustom.m_MainPath + "\\" + tr.FullPath.Replace(":", "")).Split('\\');
@@ -287,7 +295,7 @@ namespace BelsaNor
                 {
                     strPSTName = @"\\?\" + strPSTName;
                 }
-                PersonalStorage personalStorage = PersonalStorage.Create(strFolderPath + "\\" + tr.Text + ".pst", FileFormatVersion.Unicode);
+                personalStorage = PersonalStorage.Create(strPSTName, FileFormatVersion.Unicode);
                 FolderInfo fRoot = personalStorage.RootFolder;
                 m_OLM = OlmStorage.FromFile(path);
                 if (tr.Parent == null)
@@ -320,6 +328,7 @@ namespace BelsaNor
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                 if (m_OLM != null) { m_OLM.Dispose(); }
+                if (personalStorage != null) { personalStorage.Dispose(); }
                 if (m_BoolLogReport)
                 {
                     WriteLogOuter(DateTime.Now.ToString() + "___" + ex.Message + "\n______________________________________\n");
@@ -418,9 +427,9 @@ namespace BelsaNor
                             progressBar1.Invoke(new Action(() => progressBar1.Value = i));
                             label1.Invoke(new Action(() => label1.Text = "Exporting item No.- " + i.ToString() + " of " + iTotal.ToString()));
                             var item = list[i];
-                            var message = m_OLM.ExtractMapiMessage(item);
                             try
                             {
+                                var message = m_OLM.ExtractMapiMessage(item);
                                 f.AddMessage(message);
                             }
                             catch (Exception ex1)
