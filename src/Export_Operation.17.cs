@@ -92,6 +92,7 @@ namespace BelsaNor
         /// </summary>
         public void ExportMSGSearchToPST(TreeNode tr)
         {
+            PersonalStorage personalStorage = null;
             try
             {
                 FolderIdGetSet fds = (FolderIdGetSet)tr.Tag;
@@ -129,7 +130,7 @@ namespace BelsaNor
 
                 string pstNew = k;
 
-                PersonalStorage personalStorage = PersonalStorage.Create(k, FileFormatVersion.Unicode);
+                personalStorage = PersonalStorage.Create(k, FileFormatVersion.Unicode);
 
                 FileInfo fileinfo1 = null;
 
@@ -178,6 +179,7 @@ namespace BelsaNor
                             break;
                         }
 
+                        MapiMessage map = null;
                         try
                         {
                             // The free and expired editions stop after 25 files have been handled.
@@ -207,7 +209,7 @@ namespace BelsaNor
                                 strFormattedFilename = "\\\\?\\" + strFormattedFilename;
                             }
 
-                            MapiMessage map = Aspose.Email.Mapi.MapiMessage.Load(strFormattedFilename, mO);
+                            map = Aspose.Email.Mapi.MapiMessage.Load(strFormattedFilename, mO);
                             progressBar1.Invoke(new Action(() =>
                             {
                                 // The progress value and label are set before i is incremented, so
@@ -273,6 +275,13 @@ namespace BelsaNor
                                 WriteLogOuter(DateTime.Now + "___" + ex.Message + "\n______________________________________\n");
                             }
                         }
+                        finally
+                        {
+                            if (map != null)
+                            {
+                                map.Dispose();
+                            }
+                        }
 
                     }
 
@@ -313,6 +322,10 @@ namespace BelsaNor
             }
             catch (Exception ex)
             {
+                if (personalStorage != null)
+                {
+                    personalStorage.Dispose();
+                }
                 WriteLog(DateTime.Now + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                 if (m_BoolLogReport)
                 {

@@ -93,8 +93,10 @@ namespace Aspose.Email.Mapi
 
     public class MapiAttachmentCollection : List<MapiAttachment> { }
 
-    public class MapiMessage : IMapiMessageItem
+    public class MapiMessage : IMapiMessageItem, IDisposable
     {
+        public void Dispose() { } // holds nothing unmanaged
+
         // .msg, .eml or .emlx, told apart by their content (the options only name what the caller expects).
         public static MapiMessage Load(string fileName, LoadOptions options) => FromBytes(File.ReadAllBytes(fileName));
         public static MapiMessage Load(Stream stream) => FromBytes(MailMessage.ReadAll(stream));
