@@ -42,7 +42,7 @@ namespace BelsaNor
                     }
                     else if (test.MessageClass.ToUpper().Contains("IPM.Appointment".ToUpper()))
                     {
-                        HtmlSaveOptions.HtmlFormatOptions = HtmlFormatOptions.WriteHeader | HtmlFormatOptions.RenderTaskFields;
+                        HtmlSaveOptions.HtmlFormatOptions = HtmlFormatOptions.WriteHeader | HtmlFormatOptions.RenderCalendarEvent;
                         HtmlSaveOptions.ResourceRenderingMode = ResourceRenderingMode.EmbedIntoHTML;
                         test.Save(myFile, HtmlSaveOptions);
                     }
