@@ -28,7 +28,7 @@ namespace BelsaNor
                     Aspose.Email.MhtSaveOptions options = new MhtSaveOptions();
                     options.MailMessageSaveType = Aspose.Email.MailMessageSaveType.HtmlFormat;
                     options.MhtFormatOptions = Aspose.Email.MhtFormatOptions.WriteHeader;
-                    dcx.Save(myFile, SaveOptions.DefaultMhtml);
+                    dcx.Save(myFile, options);
                 }
                 else if (Type == "MSG")
                 {
@@ -40,7 +40,7 @@ namespace BelsaNor
 
                     if (message.MessageClass.ToUpper().Contains("IPM.Contact".ToUpper()))
                     {
-                        opt.HtmlFormatOptions = Aspose.Email.HtmlFormatOptions.DisplayAsOutlook | Aspose.Email.HtmlFormatOptions.WriteHeader;
+                        opt.HtmlFormatOptions = Aspose.Email.HtmlFormatOptions.DisplayAsOutlook | Aspose.Email.HtmlFormatOptions.RenderVCardInfo | Aspose.Email.HtmlFormatOptions.WriteHeader;
                         opt.ResourceRenderingMode = Aspose.Email.ResourceRenderingMode.SaveToFile;
                         message.Save(strm1, opt); strm1.Position = 0;
                         Aspose.Words.Document doc = new Aspose.Words.Document(strm1);
@@ -48,7 +48,7 @@ namespace BelsaNor
                     }
                     else if (message.MessageClass.ToUpper().Contains("IPM.Appointment".ToUpper()))
                     {
-                        opt.HtmlFormatOptions = Aspose.Email.HtmlFormatOptions.RenderVCardInfo | Aspose.Email.HtmlFormatOptions.WriteHeader;
+                        opt.HtmlFormatOptions = Aspose.Email.HtmlFormatOptions.RenderCalendarEvent | Aspose.Email.HtmlFormatOptions.WriteHeader;
                         opt.ResourceRenderingMode = Aspose.Email.ResourceRenderingMode.SaveToFile;
                         message.Save(strm1, opt); strm1.Position = 0;
                         Aspose.Words.Document doc = new Aspose.Words.Document(strm1);
