@@ -37,7 +37,7 @@ namespace BelsaNor
                     MhtSaveOptions mhtSaveOpts = new MhtSaveOptions();
                     mhtSaveOpts.MailMessageSaveType = Aspose.Email.MailMessageSaveType.HtmlFormat;
                     mhtSaveOpts.MhtFormatOptions = Aspose.Email.MhtFormatOptions.WriteHeader;
-                    mm.Save(myFile, SaveOptions.DefaultMhtml);
+                    mm.Save(myFile, mhtSaveOpts);
                 }
                 else if (Type == "MSG")
                 {
