@@ -23,7 +23,7 @@ namespace BelsaNor
                     s.PreserveEmbeddedMessageFormat = true;
                     s.PreserveSignedContent = true;
                     s.FileCompatibilityMode = FileCompatibilityMode.PreserveTnefAttachments;
-                    m.Save(myFile, SaveOptions.DefaultEml);
+                    m.Save(myFile, s);
                 }
                 else if (Type == "MSG")
                 {
