@@ -280,6 +280,7 @@ namespace BelsaNor
                                      this.ExportMBOXFolderToPST(nodeRoot.Path, node.FullPath, folder, m_LastPSTFileName);
                                  }
                              }
+                             m_PSDes.Dispose();
                          }
                          else if (root.Type.Equals("MBOX Root Folder File")) {
                              // MBOX root folder file: the same file layout and split handling as
@@ -365,6 +366,7 @@ namespace BelsaNor
                                      this.ExportMboxToPSTNew(folder, node, nodeRoot.Path);
                                  }
                              }
+                             m_PSDes.Dispose();
                          }
                          else {
                              // All other PST-target source types share one node list. When the
@@ -1147,13 +1149,13 @@ namespace BelsaNor
                                                                      // the block loop at its next check.
                                                                      m_DivWhile++;
                                                                  }
+                                                             }
                                                              // The store is disposed and the field set to null
                                                              // once the folder is done, so the cleanup at the end
                                                              // of the method does not dispose it a second time.
                                                              if (m_PS != null) {
                                                                  m_PS.Dispose();
                                                                  m_PS = null;
-                                                             }
                                                              }
                                                          }
                                                      }
