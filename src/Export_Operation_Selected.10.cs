@@ -593,13 +593,12 @@ namespace BelsaNor
                         // A name without a dot takes its extension from the MIME subtype, so
                         // report with application/pdf becomes report.pdf; the extension is added
                         // only when the tag splits into exactly two parts and the second is not
-                        // empty. A name with no dot and no MimeTag matches neither branch and is
-                        // skipped.
-                        if (strFileName != "" && strFileName.Contains(".") == false && att.MimeTag != null)
+                        // empty; otherwise, or with no MimeTag, the name is kept as it is.
+                        if (strFileName != "" && strFileName.Contains(".") == false)
                         {
-                            var str2 = att.MimeTag.Split('/');
+                            var str2 = (att.MimeTag ?? "").Split('/');
 
-                            string str3 = "";
+                            string str3 = strFileName;
                             if (str2 != null && str2.Length == 2 && (str2[1].Equals("") == false))
                             {
                                 str3 = strFileName + "." + str2[1];
