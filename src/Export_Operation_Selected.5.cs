@@ -47,7 +47,7 @@ namespace BelsaNor
 
                     if (MsgSave.MessageClass.ToUpper().Contains("IPM.Contact".ToUpper()))
                     {
-                        options.HtmlFormatOptions = HtmlFormatOptions.WriteHeader | HtmlFormatOptions.RenderTaskFields;
+                        options.HtmlFormatOptions = HtmlFormatOptions.WriteHeader | HtmlFormatOptions.RenderVCardInfo;
                         options.ResourceRenderingMode = ResourceRenderingMode.SaveToFile;
                         MsgSave.Save(fileSave, options);
                     }
