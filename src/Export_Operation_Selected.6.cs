@@ -29,7 +29,7 @@ namespace BelsaNor
                     MhtSaveOptions SaveOptions = new MhtSaveOptions();
                     SaveOptions.MailMessageSaveType = Aspose.Email.MailMessageSaveType.HtmlFormat;
                     SaveOptions.MhtFormatOptions = MhtFormatOptions.WriteHeader;
-                    MM.Save(myFile, Aspose.Email.SaveOptions.DefaultMhtml);
+                    MM.Save(myFile, SaveOptions);
                 }
                 else if (Type == "MSG")
                 {
