@@ -27,7 +27,7 @@ namespace BelsaNor
                     s.PreserveEmbeddedMessageFormat = true;
                     s.PreserveSignedContent = true;
                     s.FileCompatibilityMode = Aspose.Email.FileCompatibilityMode.PreserveTnefAttachments;
-                    m.Save(myFile, Aspose.Email.SaveOptions.DefaultEml);
+                    m.Save(myFile, s);
 
                 }
                 else if (Type == "MSG")
