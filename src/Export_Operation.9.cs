@@ -2813,11 +2813,13 @@ namespace BelsaNor
                                      // Reached by any error outside the inner handlers, including
                                      // failures creating PST files or fetching Outlook items. The
                                      // error is logged with its stack trace, plus the short entry
-                                     // when m_BoolLogReport is set, and the run ends without
-                                     // setting the final status.
+                                     // when m_BoolLogReport is set, and the label and button1
+                                     // are set to stopped and Done.
                                      String[] m_ExceptionLog;
                                 	m_ExceptionLog = new String[] { DateTime.Now.ToString(), "___", ee.Message, "\n", ee.StackTrace, "\n" + "______________________________________" + "\n\n\n" };
                                  	WriteLog(String.Concat(m_ExceptionLog));
+                                     label1.Invoke(new Action(() => { label1.Text = "Data export stopped due to an error."; }));
+                                     button1.Invoke(new Action(() => { button1.Text = "Done"; }));
                                      if (m_BoolLogReport) {
                                                          WriteLogOuter(DateTime.Now + "___" + ee.Message + "\n" + "______________________________________" + "\n");
                                                      }

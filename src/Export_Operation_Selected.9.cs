@@ -65,6 +65,7 @@ namespace BelsaNor
 				m_bool = false;
 				if (MainFormCustom.m_ViewType == "OST/PST")
 				{
+					PersonalStorage personalStorage = null;
 					try
 					{
 						_ = MainFormCustom.m_MainPath;
@@ -78,7 +79,7 @@ namespace BelsaNor
 							Directory.CreateDirectory(MainFormCustom.m_MainPath + "\\Attachments");
 						}
 						int num = 1;
-						PersonalStorage personalStorage = PersonalStorage.FromFile(MainFormCustom.m_ViewFile);
+						personalStorage = PersonalStorage.FromFile(MainFormCustom.m_ViewFile);
 						if (MainFormCustom.m_Choosed == "PST")
 						{
 							string text3 = funToMakeDirAcceptable(MainFormCustom.m_MainPath + "\\" + MainFormCustom.m_ViewNode.Text + ".pst");
@@ -391,6 +392,10 @@ namespace BelsaNor
 					}
 					catch (Exception ex6)
 					{
+						if (personalStorage != null)
+						{
+							personalStorage.Dispose();
+						}
 						WriteLog(DateTime.Now.ToString() + "___" + ex6.Message + "\n" + ex6.StackTrace + "\n______________________________________\n\n\n");
 						if (m_BoolLogReport)
 						{
@@ -2718,6 +2723,14 @@ namespace BelsaNor
 			}
 			catch (Exception ex40)
 			{
+				label1.Invoke((Delegate)(Action)delegate
+				{
+					label1.Text = "Data export stopped due to an error.";
+				});
+				button1.Invoke((Delegate)(Action)delegate
+				{
+					button1.Text = "Done";
+				});
 				WriteLog(DateTime.Now.ToString() + "___" + ex40.Message + "\n" + ex40.StackTrace + "\n______________________________________\n\n\n");
 				if (m_BoolLogReport)
 				{
