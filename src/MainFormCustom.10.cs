@@ -56,6 +56,7 @@ namespace BelsaNor
                 }
                 if (ClassForValueStore.boolviewFilterTo || ClassForValueStore.boolviewFilterCC || ClassForValueStore.boolviewFilterBCC)
                 {
+                    bool boolToMatched = false, boolCCMatched = false, boolBCCMatched = false;
                     foreach (RDORecipient rc in RDOMailProperty.Recipients)
                     {
                         string strRecipientName = "";
@@ -87,9 +88,8 @@ namespace BelsaNor
                                                     {
                                                         if (strRecipientEmailAddress.IndexOf(ClassForValueStore.strviewFilterTo, 0, StringComparison.OrdinalIgnoreCase) != -1 || strRecipientName.IndexOf(ClassForValueStore.strviewFilterTo, 0, StringComparison.OrdinalIgnoreCase) != -1)
                                                         {
-                                                            boolSetVal = true;
+                                                            boolToMatched = true;
                                                         }
-                                                        else { return false; }
                                                     }
                                                     else { return false; }
                                                 }
@@ -105,9 +105,8 @@ namespace BelsaNor
                                                     {
                                                         if (strRecipientEmailAddress.IndexOf(ClassForValueStore.strviewFilterCC, 0, StringComparison.OrdinalIgnoreCase) != -1 || strRecipientName.IndexOf(ClassForValueStore.strviewFilterCC, 0, StringComparison.OrdinalIgnoreCase) != -1)
                                                         {
-                                                            boolSetVal = true;
+                                                            boolCCMatched = true;
                                                         }
-                                                        else { return false; }
                                                     }
                                                     else { return false; }
                                                 }
@@ -123,9 +122,8 @@ namespace BelsaNor
                                                     {
                                                         if (strRecipientEmailAddress.IndexOf(ClassForValueStore.strviewFilterBCC, 0, StringComparison.OrdinalIgnoreCase) != -1 || strRecipientName.IndexOf(ClassForValueStore.strviewFilterBCC, 0, StringComparison.OrdinalIgnoreCase) != -1)
                                                         {
-                                                            boolSetVal = true;
+                                                            boolBCCMatched = true;
                                                         }
-                                                        else { return false; }
                                                     }
                                                     else { return false; }
                                                 }
@@ -148,9 +146,8 @@ namespace BelsaNor
                                         {
                                             if (strRecipientEmailAddress.IndexOf(ClassForValueStore.strviewFilterTo, 0, StringComparison.OrdinalIgnoreCase) != -1 || strRecipientName.IndexOf(ClassForValueStore.strviewFilterTo, 0, StringComparison.OrdinalIgnoreCase) != -1)
                                             {
-                                                boolSetVal = true;
+                                                boolToMatched = true;
                                             }
-                                            else { return false; }
                                         }
                                         else { return false; }
                                     }
@@ -166,9 +163,8 @@ namespace BelsaNor
                                         {
                                             if (strRecipientEmailAddress.IndexOf(ClassForValueStore.strviewFilterCC, 0, StringComparison.OrdinalIgnoreCase) != -1 || strRecipientName.IndexOf(ClassForValueStore.strviewFilterCC, 0, StringComparison.OrdinalIgnoreCase) != -1)
                                             {
-                                                boolSetVal = true;
+                                                boolCCMatched = true;
                                             }
-                                            else { return false; }
                                         }
                                         else { return false; }
                                     }
@@ -184,9 +180,8 @@ namespace BelsaNor
                                         {
                                             if (strRecipientEmailAddress.IndexOf(ClassForValueStore.strviewFilterBCC, 0, StringComparison.OrdinalIgnoreCase) != -1 || strRecipientName.IndexOf(ClassForValueStore.strviewFilterBCC, 0, StringComparison.OrdinalIgnoreCase) != -1)
                                             {
-                                                boolSetVal = true;
+                                                boolBCCMatched = true;
                                             }
-                                            else { return false; }
                                         }
                                         else { return false; }
                                     }
@@ -215,9 +210,8 @@ namespace BelsaNor
                                             {
                                                 if (strRecipientEmailAddress.IndexOf(ClassForValueStore.strviewFilterTo, 0, StringComparison.OrdinalIgnoreCase) != -1 || strRecipientName.IndexOf(ClassForValueStore.strviewFilterTo, 0, StringComparison.OrdinalIgnoreCase) != -1)
                                                 {
-                                                    boolSetVal = true;
+                                                    boolToMatched = true;
                                                 }
-                                                else { return false; }
                                             }
                                             else { return false; }
                                         }
@@ -233,9 +227,8 @@ namespace BelsaNor
                                             {
                                                 if (strRecipientEmailAddress.IndexOf(ClassForValueStore.strviewFilterCC, 0, StringComparison.OrdinalIgnoreCase) != -1 || strRecipientName.IndexOf(ClassForValueStore.strviewFilterCC, 0, StringComparison.OrdinalIgnoreCase) != -1)
                                                 {
-                                                    boolSetVal = true;
+                                                    boolCCMatched = true;
                                                 }
-                                                else { return false; }
                                             }
                                             else { return false; }
                                         }
@@ -251,9 +244,8 @@ namespace BelsaNor
                                             {
                                                 if (strRecipientEmailAddress.IndexOf(ClassForValueStore.strviewFilterBCC, 0, StringComparison.OrdinalIgnoreCase) != -1 || strRecipientName.IndexOf(ClassForValueStore.strviewFilterBCC, 0, StringComparison.OrdinalIgnoreCase) != -1)
                                                 {
-                                                    boolSetVal = true;
+                                                    boolBCCMatched = true;
                                                 }
-                                                else { return false; }
                                             }
                                             else { return false; }
                                         }
@@ -272,6 +264,11 @@ namespace BelsaNor
                             }
                         }
                     } //loop
+                    if ((ClassForValueStore.boolviewFilterTo && !boolToMatched) || (ClassForValueStore.boolviewFilterCC && !boolCCMatched) || (ClassForValueStore.boolviewFilterBCC && !boolBCCMatched))
+                    {
+                        return false;
+                    }
+                    boolSetVal = true;
                 }
                 if (ClassForValueStore.boolviewFilterSubject)
                 {
@@ -424,7 +421,7 @@ namespace BelsaNor
                     strBusinessAddress = strBusinessAddress == null ? "" : strBusinessAddress;
                     strOtherAddress = strOtherAddress == null ? "" : strOtherAddress;
                     strHomeAddress = strHomeAddress == null ? "" : strHomeAddress;
-                    if (strHomeAddress != "")
+                    if (strHomeAddress != "" || strBusinessAddress != "" || strOtherAddress != "")
                     {
                         if (strHomeAddress.IndexOf(ClassForValueStore.strviewFilterTo, 0, StringComparison.OrdinalIgnoreCase) != -1 || strBusinessAddress.IndexOf(ClassForValueStore.strviewFilterTo, 0, StringComparison.OrdinalIgnoreCase) != -1 || strOtherAddress.IndexOf(ClassForValueStore.strviewFilterTo, 0, StringComparison.OrdinalIgnoreCase) != -1)
                         {
@@ -454,7 +451,7 @@ namespace BelsaNor
                     strEmail2Address = strEmail2Address == null ? "" : strEmail2Address;
                     strEmail3Address = strEmail3Address == null ? "" : strEmail3Address;
                     strEmail1Address = strEmail1Address == null ? "" : strEmail1Address;
-                    if (strEmail1Address != "")
+                    if (strEmail1Address != "" || strEmail2Address != "" || strEmail3Address != "")
                     {
                         if (strEmail1Address.IndexOf(ClassForValueStore.strviewFilterCC, 0, StringComparison.OrdinalIgnoreCase) != -1 || strEmail2Address.IndexOf(ClassForValueStore.strviewFilterCC, 0, StringComparison.OrdinalIgnoreCase) != -1 || strEmail3Address.IndexOf(ClassForValueStore.strviewFilterCC, 0, StringComparison.OrdinalIgnoreCase) != -1)
                         {
