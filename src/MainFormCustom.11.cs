@@ -324,6 +324,7 @@ namespace BelsaNor
                             }
                             m_NS.Logon(m_ChoosedProfile);
                             RDOFolderObj = m_NS.GetStoreFromID(m_ViewStoreID).GetFolderFromID(m_ViewFolder);
+                            m_ErrorCode = false;
                         }
 
                         bool loopErrorCode = false;
@@ -441,6 +442,7 @@ namespace BelsaNor
                             }
                             m_NS.Logon(m_ChoosedProfile);
                             RDOFolderObj = m_NS.GetStoreFromID(m_ViewStoreID).GetFolderFromID(m_ViewFolder);
+                            m_ErrorCode = false;
                         }
 
                         bool loopErrorCode = false;
@@ -558,6 +560,7 @@ namespace BelsaNor
                             }
                             m_NS.Logon(m_ChoosedProfile);
                             RDOFolderObj = m_NS.GetStoreFromID(m_ViewStoreID).GetFolderFromID(m_ViewFolder);
+                            m_ErrorCode = false;
                         }
 
                         bool loopErrorCode = false;
@@ -677,6 +680,7 @@ namespace BelsaNor
                             }
                             m_NS.Logon(m_ChoosedProfile);
                             RDOFolderObj = m_NS.GetStoreFromID(m_ViewStoreID).GetFolderFromID(m_ViewFolder);
+                            m_ErrorCode = false;
                         }
 
                         bool loopErrorCode = false;
