@@ -275,8 +275,10 @@ namespace BelsaNor
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                TopMostMessageBox.Show("Unable to add the specified Folder. " + ex.Message, "Kernel EML Viewer",
+                                       MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
           
@@ -320,8 +322,10 @@ namespace BelsaNor
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                TopMostMessageBox.Show("Unable to add the specified MBOX Folder. " + ex.Message, "Kernel EML Viewer",
+                                       MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
            
