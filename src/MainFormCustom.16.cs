@@ -122,8 +122,10 @@ namespace BelsaNor
                                                         {
                                                             if (((FolderIdGetSet)removeNodeList[j].Tag).Type == "Outlook")
                                                             {
+                                                                bool isBelowCurrent = removeNodeList[j].Index < i - 1;
                                                                 this.treeView1.Nodes.Remove(removeNodeList[j]);
-                                                                i--;
+                                                                if (isBelowCurrent)
+                                                                    i--;
                                                             }
 
                                                         }
