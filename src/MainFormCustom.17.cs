@@ -111,11 +111,14 @@ namespace BelsaNor
                     m_PS.Dispose();
                 }
 
-                ExportFileDialogMain efd = new ExportFileDialogMain();
-                efd.ShowDialog();
+                using (ExportFileDialogMain efd = new ExportFileDialogMain())
+                {
+                    efd.ShowDialog();
+                }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(this, ex.Message, "Kernel EML Viewer", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -223,11 +226,14 @@ namespace BelsaNor
                     m_PS.Dispose();
                 }
 
-                ExtractAttachments efd = new ExtractAttachments();
-                efd.ShowDialog();
+                using (ExtractAttachments efd = new ExtractAttachments())
+                {
+                    efd.ShowDialog();
+                }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(this, ex.Message, "Kernel EML Viewer", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -334,11 +340,14 @@ namespace BelsaNor
                     m_PS.Dispose();
                 }
 
-                ExtractEmailAddresses efd = new ExtractEmailAddresses();
-                efd.ShowDialog();
+                using (ExtractEmailAddresses efd = new ExtractEmailAddresses())
+                {
+                    efd.ShowDialog();
+                }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(this, ex.Message, "Kernel EML Viewer", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
     }
