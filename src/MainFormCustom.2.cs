@@ -2577,7 +2577,7 @@ namespace BelsaNor
                                         wB.Show();
                                     }));
                                 }
-                                else if (a_Mail.MessageClass.ToUpper().Contains("IPM.task".ToUpper()))
+                                else if (a_Mail.MessageClass.ToUpper().Contains("IPM.task".ToUpper()) && !a_Mail.MessageClass.ToUpper().Contains("IPM.taskrequest".ToUpper()))
                                 {
                                     ((IRDOTaskItem)(a_Mail as RDOTaskItem)).SaveAs(myFile, rdoSaveAsType.olHTML);
                                     wB.Invoke(new Action(() =>
@@ -2593,7 +2593,7 @@ namespace BelsaNor
                                         wB.Show();
                                     }));
                                 }
-                                else if (a_Mail.MessageClass.ToUpper().Contains("IPM.task".ToUpper()))
+                                else if (a_Mail.MessageClass.ToUpper().Contains("IPM.taskrequest".ToUpper()))
                                 {
                                     ((IRDOTaskRequestItem)(a_Mail as RDOTaskRequestItem)).SaveAs(myFile, rdoSaveAsType.olHTML);
                                     wB.Invoke(new Action(() =>
@@ -2759,12 +2759,9 @@ namespace BelsaNor
                                         // files next to the page instead of embedding them in the
                                         // HTML.
                                         tco.ResourceRenderingMode = ResourceRenderingMode.SaveToFile;
-                                        // The save path m_TempDirectory\Preview.html is resolved
-                                        // against the current directory, while the browser opens
-                                        // myDir\m_TempDirectory\Preview.html. Both name the same
-                                        // file when the current directory is the executable's
-                                        // folder.
-                                        mso.Save(m_TempDirectory + "\\Preview.html", tco);
+                                        // The page is saved to myFile, the same absolute path
+                                        // that the browser opens.
+                                        mso.Save(myFile, tco);
                                     }
                                     wB.Invoke(new Action(() =>
                                     {
@@ -3130,7 +3127,7 @@ namespace BelsaNor
                                 }
                             }
                         }
-                        else if (m_ViewType.Equals("MBOX Folder") || m_ViewType.Equals("MBOX Root Folder"))
+                        else if (m_ViewType.Equals("MBOX Folder") || m_ViewType.Equals("MBOX Root Folder") || m_ViewType.Equals("MBOX Root Folder File"))
                         {
                             // MBOX folder and MBOX root-folder previews reload the message from
                             // the path in the Tag.
