@@ -169,7 +169,7 @@ namespace BelsaNor
                     {
                         folderImage = 12; //task images
                     }
-                    else if (containerclass.Contains("IPM.JOURNAL"))
+                    else if (containerclass.Contains("IPM.JOURNAL") || containerclass.Contains("IPM.ACTIVITY"))
                     {
                         folderImage = 11; //journal images
                     }
@@ -345,7 +345,7 @@ namespace BelsaNor
                     {
                         folderImage = 5; //task view
                     }
-                    else if (containerclass.Contains("IPM.JOURNAL"))
+                    else if (containerclass.Contains("IPM.JOURNAL") || containerclass.Contains("IPM.ACTIVITY"))
                     {
                         folderImage = 2; //journal view
                     }
