@@ -176,7 +176,7 @@ namespace BelsaNor
                     ob[0] = imageList1.Images[0];
                     ob[2] = msg.SenderName;
                     ob[3] = msg.DeliveryTime.ToString();
-                    if (msg.Categories != null)
+                    if (msg.Categories != null && msg.Categories.Any())
                         ob[4] = msg.Categories[0];
                     else
                         ob[4] = "None";
@@ -379,7 +379,7 @@ namespace BelsaNor
                     ob[0] = imageList1.Images[4];
                     ob[2] = message.Subject;
                     ob[3] = message.DeliveryTime.ToString();
-                    if (message.Categories != null)
+                    if (message.Categories != null && message.Categories.Any())
                         ob[4] = message.Categories[0];
                     else
                         ob[4] = "None";
@@ -576,7 +576,7 @@ namespace BelsaNor
                     ob[0] = imageList1.Images[0];
                     ob[2] = message.SenderName;
                     ob[3] = message.DeliveryTime.ToString();
-                    if (message.Categories != null)
+                    if (message.Categories != null && message.Categories.Any())
                         ob[4] = message.Categories[0];
                     else
                         ob[4] = "None";
