@@ -138,14 +138,14 @@ namespace BelsaNor
 
 
 
-                    if (task.StartDate.ToLongDateString() != null)
+                    if (task.StartDate != DateTime.MinValue)
                     {
                         string StartLine = "<span class='headerLineTitle'>Start Date:</span><span class='headerLineText'>" + task.StartDate.ToLongDateString() + "</span><br/>";
 
                         tw.WriteLine(StartLine);
                     }
 
-                    if (task.DueDate.ToLongDateString() != null)
+                    if (task.DueDate != DateTime.MinValue)
                     {
                         string DueLine = "<span class='headerLineTitle'>End Date:</span><span class='headerLineText'>" + task.DueDate.ToLongDateString() + "</span><br/>";
 
@@ -176,14 +176,14 @@ namespace BelsaNor
 
 
 
-                    string textEnd = @"</body></html>";
-                    tw.WriteLine(textEnd);
-
-
                     if (task.BodyHtml != null)
                     {
                         tw.WriteLine(task.BodyHtml);
                     }
+
+
+                    string textEnd = @"</body></html>";
+                    tw.WriteLine(textEnd);
 
                     tw.Close();
 
