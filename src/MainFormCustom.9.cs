@@ -71,6 +71,7 @@ namespace BelsaNor
                                 bool sendAgain = false;
                                 do
                                 {
+                                    sendAgain = false;
                                     RDOMail msg = items[i];
 
                                     try
@@ -335,6 +336,7 @@ namespace BelsaNor
                                 bool sendAgain = false;
                                 do
                                 {
+                                    sendAgain = false;
                                     RDOMail msg = items[i];
 
                                     try
@@ -418,6 +420,8 @@ namespace BelsaNor
                             }
                             else
                             {
+                                m_PS.Dispose();
+                                m_PS = null;
                                 return;
                             }
 
@@ -513,6 +517,8 @@ namespace BelsaNor
                             }
                             else
                             {
+                                m_OLM.Dispose();
+                                m_OLM = null;
                                 return;
                             }
 
