@@ -359,7 +359,7 @@ namespace BelsaNor
                     string line;
                     while ((line = reader.ReadLine()) != null)
                     {
-                        if (line.Contains(Firstlinestr))
+                        if (line.StartsWith(Firstlinestr))
                         {
                             if (currentBlock.Length > 0)
                             {
@@ -471,7 +471,7 @@ namespace BelsaNor
                         Exist = false;
                     }
                 }
-                else if (sLineL2.Contains("--"))
+                else if (sLineL2 != null && sLineL2.Contains("--"))
                 {
                     if (sLineL1 == "")
                     {
@@ -494,7 +494,7 @@ namespace BelsaNor
                         Exist = false;
                     }
                 }
-                else if (sLineL3.Contains("--"))
+                else if (sLineL3 != null && sLineL3.Contains("--"))
                 {
                     if (sLineL1 == "")
                     {
