@@ -194,8 +194,14 @@ ______________________________________
                                                         FunToSaveAttachmentUnique(strPath + "\\" + strAttachFileName, "OST/PST", att);
                                                     }
                                                 }
-                                                catch (Exception)
+                                                catch (Exception e)
                                                 {
+                                                    WriteLog(@"" + DateTime.Now + "___" + e.Message + @"
+" + e.StackTrace + @"
+______________________________________
+
+
+");
                                                 }
                                             }
                                         }
