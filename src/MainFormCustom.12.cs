@@ -36,17 +36,17 @@ namespace BelsaNor
                     MapiProperty property3 = item.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
                     if(property3!=null)
                     {
-                        strsenderEmailAddress = Encoding.Default.GetString(property3.Data, 0, property3.Data.Length).Replace("\0", "");
+                        strsenderEmailAddress = Encoding.Unicode.GetString(property3.Data, 0, property3.Data.Length).Replace("\0", "");
                     }
                     MapiProperty property4 = item.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
                     if(property4!=null)
                     {
-                        strMailSentRepresentingEmailAddress = Encoding.Default.GetString(property4.Data, 0, property4.Data.Length).Replace("\0", "");
+                        strMailSentRepresentingEmailAddress = Encoding.Unicode.GetString(property4.Data, 0, property4.Data.Length).Replace("\0", "");
                     }
                     MapiProperty property5 = item.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
                     if (property5 != null)
                     {
-                        strMailSentRepresentingSMTPAddress = Encoding.Default.GetString(property5.Data, 0, property5.Data.Length).Replace("\0", "");
+                        strMailSentRepresentingSMTPAddress = Encoding.Unicode.GetString(property5.Data, 0, property5.Data.Length).Replace("\0", "");
                     }
                     if (strsenderName.IndexOf(ClassForValueStore.strviewFilterFrom, 0, StringComparison.OrdinalIgnoreCase) != -1 || strsenderEmailAddress.IndexOf(ClassForValueStore.strviewFilterFrom, 0, StringComparison.OrdinalIgnoreCase) != -1 || strMailSentRepresentingEmailAddress.IndexOf(ClassForValueStore.strviewFilterFrom, 0, StringComparison.OrdinalIgnoreCase) != -1 || strMailSentRepresentingSMTPAddress.IndexOf(ClassForValueStore.strviewFilterFrom, 0, StringComparison.OrdinalIgnoreCase) != -1 || strMailSentRepresentingSMTPAddressType.IndexOf(ClassForValueStore.strviewFilterFrom, 0, StringComparison.OrdinalIgnoreCase) != -1)
                     {
@@ -285,7 +285,7 @@ namespace BelsaNor
                        
                         if (property3 != null)
                         {
-                            strsenderEmailAddress = Encoding.Default.GetString(property3.Data, 0, property3.Data.Length).Replace("\0", "");
+                            strsenderEmailAddress = Encoding.Unicode.GetString(property3.Data, 0, property3.Data.Length).Replace("\0", "");
                         }
                         else
                             strsenderEmailAddress = "";
@@ -293,7 +293,7 @@ namespace BelsaNor
                        
                         if (property4 != null)
                         {
-                            strMailSentRepresentingEmailAddress = Encoding.Default.GetString(property4.Data, 0, property4.Data.Length).Replace("\0", "");
+                            strMailSentRepresentingEmailAddress = Encoding.Unicode.GetString(property4.Data, 0, property4.Data.Length).Replace("\0", "");
                         }
                         else
                             strMailSentRepresentingEmailAddress = "";
@@ -301,7 +301,7 @@ namespace BelsaNor
                         
                         if (property5 != null)
                         {
-                            strMailSentRepresentingSMTPAddress = Encoding.Default.GetString(property5.Data, 0, property5.Data.Length).Replace("\0", "");
+                            strMailSentRepresentingSMTPAddress = Encoding.Unicode.GetString(property5.Data, 0, property5.Data.Length).Replace("\0", "");
                         }
                         else
                             strMailSentRepresentingSMTPAddress = "";

@@ -3762,7 +3762,7 @@ namespace BelsaNor
             {
                 // Last-resort handler for anything not caught inside the loops, such as a failure
                 // in the OLM item loop or in opening a live folder. Both arms log the message and
-                // stack trace. The status update above is skipped when this runs.
+                // stack trace, and the dialog is then marked as stopped so that it can be closed.
                 if (ex.Message.Contains("is not supported by now") || ex.Message == "Unable to read beyond the end of the stream." || ex.Message.Contains("Invalid"))
                 {
                     WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
@@ -3771,6 +3771,8 @@ namespace BelsaNor
                 {
                     WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                 }
+                label1.Invoke(new Action(() => { label1.Text = "Extraction stopped due to an error."; }));
+                button1.Invoke(new Action(() => { button1.Text = "Done"; }));
             }
         }
     }

@@ -156,7 +156,7 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty p1 = v.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_BCC_W];
                                     if (p1 != null)
                                     {
-                                        string email = System.Text.Encoding.Default.GetString(p1.Data, 0, p1.Data.Length).Replace("\0", "");
+                                        string email = System.Text.Encoding.Unicode.GetString(p1.Data, 0, p1.Data.Length).Replace("\0", "");
                                         add_address_to_list(email, "Bcc");
                                     }
                                 }
@@ -179,7 +179,7 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty p2 = v.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_CC_W];
                                     if (p2 != null)
                                     {
-                                        String email = System.Text.Encoding.Default.GetString(p2.Data, 0, p2.Data.Length).Replace("\0", "");
+                                        String email = System.Text.Encoding.Unicode.GetString(p2.Data, 0, p2.Data.Length).Replace("\0", "");
                                         add_address_to_list(email, "Cc");
                                     }
                                 }
@@ -202,7 +202,7 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty p3 = v.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_TO_W];
                                     if (p3 != null)
                                     {
-                                        string email = System.Text.Encoding.Default.GetString(p3.Data, 0, p3.Data.Length).Replace("\0", "");
+                                        string email = System.Text.Encoding.Unicode.GetString(p3.Data, 0, p3.Data.Length).Replace("\0", "");
                                         add_address_to_list(email, "To");
                                     }
                                     Aspose.Email.Mapi.MapiProperty p4 = v.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS];
@@ -214,7 +214,7 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty p5 = v.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
                                     if (p5 != null)
                                     {
-                                        string email = System.Text.Encoding.Default.GetString(p5.Data, 0, p5.Data.Length).Replace("\0", "");
+                                        string email = System.Text.Encoding.Unicode.GetString(p5.Data, 0, p5.Data.Length).Replace("\0", "");
                                         add_address_to_list(email, "To");
                                     }
                                 }
@@ -223,19 +223,19 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty p6 = v.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
                                     if (p6 != null)
                                     {
-                                        string email = System.Text.Encoding.Default.GetString(p6.Data, 0, p6.Data.Length).Replace("\0", "");
+                                        string email = System.Text.Encoding.Unicode.GetString(p6.Data, 0, p6.Data.Length).Replace("\0", "");
                                         add_address_to_list(email, "From");
                                     }
                                     Aspose.Email.Mapi.MapiProperty p7 = v.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
                                     if (p7 != null)
                                     {
-                                        string email = System.Text.Encoding.Default.GetString(p7.Data, 0, p7.Data.Length).Replace("\0", "");
+                                        string email = System.Text.Encoding.Unicode.GetString(p7.Data, 0, p7.Data.Length).Replace("\0", "");
                                         add_address_to_list(email, "From");
                                     }
                                     Aspose.Email.Mapi.MapiProperty p8 = v.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
                                     if (p8 != null)
                                     {
-                                        string email = System.Text.Encoding.Default.GetString(p8.Data, 0, p8.Data.Length).Replace("\0", "");
+                                        string email = System.Text.Encoding.Unicode.GetString(p8.Data, 0, p8.Data.Length).Replace("\0", "");
                                         add_address_to_list(email, "From");
                                     }
                                 }
@@ -1913,6 +1913,8 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                label1.Invoke(new Action(() => { label1.Text = "Extraction stopped due to an error."; }));
+                button1.Invoke(new Action(() => { button1.Text = "Done"; }));
             }
         }
     }
