@@ -407,8 +407,9 @@ namespace BelsaNor
                                                             FunToSaveAttachmentUnique(dir + "\\" + strFileName, "MSG", att);
                                                         }
                                                     }
-                                                    catch (Exception)
+                                                    catch (Exception ex)
                                                     {
+                                                        WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                     }
                                                 }
                                             }
@@ -645,8 +646,9 @@ namespace BelsaNor
                                                             FunToSaveAttachmentUnique(dir + "\\" + strFileName, "MSG", att);
                                                         }
                                                     }
-                                                    catch (Exception)
+                                                    catch (Exception ex)
                                                     {
+                                                        WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                     }
                                                 }
                                             }
