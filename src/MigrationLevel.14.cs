@@ -128,8 +128,9 @@ public partial class MigrationLevel : Form
 													FunToSaveAttachmentUnique(outDir + "\\" + fileName, "MSG", attachment);
 												}
 											}
-											catch (Exception)
+											catch (Exception ex)
 											{
+												WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
 											}
 										}
 									}
@@ -343,8 +344,9 @@ public partial class MigrationLevel : Form
 													FunToSaveAttachmentUnique(outDir + "\\" + fileName, "MSG", attachment);
 												}
 											}
-											catch (Exception)
+											catch (Exception ex)
 											{
+												WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
 											}
 										}
 									}
@@ -570,8 +572,9 @@ public partial class MigrationLevel : Form
 													FunToSaveAttachmentUnique(outDir + "\\" + fileName, "MSG", attachment);
 												}
 											}
-											catch (Exception)
+											catch (Exception ex)
 											{
+												WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
 											}
 										}
 									}
