@@ -101,6 +101,7 @@ namespace BelsaNor
                     
                     foreach (string msgFile in idSet.files)
                     {
+                        Aspose.Email.Mapi.MapiMessage loadedMsg = null;
                         try
                         {
                             if (m_bool == true)
@@ -139,7 +140,8 @@ namespace BelsaNor
                                 logFilePath = "\\\\?\\" + logFilePath;
                             }
                             
-                            Aspose.Email.Mapi.MapiAttachmentCollection msgAttachments = Aspose.Email.Mapi.MapiMessage.Load(logFilePath, opts).Attachments;
+                            loadedMsg = Aspose.Email.Mapi.MapiMessage.Load(logFilePath, opts);
+                            Aspose.Email.Mapi.MapiAttachmentCollection msgAttachments = loadedMsg.Attachments;
                             if (msgAttachments.Count != 0)
                             {
                                 foreach (Aspose.Email.Mapi.MapiAttachment msgAttachment in msgAttachments)
@@ -176,8 +178,9 @@ namespace BelsaNor
                                                             FunToSaveAttachmentUnique(dirname + "\\" + strNew, "MSG", msgAttachment);
                                                         }
                                                     }
-                                                    catch (Exception)
+                                                    catch (Exception ex1)
                                                     {
+                                                        WriteLog(DateTime.Now.ToString() + "___" + ex1.Message + "\n" + ex1.StackTrace + "\n______________________________________\n\n\n");
                                                     }
                                                 }
                                             }
@@ -246,6 +249,13 @@ namespace BelsaNor
                         catch (Exception ex1)
                         {
                             WriteLog(DateTime.Now.ToString() + "___" + ex1.Message + "\n" + ex1.StackTrace + "\n______________________________________\n\n\n");
+                        }
+                        finally
+                        {
+                            if (loadedMsg != null)
+                            {
+                                loadedMsg.Dispose();
+                            }
                         }
                         j++;
                     }
