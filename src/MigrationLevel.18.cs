@@ -96,7 +96,8 @@ namespace BelsaNor
                                     filelocation = @"\\?\" + filelocation;
                                 }
 
-                                MapiMessage mpMsg = MapiMessage.Load(filelocation, loadOptions);
+                                using (MapiMessage mpMsg = MapiMessage.Load(filelocation, loadOptions))
+                                {
                                 string strMsgCls = mpMsg.MessageClass;
                                 if (strMsgCls.Equals("IPM.Note") || strMsgCls.Equals("IPM.NOTE") || strMsgCls.Equals("IPM.Post"))
                                 {
@@ -328,6 +329,7 @@ namespace BelsaNor
                                     MapiMessage msg = mpMsg;
                                     GetEmailFromMapimessage(msg);
                                 }
+                                }
                             }
                             catch (Exception err)
                             {
@@ -400,7 +402,8 @@ namespace BelsaNor
                 {
                     if (item == "")
                     {
-                        outputpath = "\\";
+                        if (outputpath == "" || outputpath == "\\")
+                            outputpath = "\\";
                     }
                     else if (outputpath == "")
                     {
@@ -434,7 +437,8 @@ namespace BelsaNor
                     {
                         if (item == "")
                         {
-                            outputpath = "\\";
+                            if (outputpath == "" || outputpath == "\\")
+                                outputpath = "\\";
                         }
                         else if (outputpath == "")
                         {
