@@ -548,7 +548,7 @@ namespace BelsaNor
                         res = false;
                     }
                 }
-                else if (sLineL2.Contains("--"))
+                else if (sLineL2 != null && sLineL2.Contains("--"))
                 {
                     if (sLineL1 == "")
                     {
@@ -571,7 +571,7 @@ namespace BelsaNor
                         res = false;
                     }
                 }
-                else if (sLineL3.Contains("--"))
+                else if (sLineL3 != null && sLineL3.Contains("--"))
                 {
                     if (sLineL1 == "")
                     {
@@ -917,13 +917,17 @@ namespace BelsaNor
                 string temp = "";
                 foreach (var item in str)
                 {
-                    // An empty segment resets the result to a single backslash. A main path such
+                    // An empty segment at the start sets the result to a single backslash, and an
+                    // empty segment later on is skipped. A main path such
                     // as "\\srv\share" splits into "", "", "srv", "share", and the two resets
                     // followed by the joins rebuild "\\srv\share" with its leading double
                     // backslash intact.
                     if (item == "")
                     {
-                        temp = "\\";
+                        if (temp == "" || temp == "\\")
+                        {
+                            temp = "\\";
+                        }
                     }
                     else
                     {
