@@ -50,7 +50,7 @@ public partial class MigrationLevel : System.Windows.Forms.Form
                 var bcc_ = msg_.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
                 if (bcc_ != null)
                 {
-                    string bb_ = System.Text.Encoding.Default.GetString(bcc_.Data, 0, bcc_.Data.Length).Replace("\0", "");
+                    string bb_ = System.Text.Encoding.Unicode.GetString(bcc_.Data, 0, bcc_.Data.Length).Replace("\0", "");
                     if (bb_ != null)
                     {
                         if (!li.Contains(bb_))
@@ -103,7 +103,7 @@ public partial class MigrationLevel : System.Windows.Forms.Form
                     var cc_ = msg_.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
                     if (cc_ != null)
                     {
-                        string cc__ = System.Text.Encoding.Default.GetString(cc_.Data, 0, cc_.Data.Length).Replace("\0", "");
+                        string cc__ = System.Text.Encoding.Unicode.GetString(cc_.Data, 0, cc_.Data.Length).Replace("\0", "");
                         if (cc__ != null)
                         {
                             if (!li.Contains(cc__))
@@ -160,7 +160,7 @@ public partial class MigrationLevel : System.Windows.Forms.Form
                     var dt = msg_.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
                     if (dt != null)
                     {
-                        string dt_ = System.Text.Encoding.Default.GetString(dt.Data, 0, dt.Data.Length).Replace("\0", "");
+                        string dt_ = System.Text.Encoding.Unicode.GetString(dt.Data, 0, dt.Data.Length).Replace("\0", "");
                         if (dt_ != null)
                         {
                             if (!li.Contains(dt_))
@@ -188,7 +188,7 @@ public partial class MigrationLevel : System.Windows.Forms.Form
                             var rb = msg_.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
                             if (rb != null)
                             {
-                                string rb_ = System.Text.Encoding.Default.GetString(rb.Data, 0, rb.Data.Length).Replace("\0", "");
+                                string rb_ = System.Text.Encoding.Unicode.GetString(rb.Data, 0, rb.Data.Length).Replace("\0", "");
                                 if (rb_ != null)
                                 {
                                     if (!li.Contains(rb_))
@@ -220,7 +220,7 @@ public partial class MigrationLevel : System.Windows.Forms.Form
                 var msquar_ = msg_.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
                 if (msquar_ != null)
                 {
-                    string msquar__ = System.Text.Encoding.Default.GetString(msquar_.Data, 0, msquar_.Data.Length).Replace("\0", "");
+                    string msquar__ = System.Text.Encoding.Unicode.GetString(msquar_.Data, 0, msquar_.Data.Length).Replace("\0", "");
                     if (msquar__ != null)
                     {
                         if (!li.Contains(msquar__))
@@ -233,7 +233,7 @@ public partial class MigrationLevel : System.Windows.Forms.Form
                 var pr_ = msg_.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
                 if (pr_ != null)
                 {
-                    string pr__ = System.Text.Encoding.Default.GetString(pr_.Data, 0, pr_.Data.Length).Replace("\0", "");
+                    string pr__ = System.Text.Encoding.Unicode.GetString(pr_.Data, 0, pr_.Data.Length).Replace("\0", "");
                     if (pr__ != null)
                     {
                         if (!li.Contains(pr__))
@@ -246,7 +246,7 @@ public partial class MigrationLevel : System.Windows.Forms.Form
                 var as_ = msg_.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
                 if (as_ != null)
                 {
-                    string as__ = System.Text.Encoding.Default.GetString(as_.Data, 0, as_.Data.Length).Replace("\0", "");
+                    string as__ = System.Text.Encoding.Unicode.GetString(as_.Data, 0, as_.Data.Length).Replace("\0", "");
                     if (as__ != null)
                     {
                         if (!li.Contains(as__))
