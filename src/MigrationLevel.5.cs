@@ -729,13 +729,14 @@ namespace BelsaNor
                                             #endregion
 
                                             // isAsserted is true whenever the entry was non-null,
-                                            // so the outcome rests on the two type flags. Worked
+                                            // so the outcome rests on the two type flags and an
+                                            // SMTP entry test. Worked
                                             // case: a member whose user type is
                                             // olExchangeRemoteUserAddressEntry sets Olnewusr and
                                             // its SMTPAddress is passed on; a member matching
-                                            // neither comparison adds nothing, and SMTPAddress is
+                                            // none of these tests adds nothing, and SMTPAddress is
                                             // not tried for it.
-                                            if (isAsserted && (Olnewusr || OlLocalUsr || OlLocalUsr))
+                                            if (isAsserted && (Olnewusr || OlLocalUsr || exitem.AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
                                             {
                                                 // Only SMTPAddress is used for members, never
                                                 // Address or Name, and only null is filtered out.
@@ -916,10 +917,10 @@ namespace BelsaNor
                                             }
                                             #endregion
 
-                                            // A recipient passes when either comparison matched;
-                                            // one that matched neither adds nothing, with no
+                                            // A recipient passes when either comparison matched or
+                                            // its entry is an SMTP entry; any other adds nothing, with no
                                             // SMTPAddress fallback.
-                                            if (isAsserted && (Olnewusr || OlLocalUsr || OlLocalUsr))
+                                            if (isAsserted && (Olnewusr || OlLocalUsr || recipient1.AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
                                             {
                                                 var sendd = recipient1.SMTPAddress;
                                                 if (sendd != null)
@@ -1572,10 +1573,10 @@ namespace BelsaNor
                                             }
                                             #endregion
 
-                                            // Either comparison having matched lets the SMTP
-                                            // address through; otherwise nothing is added for this
-                                            // recipient.
-                                            if (isAsserted && (Olnewusr || OlLocalUsr || OlLocalUsr))
+                                            // Either comparison having matched, or an SMTP entry,
+                                            // lets the SMTP address through; otherwise nothing is
+                                            // added for this recipient.
+                                            if (isAsserted && (Olnewusr || OlLocalUsr || recipient1.AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
                                             {
                                                 var sendd = recipient1.SMTPAddress;
                                                 if (sendd != null)
