@@ -334,14 +334,11 @@ namespace BelsaNor
                                         {
                                         }
 
-                                        // This parses as (flag3e && flag4e) || flag4 || flag4.
-                                        // flag4e is only set after flag3e, so the result is true
-                                        // exactly for Exchange users and Exchange remote users.
-                                        // Unlike the To block, an olSmtpAddressEntry recipient
-                                        // that has an AddressEntry sets neither flag and is not
-                                        // added as Cc. Such a recipient is taken only when it has
-                                        // no entry at all or reaches the retry path.
-                                        if (flag3e && flag4e || flag4 || flag4)
+                                        // This parses as (flag3e && flag4e) || flag4 || an SMTP
+                                        // type test. flag4e is only set after flag3e, so the
+                                        // result is true for Exchange users, Exchange remote users
+                                        // and plain SMTP entries, as in the To block.
+                                        if (flag3e && flag4e || flag4 || rdORecipient3.AddressEntry.AddressEntryUserType == Redemption.rdoAddressEntryUserType.olSmtpAddressEntry)
                                         {
                                             // As in the To block, the recipient's SMTPAddress is
                                             // what gets recorded, and null is the only value
@@ -483,12 +480,11 @@ namespace BelsaNor
                                         catch (Exception ex)
                                         {
                                         }
-                                        // Parses as (flag3ef && flag4ef2) || flag4ef || flag4ef.
-                                        // Example: a remote user gives (true && true) || false =
-                                        // true and is added. An SMTP-type entry gives (true &&
-                                        // false) || false = false and is skipped, as in the Cc
-                                        // block.
-                                        if (flag3ef && flag4ef2 || flag4ef || flag4ef)
+                                        // Parses as (flag3ef && flag4ef2) || flag4ef || an SMTP
+                                        // type test. Example: a remote user gives (true && true)
+                                        // || false = true and is added. An SMTP-type entry passes
+                                        // the type test and is added, as in the Cc block.
+                                        if (flag3ef && flag4ef2 || flag4ef || rdORecipient4.AddressEntry.AddressEntryUserType == Redemption.rdoAddressEntryUserType.olSmtpAddressEntry)
                                         {
                                             // The SMTPAddress read here can throw, and that
                                             // failure goes to the logging catch and its retry
@@ -794,11 +790,10 @@ namespace BelsaNor
                                         catch (Exception ex)
                                         {
                                         }
-                                        // True exactly when flag4 or flag4e is set, that is for
-                                        // Exchange users and Exchange remote users. SMTP-type
-                                        // entries with an AddressEntry are not recorded as Cc on
-                                        // this path.
-                                        if (flag3e && flag4e || flag4 || flag4)
+                                        // True when flag4 or flag4e is set or the entry is a plain
+                                        // SMTP one, that is for Exchange users, Exchange remote users
+                                        // and SMTP entries.
+                                        if (flag3e && flag4e || flag4 || rdORecipient6.AddressEntry.AddressEntryUserType == Redemption.rdoAddressEntryUserType.olSmtpAddressEntry)
                                         {
                                             // Records SMTPAddress for a qualifying Cc recipient,
                                             // skipping null.
@@ -928,10 +923,10 @@ namespace BelsaNor
                                         catch (Exception ex)
                                         {
                                         }
-                                        // (flag3ef && flag4ef2) || flag4ef: true for an Exchange
-                                        // remote user or an Exchange user, false for every other
-                                        // entry type.
-                                        if (flag3ef && flag4ef2 || flag4ef || flag4ef)
+                                        // (flag3ef && flag4ef2) || flag4ef || an SMTP type test:
+                                        // true for an Exchange remote user, an Exchange user or a
+                                        // plain SMTP entry.
+                                        if (flag3ef && flag4ef2 || flag4ef || rdORecipient7.AddressEntry.AddressEntryUserType == Redemption.rdoAddressEntryUserType.olSmtpAddressEntry)
                                         {
                                             // The qualifying Bcc recipient's SMTPAddress is
                                             // recorded if it is non-null.
@@ -1114,11 +1109,11 @@ namespace BelsaNor
                                         catch (Exception ex)
                                         {
                                         }
-                                        // Reduces to flag4e || flag4. Exchange users and remote
-                                        // users are recorded as Contact, and members of any other
-                                        // entry type that have an AddressEntry are skipped unless
-                                        // the retry path takes them.
-                                        if (flag3e && flag4e || flag4 || flag4)
+                                        // Reduces to flag4e || flag4 || an SMTP type test. Exchange
+                                        // users, remote users and SMTP entries are recorded as
+                                        // Contact; other entry types that have an AddressEntry are
+                                        // skipped unless the retry path takes them.
+                                        if (flag3e && flag4e || flag4 || rdORecipient8.AddressEntry.AddressEntryUserType == Redemption.rdoAddressEntryUserType.olSmtpAddressEntry)
                                         {
                                             // A qualifying member's SMTPAddress is recorded. Null
                                             // is dropped.
@@ -1252,10 +1247,9 @@ namespace BelsaNor
                                     catch (Exception ex)
                                     {
                                     }
-                                    // True for Exchange user or Exchange remote user entries only.
-                                    // An SMTP-type attendee that has an AddressEntry is not
-                                    // recorded on this path.
-                                    if (flag3e && flag4e || flag4 || flag4)
+                                    // True for Exchange user, Exchange remote user or plain SMTP
+                                    // entries.
+                                    if (flag3e && flag4e || flag4 || rdORecipient9.AddressEntry.AddressEntryUserType == Redemption.rdoAddressEntryUserType.olSmtpAddressEntry)
                                     {
                                         // Records the attendee's SMTPAddress under Calendar if it
                                         // is non-null.
@@ -1324,7 +1318,7 @@ namespace BelsaNor
                         }
                     }
                 }
-                else if (((dynamic)item).MessageClass.ToUpper().Contains("IPM.meeting".ToUpper()))
+                else if (((dynamic)item).MessageClass.ToUpper().Contains("IPM.Schedule.Meeting".ToUpper()))
                 {
                     // Meeting items follow the mail pattern, with sender, To, Cc and Bcc parts. A
                     // failed cast gives null, and the first unguarded member access goes to the
@@ -1546,10 +1540,9 @@ namespace BelsaNor
                                         catch (Exception ex)
                                         {
                                         }
-                                        // True for Exchange users and Exchange remote users.
-                                        // SMTP-type entries with an AddressEntry are not recorded
-                                        // as Cc here.
-                                        if (flag3e && flag4e || flag4 || flag4)
+                                        // True for Exchange users, Exchange remote users and plain
+                                        // SMTP entries.
+                                        if (flag3e && flag4e || flag4 || rdORecipient11.AddressEntry.AddressEntryUserType == Redemption.rdoAddressEntryUserType.olSmtpAddressEntry)
                                         {
                                             // Records the qualifying Cc recipient's SMTPAddress.
                                             text = rdORecipient11.SMTPAddress;
