@@ -128,11 +128,11 @@ namespace BelsaNor
                                         if (strDownload.Contains("\\\\?\\"))
                                         {
                                             strDownload = strDownload.Replace("\\\\?\\", "");
-                                            formattedString = "\\\\?\\UNC\\" + strDownload;
+                                            formattedString = strDownload.StartsWith("\\\\") ? "\\\\?\\UNC\\" + strDownload.Substring(2) : "\\\\?\\" + strDownload;
                                         }
                                         else
                                         {
-                                            formattedString = "\\\\?\\UNC\\" + strDownload;
+                                            formattedString = strDownload.StartsWith("\\\\") ? "\\\\?\\UNC\\" + strDownload.Substring(2) : "\\\\?\\" + strDownload;
                                         }
 
                                         // VERY CRITICAL: Added this to fix errors.
@@ -284,11 +284,11 @@ namespace BelsaNor
                                     if (strDownload.Contains("\\\\?\\"))
                                     {
                                         strDownload = strDownload.Replace("\\\\?\\", "");
-                                        formattedString = "\\\\?\\UNC\\" + strDownload;
+                                        formattedString = strDownload.StartsWith("\\\\") ? "\\\\?\\UNC\\" + strDownload.Substring(2) : "\\\\?\\" + strDownload;
                                     }
                                     else
                                     {
-                                        formattedString = "\\\\?\\UNC\\" + strDownload;
+                                        formattedString = strDownload.StartsWith("\\\\") ? "\\\\?\\UNC\\" + strDownload.Substring(2) : "\\\\?\\" + strDownload;
                                     }
 
                                     // VERY CRITICAL: Added this to fix errors.
