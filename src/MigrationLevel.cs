@@ -132,11 +132,11 @@ namespace BelsaNor
 										if (targetPath.Contains("\\\\?\\"))
 										{
 											targetPath = targetPath.Replace("\\\\?\\", "");
-											uncPath = "\\\\?\\UNC\\" + targetPath;
+											uncPath = targetPath.StartsWith("\\\\") ? "\\\\?\\UNC\\" + targetPath.Substring(2) : "\\\\?\\" + targetPath;
 										}
 										else
 										{
-											uncPath = "\\\\?\\UNC\\" + targetPath;
+											uncPath = targetPath.StartsWith("\\\\") ? "\\\\?\\UNC\\" + targetPath.Substring(2) : "\\\\?\\" + targetPath;
 										}
 										char[] invalidPathChars = Path.GetInvalidPathChars();
 										foreach (char c3 in invalidPathChars)
@@ -212,11 +212,11 @@ namespace BelsaNor
 									if (targetPath.Contains("\\\\?\\"))
 									{
 										targetPath = targetPath.Replace("\\\\?\\", "");
-										uncPath = "\\\\?\\UNC\\" + targetPath;
+										uncPath = targetPath.StartsWith("\\\\") ? "\\\\?\\UNC\\" + targetPath.Substring(2) : "\\\\?\\" + targetPath;
 									}
 									else
 									{
-										uncPath = "\\\\?\\UNC\\" + targetPath;
+										uncPath = targetPath.StartsWith("\\\\") ? "\\\\?\\UNC\\" + targetPath.Substring(2) : "\\\\?\\" + targetPath;
 									}
 									char[] invalidPathChars = Path.GetInvalidPathChars();
 									foreach (char c5 in invalidPathChars)
@@ -288,6 +288,8 @@ namespace BelsaNor
 							{
 								label1.Text = "Extracting item No.- " + i + " of " + iTotal;
 							});
+							try
+							{
 							MessageInfo messageInfo = collection[i];
 							string messageClass = messageInfo.MessageClass;
 							if (messageClass.Equals("IPM.Note") || messageClass.Equals("IPM.NOTE") || messageClass.Equals("IPM.Post"))
@@ -480,6 +482,11 @@ namespace BelsaNor
 								MapiMessage mapimessage = m_PS.ExtractMessage(messageInfo);
 								GetEmailFromMapimessage(mapimessage);
 							}
+							}
+							catch (Exception exItem)
+							{
+								WriteLog(DateTime.Now.ToString() + "___" + exItem.Message + "\n" + exItem.StackTrace + "\n______________________________________\n\n\n");
+							}
 						}
 						batchIndex++;
 					}
@@ -540,12 +547,12 @@ namespace BelsaNor
 					longExtension = GetExtension(strPath);
 					if (longDirectoryName.Length > 256)
 					{
-						strPath = ((!strPath.Contains(":")) ? ("\\\\?\\UNC\\" + strPath) : ("\\\\?\\" + strPath));
+						strPath = ((!strPath.Contains(":")) ? ("\\\\?\\UNC\\" + strPath.TrimStart('\\')) : ("\\\\?\\" + strPath));
 					}
 					else if (longDirectoryName.Length > 230)
 					{
 						string shortFolder = "";
-						shortFolder = ((!longDirectoryName.Contains(":")) ? ("\\\\?\\UNC\\" + longDirectoryName + "\\FolderToSaveLongLengthAttachmentName") : ("\\\\?\\" + longDirectoryName + "\\FolderToSaveLongLengthAttachmentName"));
+						shortFolder = ((!longDirectoryName.Contains(":")) ? ("\\\\?\\UNC\\" + longDirectoryName.TrimStart('\\') + "\\FolderToSaveLongLengthAttachmentName") : ("\\\\?\\" + longDirectoryName + "\\FolderToSaveLongLengthAttachmentName"));
 						if (!Directory.Exists(shortFolder))
 						{
 							Directory.CreateDirectory(shortFolder);
