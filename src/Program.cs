@@ -22,7 +22,10 @@ namespace BelsaNor
                 string appGuid = ((System.Runtime.InteropServices.GuidAttribute)System.Reflection.Assembly.GetEntryAssembly().GetCustomAttributes(typeof(System.Runtime.InteropServices.GuidAttribute), false).GetValue(0)).Value.ToString();
                 using (System.Threading.Mutex mutex = new System.Threading.Mutex(false, "Global\\" + appGuid))
                 {
-                    mutex.WaitOne(0, false);
+                    if (!mutex.WaitOne(0, false))
+                    {
+                        return;
+                    }
                     try
                     {
                         byte[] bytelicenseText = System.Text.Encoding.UTF8.GetBytes(strLicense);
@@ -43,6 +46,7 @@ namespace BelsaNor
                     }
 
                     CForLaunchUp objCForLaunchUp = new CForLaunchUp();
+                    mutex.ReleaseMutex();
                 }
             }
             catch (Exception ex)
