@@ -177,7 +177,10 @@ namespace BelsaNor.Tests
         [Test]
         public void ExtractEmailAddressesListsEachAddressOnceInTheOutlookCsv()
         {
-            Run("Email", EmlFolder(), ml =>
+            TreeNode root = EmlFolder();
+            // The To line's UTF-16 copy (PR_DISPLAY_TO_W) gives the same address as the recipient, not a garbled one.
+            File.WriteAllText(Path.Combine(dir, "Mail", "mail3.eml"), Eml("bob@example.com", "\u0142ukasz@example.com", "", "Fourth"));
+            Run("Email", root, ml =>
             {
                 ml.m_BoolFrom = ml.m_BoolTo = ml.m_BoolCC = ml.m_BoolBCC = true;
                 ml.m_SaveFormat = "outlook";
@@ -190,7 +193,7 @@ namespace BelsaNor.Tests
             Assert.That(lines.Skip(1).Select(l => l.ToLowerInvariant()), Is.EquivalentTo(new[]
             {
                 "\"ann@example.com\",\"from\"", "\"bob@example.com\",\"from\"", "\"erin@example.com\",\"from\"",
-                "\"carol@example.com\",\"to\"", "\"dan@example.com\",\"cc\"",
+                "\"carol@example.com\",\"to\"", "\"\u0142ukasz@example.com\",\"to\"", "\"dan@example.com\",\"cc\"",
             }), Log);
         }
 

@@ -45,9 +45,9 @@ namespace BelsaNor.Tests
             return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
         }
 
-        static MapiMessage Mail(string subject)
+        static MapiMessage Mail(string subject, string to = "Bob <bob@example.com>")
         {
-            string eml = "From: Ann Sender <ann@example.com>\r\nTo: Bob <bob@example.com>\r\nSubject: " + subject +
+            string eml = "From: Ann Sender <ann@example.com>\r\nTo: " + to + "\r\nSubject: " + subject +
                 "\r\nDate: Tue, 01 Dec 2026 10:00:00 +0000\r\nMIME-Version: 1.0\r\nContent-Type: text/plain; charset=utf-8\r\n\r\nBody of " + subject + "\r\n";
             return MapiMessage.FromMailMessage(MailMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(eml)), new EmlLoadOptions()));
         }
@@ -72,7 +72,7 @@ namespace BelsaNor.Tests
                 pst.Store.ChangeDisplayName("Mailbox");
                 FolderInfo inbox = pst.RootFolder.AddSubFolder("Inbox", "IPF.Note");
                 inbox.AddMessage(Mail("First mail"));
-                inbox.AddMessage(Mail("Second mail"));
+                inbox.AddMessage(Mail("Second mail", "Bob <bob@example.com>, Carol <carol@example.com>"));
                 inbox.AddSubFolder("Projects", "IPF.Note").AddMessage(Mail("Nested mail"));
                 pst.RootFolder.AddSubFolder("Contacts", "IPF.Contact").AddMessage(Item(new Contact(Ann, "Carl Contact", false, false) { GivenName = "Carl", SurName = "Contact" }.Save));
                 FolderInfo calendar = pst.RootFolder.AddSubFolder("Calendar", "IPF.Appointment");
@@ -140,6 +140,16 @@ namespace BelsaNor.Tests
                     form.NodeDualclick();
                     CollectionAssert.AreEqual(new[] { e[1] }, Cells(grid, 2), e[0]);
                 }
+
+                // The To filter keeps a mail when any one of its To recipients matches.
+                treebases.SetValue(form, new TreeViewEventArgs(mailbox.Nodes[0]));
+                form.NodeDualclick();
+                ClassForValueStore.boolviewFilterTo = true;
+                ClassForValueStore.strviewFilterTo = "carol";
+                MainFormCustom.m_NS.Logon("Work");
+                form.FunToFilterMailItemOutlook();
+                ClassForValueStore.boolviewFilterTo = false;
+                CollectionAssert.AreEqual(new[] { "Second mail" }, Cells(grid, 3));
                 form.Close();
             }
         }
