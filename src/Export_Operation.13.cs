@@ -14,7 +14,6 @@ using Aspose.Email.Mapi;
 using Aspose.Email.Storage.Mbox;
 using System.Security.Cryptography;
 using Aspose.Email.Storage.Pst;
-using Document = Aspose.Words.Document;
 
 namespace BelsaNor
 {

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using System.Diagnostics.Eventing;
 using System.Diagnostics.PerformanceData;
 using System.Diagnostics;
-using prmEML = System.Environment;
 using System.Security.Cryptography;
 using Aspose.Email;
 using Aspose.Email.Mapi;

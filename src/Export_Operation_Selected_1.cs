@@ -10,7 +10,6 @@ using System.Resources;
 using System.Runtime;
 using System.Reflection;
 using System.Xml.Serialization;
-using Office = System.Reflection.Missing;
 using System.Diagnostics;
 using System.Windows.Forms;
 using System.Threading.Tasks;

@@ -17,7 +17,6 @@ using System.Windows.Forms;
 using Aspose.Cells;
 using Aspose.Email.Mapi;
 using Aspose.Email;
-using resources = BelsaNor.MainFormCustom;
 using System.Runtime.CompilerServices;
 using System.ComponentModel;
 using Aspose.Words;

@@ -9,8 +9,6 @@ using System.Security.Cryptography;
 using Aspose.Email.Storage.Pst;
 using Aspose.Email.Storage.Olm;
 using System.Security.Cryptography.X509Certificates;
-using PstStorage = Aspose.Email.Storage.Pst.PersonalStorage;
-using OlmStorage = Aspose.Email.Storage.Olm.OlmStorage;
 
 namespace BelsaNor
 {
@@ -116,7 +114,7 @@ namespace BelsaNor
                     {
                         try
                         {
-                            m_PS = PstStorage.FromFile(m_ViewFile, false);
+                            m_PS = PersonalStorage.FromFile(m_ViewFile, false);
                             FolderInfo folder = null;
                             m_PS.TryToGetFolderById(m_ViewFolder, out folder);
                             if (folder.ContentCount > 0)
@@ -381,7 +379,7 @@ namespace BelsaNor
                     {
                         try
                         {
-                            m_PS = PstStorage.FromFile(m_ViewFile, false);
+                            m_PS = PersonalStorage.FromFile(m_ViewFile, false);
                             FolderInfo folder = null;
                             m_PS.TryToGetFolderById(m_ViewFolder, out folder);
                             int count = folder.ContentCount;

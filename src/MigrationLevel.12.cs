@@ -15,7 +15,6 @@ using System.Net.NetworkInformation;
 using System.Linq.Expressions;
 using System.Linq;
 using Aspose.Cells;
-using ms = System.Windows.Forms;
 using System.Security.AccessControl;
 using Aspose.Email;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement;
