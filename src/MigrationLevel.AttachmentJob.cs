@@ -13,7 +13,7 @@ namespace BelsaNor
 
     public partial class MigrationLevel : Form
     {
-        public void Extract2()
+        public void ExtractAttachment()
         {
             try
             {
@@ -26,9 +26,9 @@ namespace BelsaNor
                         break;
                     }
                     FolderIdGetSet rootInfo = (FolderIdGetSet)root.Tag;
-                    if (!Extract2IsLimited() && (rootInfo.Type.Equals("Outlook") || rootInfo.Type.Equals("OST/PST")) && !CForLaunchUp.m_UsedFiles.Contains(rootInfo.RootID))
+                    if (!ExtractAttachmentIsLimited() && (rootInfo.Type.Equals("Outlook") || rootInfo.Type.Equals("OST/PST")) && !CForLaunchUp.m_UsedFiles.Contains(rootInfo.RootID))
                     {
-                        Extract2RegisterUsedFile(rootInfo.RootID);
+                        ExtractAttachmentRegisterUsedFile(rootInfo.RootID);
                     }
 
                     List<TreeNode> nodes = new List<TreeNode>();
@@ -64,15 +64,15 @@ namespace BelsaNor
                         FolderIdGetSet objGS = (FolderIdGetSet)tr.Tag;
                         if (tr.StateImageIndex == 1)
                         {
-                            Extract2CheckedNode(tr, objGS);
+                            ExtractAttachmentCheckedNode(tr, objGS);
                         }
                         else if (tr.Parent != null)
                         {
-                            Extract2ChildNode(tr, objGS);
+                            ExtractAttachmentChildNode(tr, objGS);
                         }
                         else
                         {
-                            Extract2MessageFolder(tr, objGS);
+                            ExtractAttachmentMessageFolder(tr, objGS);
                         }
                     }
                 }
@@ -89,11 +89,11 @@ namespace BelsaNor
             }
             catch (Exception ex)
             {
-                LogExtract2Error(ex);
+                LogExtractAttachmentError(ex);
             }
         }
 
-        private void Extract2CheckedNode(TreeNode tr, FolderIdGetSet objGS)
+        private void ExtractAttachmentCheckedNode(TreeNode tr, FolderIdGetSet objGS)
         {
             if (objGS.Type.Equals("OST/PST"))
             {
@@ -105,7 +105,7 @@ namespace BelsaNor
             }
             else if (objGS.Type == "MBOX Root Folder" || objGS.Type == "MBOX Folder")
             {
-                Extract2FromMessageFiles(tr, objGS, "*.eml", true);
+                ExtractAttachmentFromMessageFiles(tr, objGS, "*.eml", true);
             }
             else if (objGS.Type.Equals("EMLX Folder"))
             {
@@ -117,9 +117,9 @@ namespace BelsaNor
             }
             else if (objGS.Type.Equals("MBOX File"))
             {
-                if (!Extract2IsLimited() && !CForLaunchUp.m_UsedFiles.Contains(objGS.RootID))
+                if (!ExtractAttachmentIsLimited() && !CForLaunchUp.m_UsedFiles.Contains(objGS.RootID))
                 {
-                    Extract2RegisterUsedFile(objGS.RootID);
+                    ExtractAttachmentRegisterUsedFile(objGS.RootID);
                 }
                 ExportMBOXFolder(tr, objGS.Id, objGS.Path);
             }
@@ -131,11 +131,11 @@ namespace BelsaNor
             {
                 if (tr.Parent != null)
                 {
-                    Extract2FromOlmFolder(tr, objGS);
+                    ExtractAttachmentFromOlmFolder(tr, objGS);
                 }
                 foreach (TreeNode child in tr.Nodes)
                 {
-                    Extract2CheckedNode(child, (FolderIdGetSet)child.Tag);
+                    ExtractAttachmentCheckedNode(child, (FolderIdGetSet)child.Tag);
                 }
             }
             else if (objGS.Type.Equals("EML File"))
@@ -152,26 +152,26 @@ namespace BelsaNor
             }
         }
 
-        private void Extract2ChildNode(TreeNode tr, FolderIdGetSet objGS)
+        private void ExtractAttachmentChildNode(TreeNode tr, FolderIdGetSet objGS)
         {
             if (objGS.Type.Equals("OST/PST"))
             {
-                Extract2FromPstFolder(tr, objGS);
+                ExtractAttachmentFromPstFolder(tr, objGS);
             }
-            else if (Extract2MessageFolder(tr, objGS))
+            else if (ExtractAttachmentMessageFolder(tr, objGS))
             {
             }
             else if (objGS.Type.Equals("OLM"))
             {
-                Extract2FromOlmFolder(tr, objGS);
+                ExtractAttachmentFromOlmFolder(tr, objGS);
             }
             else if (objGS.Type.Equals("MBOX File"))
             {
-                Extract2FromMboxFile(tr, objGS);
+                ExtractAttachmentFromMboxFile(tr, objGS);
             }
             else if (objGS.Type.Equals("Outlook"))
             {
-                Extract2FromOutlookFolder(tr, objGS);
+                ExtractAttachmentFromOutlookFolder(tr, objGS);
             }
             else if (objGS.Type.Equals("EML File"))
             {
@@ -187,23 +187,23 @@ namespace BelsaNor
             }
         }
 
-        private bool Extract2MessageFolder(TreeNode tr, FolderIdGetSet objGS)
+        private bool ExtractAttachmentMessageFolder(TreeNode tr, FolderIdGetSet objGS)
         {
             if (objGS.Type.Equals("EMLX Folder"))
             {
-                Extract2FromMessageFiles(tr, objGS, "*.emlx", false);
+                ExtractAttachmentFromMessageFiles(tr, objGS, "*.emlx", false);
             }
             else if (objGS.Type.Equals("EML Folder"))
             {
-                Extract2FromMessageFiles(tr, objGS, "*.eml", false);
+                ExtractAttachmentFromMessageFiles(tr, objGS, "*.eml", false);
             }
             else if (objGS.Type == "MBOX Root Folder" || objGS.Type == "MBOX Folder")
             {
-                Extract2FromMessageFiles(tr, objGS, "*.eml", true);
+                ExtractAttachmentFromMessageFiles(tr, objGS, "*.eml", true);
             }
             else if (objGS.Type.Equals("MSG Folder"))
             {
-                Extract2FromMessageFiles(tr, objGS, "*.msg", false);
+                ExtractAttachmentFromMessageFiles(tr, objGS, "*.msg", false);
             }
             else
             {
@@ -212,7 +212,7 @@ namespace BelsaNor
             return true;
         }
 
-        private void Extract2FromMessageFiles(TreeNode tr, FolderIdGetSet objGS, string pattern, bool isMbox)
+        private void ExtractAttachmentFromMessageFiles(TreeNode tr, FolderIdGetSet objGS, string pattern, bool isMbox)
         {
             string target = funToMakeDirAcceptable(string.Concat(MainFormCustom.m_MainPath, "\\", tr.FullPath.Replace(":", "")));
             labelMigratingFolder.Invoke(new Action(() => labelMigratingFolder.Text = objGS.Path));
@@ -230,7 +230,7 @@ namespace BelsaNor
                     {
                         break;
                     }
-                    bool limited = Extract2IsLimited();
+                    bool limited = ExtractAttachmentIsLimited();
                     if (limited && i > 25)
                     {
                         break;
@@ -247,25 +247,25 @@ namespace BelsaNor
                     {
                         loadPath = string.Concat("\\\\?\\", loadPath);
                     }
-                    MapiAttachmentCollection attachments = MapiMessage.Load(loadPath, Extract2CreateLoadOptions(pattern)).Attachments;
-                    Extract2SaveMapiAttachments(attachments, outDir, false);
+                    MapiAttachmentCollection attachments = MapiMessage.Load(loadPath, ExtractAttachmentCreateLoadOptions(pattern)).Attachments;
+                    ExtractAttachmentSaveMapiAttachments(attachments, outDir, false);
                 }
                 catch (Exception ex)
                 {
-                    LogExtract2Error(ex);
+                    LogExtractAttachmentError(ex);
                 }
                 i++;
             }
 
-            if (!Extract2IsLimited()
-                && (isMbox ? (MainFormCustom.m_ViewType == "MBOX Folder" || MainFormCustom.m_ViewType == "MBOX Root Folder") : Extract2IsMessageFileView())
+            if (!ExtractAttachmentIsLimited()
+                && (isMbox ? (MainFormCustom.m_ViewType == "MBOX Folder" || MainFormCustom.m_ViewType == "MBOX Root Folder") : ExtractAttachmentIsMessageFileView())
                 && usedSize > 0L)
             {
-                Extract2AddUsedSize(usedSize);
+                ExtractAttachmentAddUsedSize(usedSize);
             }
         }
 
-        private static LoadOptions Extract2CreateLoadOptions(string pattern)
+        private static LoadOptions ExtractAttachmentCreateLoadOptions(string pattern)
         {
             if (pattern == "*.emlx")
             {
@@ -282,7 +282,7 @@ namespace BelsaNor
             return emlOptions;
         }
 
-        private void Extract2FromPstFolder(TreeNode tr, FolderIdGetSet objGS)
+        private void ExtractAttachmentFromPstFolder(TreeNode tr, FolderIdGetSet objGS)
         {
             try
             {
@@ -297,7 +297,7 @@ namespace BelsaNor
                 MessageInfoCollection contents = null;
                 if (folder.ContentCount > 0)
                 {
-                    if (folder.ContentCount > 25 && Extract2IsLimited())
+                    if (folder.ContentCount > 25 && ExtractAttachmentIsLimited())
                     {
                         contents = folder.GetContents(0, 25);
                     }
@@ -322,11 +322,11 @@ namespace BelsaNor
                             progressBar1.Invoke(new Action(() => progressBar1.Value = ifor));
                             label1.Invoke(new Action(() => label1.Text = string.Concat("Extracting item No.- ", ifor.ToString(), " of ", iTotal.ToString())));
                             MessageInfo messageInfo = contents[ifor];
-                            Extract2SaveMapiAttachments(m_PS.ExtractAttachments(messageInfo), outDir, true);
+                            ExtractAttachmentSaveMapiAttachments(m_PS.ExtractAttachments(messageInfo), outDir, true);
                         }
                         catch (Exception ex)
                         {
-                            LogExtract2Error(ex);
+                            LogExtractAttachmentError(ex);
                         }
                     }
                     m_PS.Dispose();
@@ -335,7 +335,7 @@ namespace BelsaNor
             }
             catch (Exception ex)
             {
-                LogExtract2Error(ex);
+                LogExtractAttachmentError(ex);
                 if (m_PS != null)
                 {
                     m_PS.Dispose();
@@ -343,7 +343,7 @@ namespace BelsaNor
             }
         }
 
-        private void Extract2FromOlmFolder(TreeNode tr, FolderIdGetSet objGS)
+        private void ExtractAttachmentFromOlmFolder(TreeNode tr, FolderIdGetSet objGS)
         {
             string strPath = funToMakeDirAcceptable(string.Concat(MainFormCustom.m_MainPath, "\\", tr.FullPath.Replace(":", "")));
             string shownPath = strPath.Replace(string.Concat(MainFormCustom.m_MainPath, "\\"), "");
@@ -364,7 +364,7 @@ namespace BelsaNor
             List<OlmMessageInfo> messages = null;
             if (folder.MessageCount > 0)
             {
-                if (folder.MessageCount > 10 && Extract2IsLimited())
+                if (folder.MessageCount > 10 && ExtractAttachmentIsLimited())
                 {
                     messages = folder.EnumerateMessages(0, 10).ToList();
                 }
@@ -392,14 +392,14 @@ namespace BelsaNor
                 AttachmentCollection attachments = message.ToMailMessage(options).Attachments;
                 foreach (Attachment attachment in attachments)
                 {
-                    if (string.IsNullOrEmpty(attachment.Name) || !Extract2IsWanted(attachment.Name))
+                    if (string.IsNullOrEmpty(attachment.Name) || !ExtractAttachmentIsWanted(attachment.Name))
                     {
                         continue;
                     }
                     string saveType = "MAILMESSAGE";
                     try
                     {
-                        string safeName = Extract2SafeFileName(attachment.Name);
+                        string safeName = ExtractAttachmentSafeFileName(attachment.Name);
                         if (attachment.ContentStream != null)
                         {
                             FunToSaveAttachmentUnique(string.Concat(outDir, "\\", safeName), saveType, attachment);
@@ -407,17 +407,17 @@ namespace BelsaNor
                     }
                     catch (Exception ex)
                     {
-                        LogExtract2Error(ex);
+                        LogExtractAttachmentError(ex);
                     }
                 }
             }
         }
 
-        private void Extract2FromMboxFile(TreeNode tr, FolderIdGetSet objGS)
+        private void ExtractAttachmentFromMboxFile(TreeNode tr, FolderIdGetSet objGS)
         {
-            if (!Extract2IsLimited() && !CForLaunchUp.m_UsedFiles.Contains(objGS.RootID))
+            if (!ExtractAttachmentIsLimited() && !CForLaunchUp.m_UsedFiles.Contains(objGS.RootID))
             {
-                Extract2RegisterUsedFile(objGS.RootID);
+                ExtractAttachmentRegisterUsedFile(objGS.RootID);
             }
             string target = funToMakeDirAcceptable(string.Concat(MainFormCustom.m_MainPath, "\\", tr.FullPath.Replace(":", "")));
             labelMigratingFolder.Invoke(new Action(() => labelMigratingFolder.Text = objGS.Path));
@@ -440,24 +440,24 @@ namespace BelsaNor
                         {
                             break;
                         }
-                        if (Extract2IsLimited() && i == 25)
+                        if (ExtractAttachmentIsLimited() && i == 25)
                         {
                             break;
                         }
                         progressBar1.Invoke(new Action(() => progressBar1.Value = i));
                         label1.Invoke(new Action(() => label1.Text = string.Concat("Extracting item No.- ", i.ToString(), " of ", iCount.ToString())));
-                        Extract2SaveMapiAttachments(MapiMessage.FromMailMessage(message).Attachments, outDir, false);
+                        ExtractAttachmentSaveMapiAttachments(MapiMessage.FromMailMessage(message).Attachments, outDir, false);
                     }
                     catch (Exception ex)
                     {
-                        LogExtract2Error(ex);
+                        LogExtractAttachmentError(ex);
                     }
                     i++;
                 }
             }
         }
 
-        private void Extract2FromOutlookFolder(TreeNode tr, FolderIdGetSet objGS)
+        private void ExtractAttachmentFromOutlookFolder(TreeNode tr, FolderIdGetSet objGS)
         {
             string target = funToMakeDirAcceptable(string.Concat(MainFormCustom.m_MainPath, "\\", tr.FullPath.Replace(":", "")));
             if (MainFormCustom.m_NS != null && MainFormCustom.m_NS.LoggedOn)
@@ -468,7 +468,7 @@ namespace BelsaNor
             Redemption.RDOFolder folder = MainFormCustom.m_NS.GetStoreFromID(objGS.StoreId, Type.Missing).GetFolderFromID(objGS.Id, Type.Missing);
             Redemption.RDOItems items = folder.Items;
             int iTotal = items.Count;
-            if (Extract2IsLimited() && iTotal > 25)
+            if (ExtractAttachmentIsLimited() && iTotal > 25)
             {
                 iTotal = 25;
             }
@@ -491,7 +491,7 @@ namespace BelsaNor
                     }
                     catch (Exception ex)
                     {
-                        LogExtract2Error(ex);
+                        LogExtractAttachmentError(ex);
                     }
                 }
             }
@@ -501,7 +501,7 @@ namespace BelsaNor
             }
         }
 
-        private void Extract2SaveMapiAttachments(MapiAttachmentCollection attachments, string outDir, bool fromPst)
+        private void ExtractAttachmentSaveMapiAttachments(MapiAttachmentCollection attachments, string outDir, bool fromPst)
         {
             if (attachments.Count == 0)
             {
@@ -510,13 +510,13 @@ namespace BelsaNor
             foreach (MapiAttachment attachment in attachments)
             {
                 string name = fromPst ? attachment.LongFileName : attachment.FileName;
-                if (string.IsNullOrEmpty(name) || !Extract2IsWanted(name))
+                if (string.IsNullOrEmpty(name) || !ExtractAttachmentIsWanted(name))
                 {
                     continue;
                 }
                 try
                 {
-                    string safeName = Extract2SafeFileName(name);
+                    string safeName = ExtractAttachmentSafeFileName(name);
                     bool hasData = fromPst ? attachment.BinaryData != null : attachment.Content != null;
                     if (hasData)
                     {
@@ -525,12 +525,12 @@ namespace BelsaNor
                 }
                 catch (Exception ex)
                 {
-                    LogExtract2Error(ex);
+                    LogExtractAttachmentError(ex);
                 }
             }
         }
 
-        private bool Extract2IsWanted(string fileName)
+        private bool ExtractAttachmentIsWanted(string fileName)
         {
             if (!ExtractAttachments.m_BoolFilter)
             {
@@ -547,7 +547,7 @@ namespace BelsaNor
             return ExtractAttachments.m_BoolInclude ? matched : !matched;
         }
 
-        private static string Extract2SafeFileName(string fileName)
+        private static string ExtractAttachmentSafeFileName(string fileName)
         {
             foreach (char invalid in Path.GetInvalidFileNameChars())
             {
@@ -556,19 +556,19 @@ namespace BelsaNor
             return fileName;
         }
 
-        private static bool Extract2IsLimited()
+        private static bool ExtractAttachmentIsLimited()
         {
             return CForLaunchUp.m_bFreeVersion || CForLaunchUp.m_bExpiredVersion;
         }
 
-        private static bool Extract2IsMessageFileView()
+        private static bool ExtractAttachmentIsMessageFileView()
         {
             string view = MainFormCustom.m_ViewType;
             return view.Equals("EML Folder") || view.Equals("MSG Folder") || view.Equals("EMLX Folder")
                 || view.Equals("EML File") || view.Equals("MSG File") || view.Equals("EMLX File");
         }
 
-        private static void Extract2OpenLicenseKeys(out RegistryKey machineKey, out RegistryKey userKey)
+        private static void ExtractAttachmentOpenLicenseKeys(out RegistryKey machineKey, out RegistryKey userKey)
         {
             machineKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\KERNEL0C5A-974A-4F4S-973H-EMLDBA90FDEVK0102", true);
             if (machineKey == null)
@@ -578,11 +578,11 @@ namespace BelsaNor
             userKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\KERNELC6BA-753A-7W6S-543H-EMLECA90FDEVK0102", true);
         }
 
-        private void Extract2RegisterUsedFile(string rootId)
+        private void ExtractAttachmentRegisterUsedFile(string rootId)
         {
             RegistryKey machineKey;
             RegistryKey userKey;
-            Extract2OpenLicenseKeys(out machineKey, out userKey);
+            ExtractAttachmentOpenLicenseKeys(out machineKey, out userKey);
             CForLaunchUp.m_UsedFiles.Add(rootId);
             string joined = "";
             foreach (string usedFile in CForLaunchUp.m_UsedFiles)
@@ -595,18 +595,18 @@ namespace BelsaNor
             userKey.SetValue("v11", joined);
         }
 
-        private void Extract2AddUsedSize(long size)
+        private void ExtractAttachmentAddUsedSize(long size)
         {
             RegistryKey machineKey;
             RegistryKey userKey;
-            Extract2OpenLicenseKeys(out machineKey, out userKey);
+            ExtractAttachmentOpenLicenseKeys(out machineKey, out userKey);
             CForLaunchUp.m_UsedSize += size;
             string encrypted = AesOperation.Encrypt(CForLaunchUp.m_UsedSize.ToString(), funToIV(), funToAESKEY());
             machineKey.SetValue("v12", encrypted);
             userKey.SetValue("v12", encrypted);
         }
 
-        private void LogExtract2Error(Exception ex)
+        private void LogExtractAttachmentError(Exception ex)
         {
             WriteLog(string.Concat(new string[] { DateTime.Now.ToString(), "___", ex.Message, "\n", ex.StackTrace, "\n______________________________________\n\n\n" }));
         }

@@ -53,7 +53,7 @@ namespace BelsaNor
                 }
                 else if (MainFormCustom.m_Choosed == "Attachment")
                 {
-                    Extract2();
+                    ExtractAttachment();
                 }
                 else if (MainFormCustom.m_Choosed == "Attachment_Selected")
                 {
@@ -247,7 +247,7 @@ namespace BelsaNor
                 MessageInfoCollection contents = null;
                 if (fI.ContentCount > 0)
                 {
-                    contents = (fI.ContentCount > 25 && Extract2IsLimited()) ? fI.GetContents(0, 25) : fI.GetContents();
+                    contents = (fI.ContentCount > 25 && ExtractAttachmentIsLimited()) ? fI.GetContents(0, 25) : fI.GetContents();
                 }
                 int iTotal = contents == null ? 0 : contents.Count;
                 string outDir = strToCreateDirectory(path, iTotal);
@@ -259,17 +259,17 @@ namespace BelsaNor
                     label1.Invoke(new Action(() => label1.Text = "Extracting item No.- " + iItem + " of " + iTotal));
                     try
                     {
-                        Extract2SaveMapiAttachments(m_PS.ExtractAttachments(contents[i]), outDir, true);
+                        ExtractAttachmentSaveMapiAttachments(m_PS.ExtractAttachments(contents[i]), outDir, true);
                     }
                     catch (Exception ex)
                     {
-                        LogExtract2Error(ex);
+                        LogExtractAttachmentError(ex);
                     }
                 }
             }
             catch (Exception ex)
             {
-                LogExtract2Error(ex);
+                LogExtractAttachmentError(ex);
             }
             if (!fI.HasSubFolders)
             {
