@@ -226,7 +226,7 @@ namespace BelsaNor.Tests
             Assert.That(Directory.GetFiles(output, "*", SearchOption.AllDirectories).Select(Path.GetFileName), Is.EquivalentTo(new[] { "Alpha report.eml", "Beta report.eml" }));
         }
 
-        // Issue 9: selected rows of an EML folder view, written as MSG files (the dialog has set m_Choosed to the format).
+        // Selected rows of an EML folder view, written as MSG files (the dialog has set m_Choosed to the format).
         [Test]
         public void SelectedEmlRowsToMsg()
         {
