@@ -39,26 +39,26 @@ namespace BelsaNor
 					registryKey.SetValue("v11", text);
 					registryKey2.SetValue("v11", text);
 				}
-				labelMigratingFolder.Invoke((Delegate)(Action)delegate
+				labelMigratingFolder.Invoke((Action)delegate
 				{
 					labelMigratingFolder.Text = "Exporting items from selected items.";
 				});
-				labelMigratingFolder.Invoke((Delegate)(Action)delegate
+				labelMigratingFolder.Invoke((Action)delegate
 				{
 					ToolTip toolTip = toolTip1;
 					Label obj = labelMigratingFolder;
 					toolTip.SetToolTip(obj, "Exporting items from selected items.");
 				});
-				progressBar1.Invoke((Delegate)(Action)delegate
+				progressBar1.Invoke((Action)delegate
 				{
 					progressBar1.Minimum = 0;
 				});
-				progressBar1.Invoke((Delegate)(Action)delegate
+				progressBar1.Invoke((Action)delegate
 				{
 					progressBar1.Value = 0;
 				});
 				iProcessing = 1;
-				progressBar1.Invoke((Delegate)(Action)delegate
+				progressBar1.Invoke((Action)delegate
 				{
 					progressBar1.Maximum = MainFormCustom.m_DGV_Selected.Count;
 				});
@@ -68,7 +68,6 @@ namespace BelsaNor
 					PersonalStorage personalStorage = null;
 					try
 					{
-						_ = MainFormCustom.m_MainPath;
 						if (!Directory.Exists(MainFormCustom.m_MainPath))
 						{
 							Directory.CreateDirectory(MainFormCustom.m_MainPath);
@@ -111,11 +110,11 @@ namespace BelsaNor
 										{
 											break;
 										}
-										progressBar1.Invoke((Delegate)(Action)delegate
+										progressBar1.Invoke((Action)delegate
 										{
 											progressBar1.Value = num;
 										});
-										label1.Invoke((Delegate)(Action)delegate
+										label1.Invoke((Action)delegate
 										{
 											label1.Text = "Exporting item No.- " + num + " of " + MainFormCustom.m_DGV_Selected.Count;
 										});
@@ -182,11 +181,11 @@ namespace BelsaNor
 									{
 										break;
 									}
-									progressBar1.Invoke((Delegate)(Action)delegate
+									progressBar1.Invoke((Action)delegate
 									{
 										progressBar1.Value = num;
 									});
-									label1.Invoke((Delegate)(Action)delegate
+									label1.Invoke((Action)delegate
 									{
 										label1.Text = "Exporting item No.- " + num + " of " + MainFormCustom.m_DGV_Selected.Count;
 									});
@@ -254,11 +253,11 @@ namespace BelsaNor
 									{
 										break;
 									}
-									progressBar1.Invoke((Delegate)(Action)delegate
+									progressBar1.Invoke((Action)delegate
 									{
 										progressBar1.Value = num;
 									});
-									label1.Invoke((Delegate)(Action)delegate
+									label1.Invoke((Action)delegate
 									{
 										label1.Text = "Exporting item No.- " + num + " of " + MainFormCustom.m_DGV_Selected.Count;
 									});
@@ -407,7 +406,6 @@ namespace BelsaNor
 				{
 					try
 					{
-						_ = MainFormCustom.m_MainPath;
 						if (!Directory.Exists(MainFormCustom.m_MainPath))
 						{
 							Directory.CreateDirectory(MainFormCustom.m_MainPath);
@@ -447,11 +445,11 @@ namespace BelsaNor
 										{
 											break;
 										}
-										progressBar1.Invoke((Delegate)(Action)delegate
+										progressBar1.Invoke((Action)delegate
 										{
 											progressBar1.Value = num2;
 										});
-										label1.Invoke((Delegate)(Action)delegate
+										label1.Invoke((Action)delegate
 										{
 											label1.Text = "Exporting item No.- " + num2 + " of " + MainFormCustom.m_DGV_Selected.Count;
 										});
@@ -518,11 +516,11 @@ namespace BelsaNor
 									{
 										break;
 									}
-									progressBar1.Invoke((Delegate)(Action)delegate
+									progressBar1.Invoke((Action)delegate
 									{
 										progressBar1.Value = num2;
 									});
-									label1.Invoke((Delegate)(Action)delegate
+									label1.Invoke((Action)delegate
 									{
 										label1.Text = "Exporting item No.- " + num2 + " of " + MainFormCustom.m_DGV_Selected.Count;
 									});
@@ -590,11 +588,11 @@ namespace BelsaNor
 									{
 										break;
 									}
-									progressBar1.Invoke((Delegate)(Action)delegate
+									progressBar1.Invoke((Action)delegate
 									{
 										progressBar1.Value = num2;
 									});
-									label1.Invoke((Delegate)(Action)delegate
+									label1.Invoke((Action)delegate
 									{
 										label1.Text = "Exporting item No.- " + num2 + " of " + MainFormCustom.m_DGV_Selected.Count;
 									});
@@ -740,7 +738,6 @@ namespace BelsaNor
 				{
 					try
 					{
-						_ = MainFormCustom.m_MainPath;
 						if (!Directory.Exists(MainFormCustom.m_MainPath))
 						{
 							Directory.CreateDirectory(MainFormCustom.m_MainPath);
@@ -788,11 +785,11 @@ namespace BelsaNor
 										{
 											break;
 										}
-										progressBar1.Invoke((Delegate)(Action)delegate
+										progressBar1.Invoke((Action)delegate
 										{
 											progressBar1.Value = num3;
 										});
-										label1.Invoke((Delegate)(Action)delegate
+										label1.Invoke((Action)delegate
 										{
 											label1.Text = "Exporting item No.- " + num3 + " of " + MainFormCustom.m_DGV_Selected.Count;
 										});
@@ -862,11 +859,11 @@ namespace BelsaNor
 									{
 										break;
 									}
-									progressBar1.Invoke((Delegate)(Action)delegate
+									progressBar1.Invoke((Action)delegate
 									{
 										progressBar1.Value = num3;
 									});
-									label1.Invoke((Delegate)(Action)delegate
+									label1.Invoke((Action)delegate
 									{
 										label1.Text = "Exporting item No.- " + num3 + " of " + MainFormCustom.m_DGV_Selected.Count;
 									});
@@ -937,11 +934,11 @@ namespace BelsaNor
 									{
 										break;
 									}
-									progressBar1.Invoke((Delegate)(Action)delegate
+									progressBar1.Invoke((Action)delegate
 									{
 										progressBar1.Value = num3;
 									});
-									label1.Invoke((Delegate)(Action)delegate
+									label1.Invoke((Action)delegate
 									{
 										label1.Text = "Exporting item No.- " + num3 + " of " + MainFormCustom.m_DGV_Selected.Count;
 									});
@@ -1094,7 +1091,6 @@ namespace BelsaNor
 				{
 					try
 					{
-						_ = MainFormCustom.m_MainPath;
 						if (!Directory.Exists(MainFormCustom.m_MainPath))
 						{
 							Directory.CreateDirectory(MainFormCustom.m_MainPath);
@@ -1128,11 +1124,11 @@ namespace BelsaNor
 										{
 											break;
 										}
-										progressBar1.Invoke((Delegate)(Action)delegate
+										progressBar1.Invoke((Action)delegate
 										{
 											progressBar1.Value = num4;
 										});
-										label1.Invoke((Delegate)(Action)delegate
+										label1.Invoke((Action)delegate
 										{
 											label1.Text = "Exporting item No.- " + num4 + " of " + MainFormCustom.m_DGV_Selected.Count;
 										});
@@ -1225,11 +1221,11 @@ namespace BelsaNor
 									{
 										break;
 									}
-									progressBar1.Invoke((Delegate)(Action)delegate
+									progressBar1.Invoke((Action)delegate
 									{
 										progressBar1.Value = num4;
 									});
-									label1.Invoke((Delegate)(Action)delegate
+									label1.Invoke((Action)delegate
 									{
 										label1.Text = "Exporting item No.- " + num4 + " of " + MainFormCustom.m_DGV_Selected.Count;
 									});
@@ -1323,11 +1319,11 @@ namespace BelsaNor
 									{
 										break;
 									}
-									progressBar1.Invoke((Delegate)(Action)delegate
+									progressBar1.Invoke((Action)delegate
 									{
 										progressBar1.Value = num4;
 									});
-									label1.Invoke((Delegate)(Action)delegate
+									label1.Invoke((Action)delegate
 									{
 										label1.Text = "Exporting item No.- " + num4 + " of " + MainFormCustom.m_DGV_Selected.Count;
 									});
@@ -1503,7 +1499,6 @@ namespace BelsaNor
 				}
 				else if (MainFormCustom.m_ViewType == "EML Folder" || MainFormCustom.m_ViewType == "EML File")
 				{
-					_ = MainFormCustom.m_MainPath;
 					if (!Directory.Exists(MainFormCustom.m_MainPath))
 					{
 						Directory.CreateDirectory(MainFormCustom.m_MainPath);
@@ -1550,11 +1545,11 @@ namespace BelsaNor
 									{
 										break;
 									}
-									progressBar1.Invoke((Delegate)(Action)delegate
+									progressBar1.Invoke((Action)delegate
 									{
 										progressBar1.Value = num9;
 									});
-									label1.Invoke((Delegate)(Action)delegate
+									label1.Invoke((Action)delegate
 									{
 										label1.Text = "Exporting item No.- " + num9 + " of " + MainFormCustom.m_DGV_Selected.Count;
 									});
@@ -1645,11 +1640,11 @@ namespace BelsaNor
 								{
 									break;
 								}
-								progressBar1.Invoke((Delegate)(Action)delegate
+								progressBar1.Invoke((Action)delegate
 								{
 									progressBar1.Value = num9;
 								});
-								label1.Invoke((Delegate)(Action)delegate
+								label1.Invoke((Action)delegate
 								{
 									label1.Text = "Exporting item No.- " + num9 + " of " + MainFormCustom.m_DGV_Selected.Count;
 								});
@@ -1741,11 +1736,11 @@ namespace BelsaNor
 								{
 									break;
 								}
-								progressBar1.Invoke((Delegate)(Action)delegate
+								progressBar1.Invoke((Action)delegate
 								{
 									progressBar1.Value = num9;
 								});
-								label1.Invoke((Delegate)(Action)delegate
+								label1.Invoke((Action)delegate
 								{
 									label1.Text = "Exporting item No.- " + num9 + " of " + MainFormCustom.m_DGV_Selected.Count;
 								});
@@ -1893,7 +1888,6 @@ namespace BelsaNor
 				}
 				else if (MainFormCustom.m_ViewType == "EMLX Folder" || MainFormCustom.m_ViewType == "EMLX File")
 				{
-					_ = MainFormCustom.m_MainPath;
 					if (!Directory.Exists(MainFormCustom.m_MainPath))
 					{
 						Directory.CreateDirectory(MainFormCustom.m_MainPath);
@@ -1939,11 +1933,11 @@ namespace BelsaNor
 									{
 										break;
 									}
-									progressBar1.Invoke((Delegate)(Action)delegate
+									progressBar1.Invoke((Action)delegate
 									{
 										progressBar1.Value = num11;
 									});
-									label1.Invoke((Delegate)(Action)delegate
+									label1.Invoke((Action)delegate
 									{
 										label1.Text = "Exporting item No.- " + num11 + " of " + MainFormCustom.m_DGV_Selected.Count;
 									});
@@ -2033,11 +2027,11 @@ namespace BelsaNor
 								{
 									break;
 								}
-								progressBar1.Invoke((Delegate)(Action)delegate
+								progressBar1.Invoke((Action)delegate
 								{
 									progressBar1.Value = num11;
 								});
-								label1.Invoke((Delegate)(Action)delegate
+								label1.Invoke((Action)delegate
 								{
 									label1.Text = "Exporting item No.- " + num11 + " of " + MainFormCustom.m_DGV_Selected.Count;
 								});
@@ -2128,11 +2122,11 @@ namespace BelsaNor
 								{
 									break;
 								}
-								progressBar1.Invoke((Delegate)(Action)delegate
+								progressBar1.Invoke((Action)delegate
 								{
 									progressBar1.Value = num11;
 								});
-								label1.Invoke((Delegate)(Action)delegate
+								label1.Invoke((Action)delegate
 								{
 									label1.Text = "Exporting item No.- " + num11 + " of " + MainFormCustom.m_DGV_Selected.Count;
 								});
@@ -2280,7 +2274,6 @@ namespace BelsaNor
 				}
 				else if (MainFormCustom.m_ViewType == "MSG Folder" || MainFormCustom.m_ViewType == "MSG File")
 				{
-					_ = MainFormCustom.m_MainPath;
 					if (!Directory.Exists(MainFormCustom.m_MainPath))
 					{
 						Directory.CreateDirectory(MainFormCustom.m_MainPath);
@@ -2326,11 +2319,11 @@ namespace BelsaNor
 									{
 										break;
 									}
-									progressBar1.Invoke((Delegate)(Action)delegate
+									progressBar1.Invoke((Action)delegate
 									{
 										progressBar1.Value = num13;
 									});
-									label1.Invoke((Delegate)(Action)delegate
+									label1.Invoke((Action)delegate
 									{
 										label1.Text = "Exporting item No.- " + num13 + " of " + MainFormCustom.m_DGV_Selected.Count;
 									});
@@ -2419,11 +2412,11 @@ namespace BelsaNor
 								{
 									break;
 								}
-								progressBar1.Invoke((Delegate)(Action)delegate
+								progressBar1.Invoke((Action)delegate
 								{
 									progressBar1.Value = num13;
 								});
-								label1.Invoke((Delegate)(Action)delegate
+								label1.Invoke((Action)delegate
 								{
 									label1.Text = "Exporting item No.- " + num13 + " of " + MainFormCustom.m_DGV_Selected.Count;
 								});
@@ -2513,11 +2506,11 @@ namespace BelsaNor
 								{
 									break;
 								}
-								progressBar1.Invoke((Delegate)(Action)delegate
+								progressBar1.Invoke((Action)delegate
 								{
 									progressBar1.Value = num13;
 								});
-								label1.Invoke((Delegate)(Action)delegate
+								label1.Invoke((Action)delegate
 								{
 									label1.Text = "Exporting item No.- " + num13 + " of " + MainFormCustom.m_DGV_Selected.Count;
 								});
@@ -2664,28 +2657,28 @@ namespace BelsaNor
 				}
 				if (m_bool)
 				{
-					label1.Invoke((Delegate)(Action)delegate
+					label1.Invoke((Action)delegate
 					{
 						label1.Text = "Data export aborted by the user.";
 					});
-					button1.Invoke((Delegate)(Action)delegate
+					button1.Invoke((Action)delegate
 					{
 						button1.Text = "Done";
 					});
 					if (progressBar1.Maximum == 0)
 					{
-						progressBar1.Invoke((Delegate)(Action)delegate
+						progressBar1.Invoke((Action)delegate
 						{
 							progressBar1.Maximum = 1;
 						});
-						progressBar1.Invoke((Delegate)(Action)delegate
+						progressBar1.Invoke((Action)delegate
 						{
 							progressBar1.Value = progressBar1.Maximum;
 						});
 					}
 					else
 					{
-						progressBar1.Invoke((Delegate)(Action)delegate
+						progressBar1.Invoke((Action)delegate
 						{
 							progressBar1.Value = progressBar1.Maximum;
 						});
@@ -2693,28 +2686,28 @@ namespace BelsaNor
 				}
 				else
 				{
-					label1.Invoke((Delegate)(Action)delegate
+					label1.Invoke((Action)delegate
 					{
 						label1.Text = "Export Completed.";
 					});
-					button1.Invoke((Delegate)(Action)delegate
+					button1.Invoke((Action)delegate
 					{
 						button1.Text = "Done";
 					});
 					if (progressBar1.Maximum == 0)
 					{
-						progressBar1.Invoke((Delegate)(Action)delegate
+						progressBar1.Invoke((Action)delegate
 						{
 							progressBar1.Maximum = 1;
 						});
-						progressBar1.Invoke((Delegate)(Action)delegate
+						progressBar1.Invoke((Action)delegate
 						{
 							progressBar1.Value = progressBar1.Maximum;
 						});
 					}
 					else
 					{
-						progressBar1.Invoke((Delegate)(Action)delegate
+						progressBar1.Invoke((Action)delegate
 						{
 							progressBar1.Value = progressBar1.Maximum;
 						});
@@ -2723,11 +2716,11 @@ namespace BelsaNor
 			}
 			catch (Exception ex40)
 			{
-				label1.Invoke((Delegate)(Action)delegate
+				label1.Invoke((Action)delegate
 				{
 					label1.Text = "Data export stopped due to an error.";
 				});
-				button1.Invoke((Delegate)(Action)delegate
+				button1.Invoke((Action)delegate
 				{
 					button1.Text = "Done";
 				});

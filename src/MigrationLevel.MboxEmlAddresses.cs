@@ -130,7 +130,6 @@ namespace BelsaNor
                                 catch (Exception ex)
                                 {
                                     WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                    _ = ex.Message;
                                 }
                                 try
                                 {
@@ -143,7 +142,6 @@ namespace BelsaNor
                                 catch (Exception ex)
                                 {
                                     WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                    _ = ex.Message;
                                 }
                                 try
                                 {
@@ -156,7 +154,6 @@ namespace BelsaNor
                                 catch (Exception ex)
                                 {
                                     WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                    _ = ex.Message;
                                 }
 
 
@@ -184,7 +181,6 @@ namespace BelsaNor
                                 catch (Exception ex)
                                 {
                                     WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                    _ = ex.Message;
                                 }
 
 
@@ -209,7 +205,6 @@ namespace BelsaNor
                                 catch (Exception ex)
                                 {
                                     WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                    _ = ex.Message;
                                 }
                                 try
                                 {
@@ -225,7 +220,6 @@ namespace BelsaNor
                                 catch (Exception ex)
                                 {
                                     WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                    _ = ex.Message;
                                 }
 
                             }
@@ -247,7 +241,6 @@ namespace BelsaNor
                                 catch (Exception ex)
                                 {
                                     WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                    _ = ex.Message;
                                 }
                                 try
                                 {
@@ -263,7 +256,6 @@ namespace BelsaNor
                                 catch (Exception ex)
                                 {
                                     WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                    _ = ex.Message;
                                 }
                                 try
                                 {
@@ -279,7 +271,6 @@ namespace BelsaNor
                                 catch (Exception ex)
                                 {
                                     WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                    _ = ex.Message;
                                 }
 
                             }
@@ -309,7 +300,6 @@ namespace BelsaNor
                                 catch (Exception ex)
                                 {
                                     WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                    _ = ex.Message;
                                 }
 
                             }
@@ -493,7 +483,6 @@ namespace BelsaNor
                                     catch (Exception ex)
                                     {
                                         WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                        _ = ex.Message;
                                     }
                                     try
                                     {
@@ -506,7 +495,6 @@ namespace BelsaNor
                                     catch (Exception ex)
                                     {
                                         WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                        _ = ex.Message;
                                     }
                                     try
                                     {
@@ -519,7 +507,6 @@ namespace BelsaNor
                                     catch (Exception ex)
                                     {
                                         WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                        _ = ex.Message;
                                     }
 
                                 }
@@ -546,7 +533,6 @@ namespace BelsaNor
                                     catch (Exception ex)
                                     {
                                         WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                        _ = ex.Message;
                                     }
 
 
@@ -571,7 +557,6 @@ namespace BelsaNor
                                     catch (Exception ex)
                                     {
                                         WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                        _ = ex.Message;
                                     }
                                     try
                                     {
@@ -587,7 +572,6 @@ namespace BelsaNor
                                     catch (Exception ex)
                                     {
                                         WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                        _ = ex.Message;
                                     }
 
                                 }
@@ -608,7 +592,6 @@ namespace BelsaNor
                                     catch (Exception ex)
                                     {
                                         WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                        _ = ex.Message;
                                     }
                                     try
                                     {
@@ -624,7 +607,6 @@ namespace BelsaNor
                                     catch (Exception ex)
                                     {
                                         WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                        _ = ex.Message;
                                     }
                                     try
                                     {
@@ -640,7 +622,6 @@ namespace BelsaNor
                                     catch (Exception ex)
                                     {
                                         WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                        _ = ex.Message;
                                     }
 
                                 }
@@ -670,7 +651,6 @@ namespace BelsaNor
                                     catch (Exception ex)
                                     {
                                         WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                                        _ = ex.Message;
                                     }
 
                                 }
