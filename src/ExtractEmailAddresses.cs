@@ -9,7 +9,7 @@ namespace BelsaNor
     /// </summary>
     public partial class ExtractEmailAddresses : Form
     {
-        public static bool m_BoolOmitStructure = false;
+        public static bool m_BoolFilePerFolder = false;
         public static bool m_BoolEmptyFolder = false;
         public static bool m_BoolFolderOpen = false;
 
@@ -65,7 +65,7 @@ namespace BelsaNor
                 return;
             }
             MainFormCustom.m_MainPath = textBoxPath.Text.Trim().TrimEnd('\\', '/');
-            m_BoolOmitStructure = radioButtonPerFolder.Checked;
+            m_BoolFilePerFolder = radioButtonPerFolder.Checked;
             m_BoolEmptyFolder = checkBoxEmptyFolder.Checked;
             m_BoolFolderOpen = checkBoxFolderOpen.Checked;
             MigrationLevel.m_BoolContact = checkBoxContact.Checked;

@@ -264,7 +264,7 @@ namespace BelsaNor
             funToAfterAdd(nBefore);
         }
 
-        // Lists the first 1000 items of an OLM folder; backItems/ForwordItems page through the rest.
+        // Lists the first 1000 items of an OLM folder; backItems/ForwardItems page through the rest.
         private void funToListOLM(FolderIdGetSet id)
         {
             m_ViewType = "OLM";

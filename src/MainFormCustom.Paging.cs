@@ -268,7 +268,7 @@ namespace BelsaNor
             }
         }
         
-        public void ForwordItems()
+        public void ForwardItems()
         {
             try
             {

@@ -47,9 +47,9 @@ namespace BelsaNor
                 }
                 panelMainBack.Visible = false;
                 panelMainLower.Visible = true;
-                Form1 dg = new Form1();
+                OutlookProfileDialog dg = new OutlookProfileDialog();
                 dg.ShowDialog();
-                if (Form1.m_choosedProfile && m_ChoosedProfile != "")
+                if (OutlookProfileDialog.m_choosedProfile && m_ChoosedProfile != "")
                 {
                     WaitForm progressDialog = new WaitForm(1);
                     Thread tID = new Thread(() =>

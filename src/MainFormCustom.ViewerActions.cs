@@ -30,7 +30,7 @@ namespace BelsaNor
     public partial class MainFormCustom : Form
     {
         /// <summary>
-        /// Runs ForwordItems on a worker thread behind a modal WaitForm, and returns at once while
+        /// Runs ForwardItems on a worker thread behind a modal WaitForm, and returns at once while
         /// an earlier operation still holds m_instanceBool.
         /// </summary>
         private void buttonForward_Click_1(object sender, EventArgs e)
@@ -49,7 +49,7 @@ namespace BelsaNor
                 {
                     m_instanceBool = true;
 
-                    ForwordItems();
+                    ForwardItems();
 
                     progressDialog.Invoke(new Action(() =>
                     {

@@ -5,7 +5,7 @@
  * a recursive per-format routine. Any other node has only its own items read inline, by a branch
  * chosen on the Type string in its FolderIdGetSet tag, and each item is dispatched on its message
  * class, gated by the contact, task, calendar and journal flags, and fed to add_address_to_list.
- * When ExtractEmailAddresses.m_BoolOmitStructure is set, buckets are cleared and saved per folder;
+ * When ExtractEmailAddresses.m_BoolFilePerFolder is set, buckets are cleared and saved per folder;
  * otherwise they build up over the whole run. Progress goes to the form through Control.Invoke,
  * the m_bool flag stops the run at node, chunk and item level, free or expired copies read at most
  * 25 items per folder (10 for OLM), and licensed copies record in the registry, encrypted, the
@@ -51,7 +51,7 @@ namespace BelsaNor
             try
             {
                 // All ten buckets and the counter start empty on every run. When
-                // m_BoolOmitStructure is off, this is the only clearing, so addresses from every
+                // m_BoolFilePerFolder is off, this is the only clearing, so addresses from every
                 // ticked node pile up into one result.
                 EAJornal.Clear();
                 EABCC.Clear();
@@ -191,7 +191,7 @@ namespace BelsaNor
                     {
                         // In per-folder mode every node starts with empty buckets, so the file
                         // written at the end of its branch holds only that folder's addresses.
-                        if (ExtractEmailAddresses.m_BoolOmitStructure)
+                        if (ExtractEmailAddresses.m_BoolFilePerFolder)
                         {
                             EABCC.Clear();
                             EACalendar.Clear();
@@ -512,7 +512,7 @@ namespace BelsaNor
                                         }
                                         // In per-folder mode the output location is made here,
                                         // before any item is read, using the item count.
-                                        if (ExtractEmailAddresses.m_BoolOmitStructure)
+                                        if (ExtractEmailAddresses.m_BoolFilePerFolder)
                                         {
                                             fname = strToCreateDirectory(strPath, iTotal);
                                         }
@@ -877,7 +877,7 @@ namespace BelsaNor
                                             // Runs once after all chunks, or after an abort broke
                                             // out of them. The save format chooses CSV output for
                                             // "outlook" and plain output for anything else.
-                                            if (ExtractEmailAddresses.m_BoolOmitStructure)
+                                            if (ExtractEmailAddresses.m_BoolFilePerFolder)
                                             {
                                                 if (m_SaveFormat == "outlook")
                                                 {
@@ -936,7 +936,7 @@ namespace BelsaNor
                                     // The count comes from this first listing and is used for the
                                     // output location and the progress maximum.
                                     var iTotal = fileName.Length;
-                                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                                     {
                                         fname = strToCreateDirectory(strPath, iTotal);
                                     }
@@ -1225,7 +1225,7 @@ namespace BelsaNor
                                     }
                                     // The folder's buckets are written only in per-folder mode,
                                     // after the last file, or after the trial break.
-                                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                                     {
                                         if (m_SaveFormat == "outlook")
                                         {
@@ -1259,7 +1259,7 @@ namespace BelsaNor
                                     string[] fileName = Directory.GetFiles(objGS.Path, fpth);
 
                                     var iTotal = fileName.Length;
-                                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                                     {
                                         fname = strToCreateDirectory(strPath, iTotal);
                                     }
@@ -1534,7 +1534,7 @@ namespace BelsaNor
                                     }
                                     // A per-folder save for the .emlx source, in the chosen
                                     // format.
-                                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                                     {
                                         if (m_SaveFormat == "outlook")
                                         {
@@ -1569,7 +1569,7 @@ namespace BelsaNor
                                     // fname is not cleared first in this branch. It still holds
                                     // the empty string it was declared with, unless per-folder
                                     // mode sets it here.
-                                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                                     {
                                         fname = strToCreateDirectory(strPath, iTotal);
                                     }
@@ -1834,7 +1834,7 @@ namespace BelsaNor
                                     }
                                     // The .msg folder is saved in per-folder mode once its loop
                                     // ends.
-                                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                                     {
                                         if (m_SaveFormat == "outlook")
                                         {
@@ -2247,7 +2247,7 @@ namespace BelsaNor
                                             }
                                         }
                                         // Saved in the chosen format, only in per-folder mode.
-                                        if (ExtractEmailAddresses.m_BoolOmitStructure)
+                                        if (ExtractEmailAddresses.m_BoolFilePerFolder)
                                         {
                                             if (m_SaveFormat == "outlook") save_email_addressescsv(fname); else save_email_addresses(fname);
                                         }
@@ -2318,7 +2318,7 @@ namespace BelsaNor
                                         strSPathSplit = strSPath.Split('.');
                                         strSPath = strSPathSplit[strSPathSplit.Length - 1];
                                         strPath = strPath + "\\" + strSPath;
-                                        if (ExtractEmailAddresses.m_BoolOmitStructure)
+                                        if (ExtractEmailAddresses.m_BoolFilePerFolder)
                                         {
                                             // The output location is created from the extended
                                             // path and the message count.
@@ -2591,7 +2591,7 @@ namespace BelsaNor
                                             }
                                             // The MBOX file is saved in per-folder mode, but only
                                             // when it held messages.
-                                            if (ExtractEmailAddresses.m_BoolOmitStructure)
+                                            if (ExtractEmailAddresses.m_BoolFilePerFolder)
                                             {
                                                 if (m_SaveFormat == "outlook")
                                                 {
@@ -2640,7 +2640,7 @@ namespace BelsaNor
                                             iTotal = ss.Count;
                                         }
                                     }
-                                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                                     {
                                         fname = strToCreateDirectory(strPath, iTotal);
                                     }
@@ -2743,7 +2743,7 @@ namespace BelsaNor
                                         }
                                         // Per-folder save for the live folder, done before the
                                         // session is closed.
-                                        if (ExtractEmailAddresses.m_BoolOmitStructure)
+                                        if (ExtractEmailAddresses.m_BoolFilePerFolder)
                                         {
                                             if (m_SaveFormat == "outlook")
                                             {
@@ -2807,7 +2807,7 @@ namespace BelsaNor
                                     string[] fileName = Directory.GetFiles(objGS.Path, fpth);
 
                                     var iTotal = fileName.Length;
-                                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                                     {
                                         fname = strToCreateDirectory(strPath, iTotal);
                                     }
@@ -3073,7 +3073,7 @@ namespace BelsaNor
                                         i++;
                                     }
                                     // Per-folder save for the top-level .eml folder.
-                                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                                     {
                                         if (m_SaveFormat == "outlook")
                                         {
@@ -3106,7 +3106,7 @@ namespace BelsaNor
                                     string[] fileName = Directory.GetFiles(objGS.Path, fpth);
 
                                     var iTotal = fileName.Length;
-                                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                                     {
                                         fname = strToCreateDirectory(strPath, iTotal);
                                     }
@@ -3371,7 +3371,7 @@ namespace BelsaNor
                                         i++;
                                     }
                                     // Per-folder save for the top-level .emlx folder.
-                                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                                     {
                                         if (m_SaveFormat == "outlook")
                                         {
@@ -3403,7 +3403,7 @@ namespace BelsaNor
                                     string[] fileName = Directory.GetFiles(objGS.Path, fpth);
 
                                     var iTotal = fileName.Length;
-                                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                                     {
                                         fname = strToCreateDirectory(strPath, iTotal);
                                     }
@@ -3660,7 +3660,7 @@ namespace BelsaNor
                                         i++;
                                     }
                                     // Per-folder save for the top-level .msg folder.
-                                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                                     {
                                         if (m_SaveFormat == "outlook")
                                         {

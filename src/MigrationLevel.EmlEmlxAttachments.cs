@@ -21,7 +21,7 @@ namespace BelsaNor
                 {
                     if (MainFormCustom.m_Choosed == "Email")
                     {
-                        if (ExtractEmailAddresses.m_BoolOmitStructure)
+                        if (ExtractEmailAddresses.m_BoolFilePerFolder)
                         {
                             if (ExtractEmailAddresses.m_BoolFolderOpen)
                             {
@@ -115,7 +115,7 @@ namespace BelsaNor
                     {
                         if (MainFormCustom.m_Choosed == "Email")
                         {
-                            if (ExtractEmailAddresses.m_BoolOmitStructure)
+                            if (ExtractEmailAddresses.m_BoolFilePerFolder)
                             {
                                 if (ExtractEmailAddresses.m_BoolFolderOpen)
                                 {

@@ -46,7 +46,7 @@ namespace BelsaNor
                 destPath = funToMakeDirAcceptable(destPath);
                 try
                 {
-                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                     {
                         EABCC.Clear();
                         EACalendar.Clear();
@@ -70,7 +70,7 @@ namespace BelsaNor
                     }));
                     string strDest = "";
                     int iTotal = getSetData.files.Length;
-                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                     {
                         strDest = strToCreateDirectory(destPath, iTotal);
                     }
@@ -338,7 +338,7 @@ namespace BelsaNor
                         }
                         i++;
                     }
-                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                     {
                         if (m_SaveFormat == "outlook")
                         {
@@ -418,7 +418,7 @@ namespace BelsaNor
                 destPath = funToMakeDirAcceptable(destPath);
                 try
                 {
-                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                     {
                         EABCC.Clear();
                         EACalendar.Clear();
@@ -442,7 +442,7 @@ namespace BelsaNor
                     }));
                     string strDest = "";
                     int iTotal = getSetData.files.Length;
-                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                     {
                         strDest = strToCreateDirectory(destPath, iTotal);
                     }
@@ -710,7 +710,7 @@ namespace BelsaNor
                         }
                         i++;
                     }
-                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                     {
                         if (m_SaveFormat == "outlook")
                         {

@@ -32,7 +32,7 @@ namespace BelsaNor
                     if (tr.StateImageIndex == 1 || tr.StateImageIndex == 2)
                     {
                         objSubNode = (FolderIdGetSet)tr.Tag;
-                        if (ExtractEmailAddresses.m_BoolOmitStructure == true)
+                        if (ExtractEmailAddresses.m_BoolFilePerFolder == true)
                         {
                             EABCC.Clear();
                             EACalendar.Clear();
@@ -51,7 +51,7 @@ namespace BelsaNor
                         string emlxfilepath = "";
                         string ext = "*.emlx";
                         iTotal = Directory.GetFiles(objSubNode.Path, ext).Length;
-                        if (ExtractEmailAddresses.m_BoolOmitStructure == true)
+                        if (ExtractEmailAddresses.m_BoolFilePerFolder == true)
                             emlxfilepath = strToCreateDirectory(dDir, iTotal);
 
                         i = 1;
@@ -337,7 +337,7 @@ namespace BelsaNor
                             }
                             i++;
                         }
-                        if (ExtractEmailAddresses.m_BoolOmitStructure == true)
+                        if (ExtractEmailAddresses.m_BoolFilePerFolder == true)
                         {
                             if (filepaths.Length != 0)
                             {
@@ -453,7 +453,7 @@ namespace BelsaNor
 
                     try
                     {
-                        if (ExtractEmailAddresses.m_BoolOmitStructure == true)
+                        if (ExtractEmailAddresses.m_BoolFilePerFolder == true)
                         {
                             EABCC.Clear();
                             EACalendar.Clear();
@@ -471,7 +471,7 @@ namespace BelsaNor
                         labelMigratingFolder.Invoke(new Action(() => { toolTip1.SetToolTip(labelMigratingFolder, tr.FullPath); }));
                         string emlfilepath = "";
                         int iTotal = objSubNode.files.Length;
-                        if (ExtractEmailAddresses.m_BoolOmitStructure == true)
+                        if (ExtractEmailAddresses.m_BoolFilePerFolder == true)
                             emlfilepath = strToCreateDirectory(outputpath, iTotal);
                         int i = 1;
 
@@ -760,7 +760,7 @@ namespace BelsaNor
                             }
                             i++;
                         }
-                        if (ExtractEmailAddresses.m_BoolOmitStructure == true)
+                        if (ExtractEmailAddresses.m_BoolFilePerFolder == true)
                         {
                             if (m_SaveFormat == "outlook")
                             {

@@ -35,7 +35,7 @@ namespace BelsaNor
                 if (MainFormCustom.m_Choosed == "Email")
                 {
                     ExtractEmails();
-                    if (!ExtractEmailAddresses.m_BoolOmitStructure)
+                    if (!ExtractEmailAddresses.m_BoolFilePerFolder)
                     {
                         try
                         {

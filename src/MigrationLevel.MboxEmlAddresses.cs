@@ -23,7 +23,7 @@ namespace BelsaNor
             {
 
 
-                if (ExtractEmailAddresses.m_BoolOmitStructure)
+                if (ExtractEmailAddresses.m_BoolFilePerFolder)
                 {
                     EABCC.Clear(); EACalendar.Clear(); EACC.Clear(); EATask.Clear(); EAContact.Clear();
                     EATo.Clear(); EAFrom.Clear(); EAMH.Clear(); EAMB.Clear(); EAJornal.Clear();
@@ -45,7 +45,7 @@ namespace BelsaNor
                 string myKey = "*.eml";
                 int iTotal = Directory.GetFiles(sDir, myKey).Length;
                 //Start progress bar
-                if (ExtractEmailAddresses.m_BoolOmitStructure)
+                if (ExtractEmailAddresses.m_BoolFilePerFolder)
                 {
                     dDir1 = strToCreateDirectory(dDir, iTotal);
                 }
@@ -316,7 +316,7 @@ namespace BelsaNor
                     }
                     i++;
                 }
-                if (ExtractEmailAddresses.m_BoolOmitStructure)
+                if (ExtractEmailAddresses.m_BoolFilePerFolder)
                 {
                     if (Directory.GetFiles(sDir, myKey).Length != 0)
                     {
@@ -371,7 +371,7 @@ namespace BelsaNor
                 if (tr.StateImageIndex == 1 || tr.StateImageIndex == 2)
                 {
                     FolderIdGetSet objSubNode = (FolderIdGetSet)tr.Tag;
-                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                     {
                         EABCC.Clear(); EACalendar.Clear(); EACC.Clear(); EATask.Clear(); EAContact.Clear();
                         EATo.Clear(); EAFrom.Clear(); EAMH.Clear(); EAMB.Clear(); EAJornal.Clear();
@@ -393,7 +393,7 @@ namespace BelsaNor
                     string myKey = "*.eml";
                     int iTotal = Directory.GetFiles(objSubNode.Path, myKey).Length;
 
-                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                     {
                         dDir1 = strToCreateDirectory(dDir, iTotal);
                     }
@@ -669,7 +669,7 @@ namespace BelsaNor
                         }
                         i++;
                     }
-                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                     {
                         if (Directory.GetFiles(objSubNode.Path, myKey).Length != 0)
                         {

@@ -4,7 +4,7 @@
  * ExportRecurseMSGFolderAdd walks a tree of folder nodes and loads every .msg file in each checked
  * folder. funToReadMBOX splits a mailbox archive into single messages with funCheck's help, and
  * ExportMBOXFolderAdd sends them down the same message-class dispatch. When
- * ExtractEmailAddresses.m_BoolOmitStructure is set, the lists are cleared before each folder or
+ * ExtractEmailAddresses.m_BoolFilePerFolder is set, the lists are cleared before each folder or
  * archive and saved afterwards to an output folder that mirrors the source tree. Trial runs stop
  * after a fixed number of items; licensed runs add the bytes read to a running total stored
  * encrypted in the registry.
@@ -47,7 +47,7 @@ namespace BelsaNor
                     // Clearing every category list and the counter here keeps each folder's saved
                     // output limited to that folder. When the flag is off, the lists are not
                     // cleared in this method and keep gathering across folders.
-                    if (ExtractEmailAddresses.m_BoolOmitStructure == true)
+                    if (ExtractEmailAddresses.m_BoolFilePerFolder == true)
                     {
                         EABCC.Clear();
                         EACalendar.Clear();
@@ -72,7 +72,7 @@ namespace BelsaNor
                     // strToCreateDirectory. Only the top level of the folder is searched;
                     // subfolders come through the child nodes.
                     iTotal = Directory.GetFiles(objSubNode.Path, m_SearchCondition).Length;
-                    if (ExtractEmailAddresses.m_BoolOmitStructure == true)
+                    if (ExtractEmailAddresses.m_BoolFilePerFolder == true)
                     {
                         // folderpath stays empty unless the per-folder output flag is set, and it
                         // is only read under that same flag below.
@@ -424,7 +424,7 @@ namespace BelsaNor
 
                     // The per-folder save happens only in the per-folder output mode, because only
                     // then were the lists cleared for this folder.
-                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                     {
                         // A folder with no .msg files writes no output file. strToCreateDirectory
                         // above has already been called for it, though.
@@ -896,7 +896,7 @@ namespace BelsaNor
             {
                 // As in the folder walk, the lists are cleared so that this archive's saved output
                 // holds only its own addresses.
-                if (ExtractEmailAddresses.m_BoolOmitStructure == true)
+                if (ExtractEmailAddresses.m_BoolFilePerFolder == true)
                 {
                     EABCC.Clear();
                     EACalendar.Clear();
@@ -957,7 +957,7 @@ namespace BelsaNor
                 List<Aspose.Email.MailMessage> messages = funToReadMBOX(path);
                 int iCount = messages.Count;
                 string folderpath = "";
-                if (ExtractEmailAddresses.m_BoolOmitStructure == true)
+                if (ExtractEmailAddresses.m_BoolFilePerFolder == true)
                 {
                     // The output folder is prepared even when the archive produced no messages.
                     folderpath = strToCreateDirectory(temp, iCount);
@@ -1233,7 +1233,7 @@ namespace BelsaNor
                     // In per-archive mode the lists are saved in the format chosen by
                     // m_SaveFormat. Because this sits inside the count check, an empty archive
                     // writes nothing.
-                    if (ExtractEmailAddresses.m_BoolOmitStructure)
+                    if (ExtractEmailAddresses.m_BoolFilePerFolder)
                     {
                         if (m_SaveFormat == "outlook")
                         {

@@ -556,7 +556,7 @@ namespace BelsaNor
             string[] result;
             result = strfull.Split(stringSeparators, StringSplitOptions.None);
             string strPath = "";
-            if (ExtractEmailAddresses.m_BoolOmitStructure == true)
+            if (ExtractEmailAddresses.m_BoolFilePerFolder == true)
             {
                 EABCC.Clear();
                 EACalendar.Clear();
@@ -908,7 +908,7 @@ namespace BelsaNor
                             }
                         }
                     }
-                    if (ExtractEmailAddresses.m_BoolOmitStructure == true)
+                    if (ExtractEmailAddresses.m_BoolFilePerFolder == true)
                     {
                         if (m_SaveFormat == "outlook") save_email_addressescsv(dirname); else save_email_addresses(dirname);
                     }

@@ -368,7 +368,7 @@ namespace BelsaNor
                     System.Type.Missing, System.Type.Missing, System.Type.Missing);
                 RDOStore rdoStore = MainFormCustom.m_NS.GetStoreFromID(strStoreID, System.Type.Missing);
                 FoundFolder = rdoStore.GetFolderFromID(id, System.Type.Missing);
-                if (ExtractEmailAddresses.m_BoolOmitStructure == true)
+                if (ExtractEmailAddresses.m_BoolFilePerFolder == true)
                 {
                     EABCC.Clear();
                     EACalendar.Clear();
@@ -425,7 +425,7 @@ namespace BelsaNor
                 string strDir = "";
                 string strDirCopy = "";
                 strDirCopy = strPath;
-                if (ExtractEmailAddresses.m_BoolOmitStructure == true)
+                if (ExtractEmailAddresses.m_BoolFilePerFolder == true)
                 {
                     if (ExtractEmailAddresses.m_BoolEmptyFolder)
                     {
@@ -643,7 +643,7 @@ namespace BelsaNor
                         }
                     }
                     /***When Structure is omitted***/
-                    if (ExtractEmailAddresses.m_BoolOmitStructure == true)
+                    if (ExtractEmailAddresses.m_BoolFilePerFolder == true)
                     {
                         if (m_SaveFormat == "outlook")
                         {

@@ -27,7 +27,7 @@ namespace BelsaNor
 			string path = "";
 			try
 			{
-				if (ExtractEmailAddresses.m_BoolOmitStructure)
+				if (ExtractEmailAddresses.m_BoolFilePerFolder)
 				{
 					EABCC.Clear();
 					EACalendar.Clear();
@@ -73,7 +73,7 @@ namespace BelsaNor
 				string targetPath = "";
 				string savePath = "";
 				targetPath = path;
-				if (ExtractEmailAddresses.m_BoolOmitStructure)
+				if (ExtractEmailAddresses.m_BoolFilePerFolder)
 				{
 					if (ExtractEmailAddresses.m_BoolEmptyFolder)
 					{
@@ -490,7 +490,7 @@ namespace BelsaNor
 						}
 						batchIndex++;
 					}
-					if (ExtractEmailAddresses.m_BoolOmitStructure)
+					if (ExtractEmailAddresses.m_BoolFilePerFolder)
 					{
 						switch (m_SaveFormat)
 						{

@@ -35,7 +35,7 @@ namespace BelsaNor.Tests
             ExtractAttachments.m_BoolFilter = false;
             ExtractAttachments.m_BoolEmptyFolder = false;
             ExtractAttachments.m_BoolFolderOpen = false;
-            ExtractEmailAddresses.m_BoolOmitStructure = false;
+            ExtractEmailAddresses.m_BoolFilePerFolder = false;
             ExtractEmailAddresses.m_BoolEmptyFolder = false;
             ExtractEmailAddresses.m_BoolFolderOpen = false;
             foreach (List<string> bucket in new[] { MigrationLevel.EAFrom, MigrationLevel.EATo, MigrationLevel.EACC, MigrationLevel.EABCC, MigrationLevel.EAContact, MigrationLevel.EACalendar, MigrationLevel.EATask, MigrationLevel.EAJornal })
@@ -201,7 +201,7 @@ namespace BelsaNor.Tests
         [TestCase("OLM", "outlook")]
         public void ExtractEmailAddressesPerFolderWritesAListInEachOutputFolder(string type, string format)
         {
-            ExtractEmailAddresses.m_BoolOmitStructure = true;
+            ExtractEmailAddresses.m_BoolFilePerFolder = true;
             Run("Email", Source(type), ml =>
             {
                 ml.m_BoolFrom = true;

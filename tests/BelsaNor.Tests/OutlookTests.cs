@@ -98,7 +98,7 @@ namespace BelsaNor.Tests
         public void ProfileStoresFillTreeAndGrid()
         {
             MakeProfile();
-            using (Form1 chooser = new Form1())
+            using (OutlookProfileDialog chooser = new OutlookProfileDialog())
             {
                 CollectionAssert.AreEqual(new[] { "Work" }, ((ListBox)Field(chooser, "listBoxProfiles")).Items.Cast<object>().Select(o => o.ToString()).ToArray());
             }

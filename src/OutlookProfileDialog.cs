@@ -7,7 +7,7 @@ namespace BelsaNor
     /// <summary>
     /// Outlook profile chooser: lists the profiles and hands the chosen one to the main window.
     /// </summary>
-    public partial class Form1 : Form
+    public partial class OutlookProfileDialog : Form
     {
         public static bool m_choosedProfile = false;
 
@@ -18,7 +18,7 @@ namespace BelsaNor
         private Button buttonOK;
         private Button buttonCancel;
 
-        public Form1()
+        public OutlookProfileDialog()
         {
             InitializeComponent();
             m_choosedProfile = false;
@@ -103,7 +103,7 @@ namespace BelsaNor
             FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             MaximizeBox = false;
             MinimizeBox = false;
-            Name = "Form1";
+            Name = "OutlookProfileDialog";
             ShowInTaskbar = false;
             StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             Text = "Outlook Profile";
