@@ -18,55 +18,55 @@ public partial class MigrationLevel : System.Windows.Forms.Form
         try
         {
 
-            var msg_ = ((Aspose.Email.Mapi.MapiMessage)(item));
+            var message = ((Aspose.Email.Mapi.MapiMessage)(item));
             if (m_BoolBCC)
             {
                 List<string> li = new List<string>();
-                if (msg_.Recipients.Count > 0)
+                if (message.Recipients.Count > 0)
                 {
-                    foreach (Aspose.Email.Mapi.MapiRecipient _recpt in msg_.Recipients)
+                    foreach (Aspose.Email.Mapi.MapiRecipient recipient in message.Recipients)
                     {
-                        if (_recpt.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_BCC))
+                        if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_BCC))
                         {
-                            if (_recpt.EmailAddress != null)
+                            if (recipient.EmailAddress != null)
                             {
-                                if (!li.Contains(_recpt.EmailAddress))
+                                if (!li.Contains(recipient.EmailAddress))
                                 {
-                                    li.Add(_recpt.EmailAddress);
-                                    add_address_to_list(_recpt.EmailAddress, "Bcc");
+                                    li.Add(recipient.EmailAddress);
+                                    add_address_to_list(recipient.EmailAddress, "Bcc");
                                 }
                             }
-                            if (_recpt.DisplayName != null)
+                            if (recipient.DisplayName != null)
                             {
-                                if (!li.Contains(_recpt.DisplayName))
+                                if (!li.Contains(recipient.DisplayName))
                                 {
-                                    li.Add(_recpt.DisplayName);
-                                    add_address_to_list(_recpt.DisplayName, "Bcc");
+                                    li.Add(recipient.DisplayName);
+                                    add_address_to_list(recipient.DisplayName, "Bcc");
                                 }
                             }
                         }
                     }
                 }
-                var bcc_ = msg_.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
-                if (bcc_ != null)
+                var displayBccProperty = message.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
+                if (displayBccProperty != null)
                 {
-                    string bb_ = System.Text.Encoding.Unicode.GetString(bcc_.Data, 0, bcc_.Data.Length).Replace("\0", "");
-                    if (bb_ != null)
+                    string displayBccW = System.Text.Encoding.Unicode.GetString(displayBccProperty.Data, 0, displayBccProperty.Data.Length).Replace("\0", "");
+                    if (displayBccW != null)
                     {
-                        if (!li.Contains(bb_))
+                        if (!li.Contains(displayBccW))
                         {
-                            li.Add(bb_);
-                            add_address_to_list(bb_, "Bcc");
+                            li.Add(displayBccW);
+                            add_address_to_list(displayBccW, "Bcc");
                         }
                     }
                 }
-                string by_ = msg_.DisplayBcc;
-                if (by_ != null)
+                string displayBcc = message.DisplayBcc;
+                if (displayBcc != null)
                 {
-                    if (!li.Contains(by_))
+                    if (!li.Contains(displayBcc))
                     {
-                        li.Add(by_);
-                        add_address_to_list(by_, "Bcc");
+                        li.Add(displayBcc);
+                        add_address_to_list(displayBcc, "Bcc");
                     }
                 }
             }
@@ -74,53 +74,53 @@ public partial class MigrationLevel : System.Windows.Forms.Form
             {
                 List<string> li = new List<string>();
 
-                if (msg_.Recipients.Count > 0)
+                if (message.Recipients.Count > 0)
                 {
-                    foreach (Aspose.Email.Mapi.MapiRecipient _recpt in msg_.Recipients)
+                    foreach (Aspose.Email.Mapi.MapiRecipient recipient in message.Recipients)
                     {
-                        if (_recpt.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_CC))
+                        if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_CC))
                         {
-                            if (_recpt.EmailAddress != null)
+                            if (recipient.EmailAddress != null)
                             {
-                                if (!li.Contains(_recpt.EmailAddress))
+                                if (!li.Contains(recipient.EmailAddress))
                                 {
-                                    li.Add(_recpt.EmailAddress);
-                                    add_address_to_list(_recpt.EmailAddress, "Cc");
+                                    li.Add(recipient.EmailAddress);
+                                    add_address_to_list(recipient.EmailAddress, "Cc");
                                 }
                             }
-                            if (_recpt.DisplayName != null)
+                            if (recipient.DisplayName != null)
                             {
-                                if (!li.Contains(_recpt.DisplayName))
+                                if (!li.Contains(recipient.DisplayName))
                                 {
-                                    li.Add(_recpt.DisplayName);
-                                    add_address_to_list(_recpt.DisplayName, "Cc");
+                                    li.Add(recipient.DisplayName);
+                                    add_address_to_list(recipient.DisplayName, "Cc");
                                 }
                             }
                         }
                     }
                 }
                 {
-                    var cc_ = msg_.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
-                    if (cc_ != null)
+                    var displayCcProperty = message.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
+                    if (displayCcProperty != null)
                     {
-                        string cc__ = System.Text.Encoding.Unicode.GetString(cc_.Data, 0, cc_.Data.Length).Replace("\0", "");
-                        if (cc__ != null)
+                        string displayCcW = System.Text.Encoding.Unicode.GetString(displayCcProperty.Data, 0, displayCcProperty.Data.Length).Replace("\0", "");
+                        if (displayCcW != null)
                         {
-                            if (!li.Contains(cc__))
+                            if (!li.Contains(displayCcW))
                             {
-                                li.Add(cc__);
-                                add_address_to_list(cc__, "Cc");
+                                li.Add(displayCcW);
+                                add_address_to_list(displayCcW, "Cc");
                             }
                         }
                     }
                     {
-                        string ce_ = msg_.DisplayCc;
-                        if (ce_ != null)
+                        string displayCc = message.DisplayCc;
+                        if (displayCc != null)
                         {
-                            if (!li.Contains(ce_))
+                            if (!li.Contains(displayCc))
                             {
-                                li.Add(ce_);
-                                add_address_to_list(ce_, "Cc");
+                                li.Add(displayCc);
+                                add_address_to_list(displayCc, "Cc");
                             }
                         }
                     }
@@ -131,81 +131,81 @@ public partial class MigrationLevel : System.Windows.Forms.Form
             {
                 List<string> li = new List<string>();
 
-                if (msg_.Recipients.Count > 0)
+                if (message.Recipients.Count > 0)
                 {
-                    foreach (Aspose.Email.Mapi.MapiRecipient _recpt in msg_.Recipients)
+                    foreach (Aspose.Email.Mapi.MapiRecipient recipient in message.Recipients)
                     {
-                        if (_recpt.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_TO))
+                        if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_TO))
                         {
-                            if (_recpt.EmailAddress != null)
+                            if (recipient.EmailAddress != null)
                             {
-                                if (!li.Contains(_recpt.EmailAddress))
+                                if (!li.Contains(recipient.EmailAddress))
                                 {
-                                    li.Add(_recpt.EmailAddress);
-                                    add_address_to_list(_recpt.EmailAddress, "To");
+                                    li.Add(recipient.EmailAddress);
+                                    add_address_to_list(recipient.EmailAddress, "To");
                                 }
                             }
-                            if (_recpt.DisplayName != null)
+                            if (recipient.DisplayName != null)
                             {
-                                if (!li.Contains(_recpt.DisplayName))
+                                if (!li.Contains(recipient.DisplayName))
                                 {
-                                    li.Add(_recpt.DisplayName);
-                                    add_address_to_list(_recpt.DisplayName, "To");
+                                    li.Add(recipient.DisplayName);
+                                    add_address_to_list(recipient.DisplayName, "To");
                                 }
                             }
                         }
                     }
                 }
                 {                
-                    var dt = msg_.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
-                    if (dt != null)
+                    var displayToProperty = message.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
+                    if (displayToProperty != null)
                     {
-                        string dt_ = System.Text.Encoding.Unicode.GetString(dt.Data, 0, dt.Data.Length).Replace("\0", "");
-                        if (dt_ != null)
+                        string displayToW = System.Text.Encoding.Unicode.GetString(displayToProperty.Data, 0, displayToProperty.Data.Length).Replace("\0", "");
+                        if (displayToW != null)
                         {
-                            if (!li.Contains(dt_))
+                            if (!li.Contains(displayToW))
                             {
-                                li.Add(dt_);
-                                add_address_to_list(dt_, "To");
+                                li.Add(displayToW);
+                                add_address_to_list(displayToW, "To");
                             }
                         }
                     }
                     {
-                        var rr = msg_.Properties[MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS];
-                        if (rr != null)
+                        var rcvdRepresentingProperty = message.Properties[MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS];
+                        if (rcvdRepresentingProperty != null)
                         {
-                            string rr_ = System.Text.Encoding.Default.GetString(rr.Data, 0, rr.Data.Length).Replace("\0", "");
-                            if (rr_ != null)
+                            string rcvdRepresenting = System.Text.Encoding.Default.GetString(rcvdRepresentingProperty.Data, 0, rcvdRepresentingProperty.Data.Length).Replace("\0", "");
+                            if (rcvdRepresenting != null)
                             {
-                                if (!li.Contains(rr_))
+                                if (!li.Contains(rcvdRepresenting))
                                 {
-                                    li.Add(rr_);
-                                    add_address_to_list(rr_, "To");
+                                    li.Add(rcvdRepresenting);
+                                    add_address_to_list(rcvdRepresenting, "To");
                                 }
                             }
                         }
                         {
-                            var rb = msg_.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
-                            if (rb != null)
+                            var receivedByProperty = message.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
+                            if (receivedByProperty != null)
                             {
-                                string rb_ = System.Text.Encoding.Unicode.GetString(rb.Data, 0, rb.Data.Length).Replace("\0", "");
-                                if (rb_ != null)
+                                string receivedBy = System.Text.Encoding.Unicode.GetString(receivedByProperty.Data, 0, receivedByProperty.Data.Length).Replace("\0", "");
+                                if (receivedBy != null)
                                 {
-                                    if (!li.Contains(rb_))
+                                    if (!li.Contains(receivedBy))
                                     {
-                                        li.Add(rb_);
-                                        add_address_to_list(rb_, "To");
+                                        li.Add(receivedBy);
+                                        add_address_to_list(receivedBy, "To");
                                     }
                                 }
                             }
                             {
-                                string rt_ = msg_.DisplayTo;
-                                if (rt_ != null)
+                                string displayTo = message.DisplayTo;
+                                if (displayTo != null)
                                 {
-                                    if (!li.Contains(rt_))
+                                    if (!li.Contains(displayTo))
                                     {
-                                        li.Add(rt_);
-                                        add_address_to_list(rt_, "To");
+                                        li.Add(displayTo);
+                                        add_address_to_list(displayTo, "To");
                                     }
                                 }
                             }                         
@@ -217,88 +217,88 @@ public partial class MigrationLevel : System.Windows.Forms.Form
             {
                 List<string> li = new List<string>();
 
-                var msquar_ = msg_.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
-                if (msquar_ != null)
+                var senderProperty = message.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
+                if (senderProperty != null)
                 {
-                    string msquar__ = System.Text.Encoding.Unicode.GetString(msquar_.Data, 0, msquar_.Data.Length).Replace("\0", "");
-                    if (msquar__ != null)
+                    string senderW = System.Text.Encoding.Unicode.GetString(senderProperty.Data, 0, senderProperty.Data.Length).Replace("\0", "");
+                    if (senderW != null)
                     {
-                        if (!li.Contains(msquar__))
+                        if (!li.Contains(senderW))
                         {
-                            li.Add(msquar__);
-                            add_address_to_list(msquar__, "From");
+                            li.Add(senderW);
+                            add_address_to_list(senderW, "From");
                         }
                     }
                 }
-                var pr_ = msg_.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
-                if (pr_ != null)
+                var sentRepresentingProperty = message.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
+                if (sentRepresentingProperty != null)
                 {
-                    string pr__ = System.Text.Encoding.Unicode.GetString(pr_.Data, 0, pr_.Data.Length).Replace("\0", "");
-                    if (pr__ != null)
+                    string sentRepresentingW = System.Text.Encoding.Unicode.GetString(sentRepresentingProperty.Data, 0, sentRepresentingProperty.Data.Length).Replace("\0", "");
+                    if (sentRepresentingW != null)
                     {
-                        if (!li.Contains(pr__))
+                        if (!li.Contains(sentRepresentingW))
                         {
-                            li.Add(pr__);
-                            add_address_to_list(pr__, "From");
+                            li.Add(sentRepresentingW);
+                            add_address_to_list(sentRepresentingW, "From");
                         }
                     }
                 }
-                var as_ = msg_.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
-                if (as_ != null)
+                var sentRepresentingSmtpProperty = message.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
+                if (sentRepresentingSmtpProperty != null)
                 {
-                    string as__ = System.Text.Encoding.Unicode.GetString(as_.Data, 0, as_.Data.Length).Replace("\0", "");
-                    if (as__ != null)
+                    string sentRepresentingSmtpW = System.Text.Encoding.Unicode.GetString(sentRepresentingSmtpProperty.Data, 0, sentRepresentingSmtpProperty.Data.Length).Replace("\0", "");
+                    if (sentRepresentingSmtpW != null)
                     {
-                        if (!li.Contains(as__))
+                        if (!li.Contains(sentRepresentingSmtpW))
                         {
-                            li.Add(as__);
-                            add_address_to_list(as__, "From");
+                            li.Add(sentRepresentingSmtpW);
+                            add_address_to_list(sentRepresentingSmtpW, "From");
                         }
                     }
                 }
-                string a_  = msg_.SenderEmailAddress;
-                if (a_ != null)
+                string senderEmailAddress  = message.SenderEmailAddress;
+                if (senderEmailAddress != null)
                 {
-                    if (!li.Contains(a_))
+                    if (!li.Contains(senderEmailAddress))
                     {
-                        li.Add(a_);
-                        add_address_to_list(a_, "From");
+                        li.Add(senderEmailAddress);
+                        add_address_to_list(senderEmailAddress, "From");
                     }
                 }
-                string ad = msg_.SenderSmtpAddress;
-                if (ad != null)
+                string senderSmtpAddress = message.SenderSmtpAddress;
+                if (senderSmtpAddress != null)
                 {
-                    if (!li.Contains(ad))
+                    if (!li.Contains(senderSmtpAddress))
                     {
-                        li.Add(ad);
-                        add_address_to_list(ad, "From");
+                        li.Add(senderSmtpAddress);
+                        add_address_to_list(senderSmtpAddress, "From");
                     }
                 }
-                string adr = msg_.SentRepresentingEmailAddress;
-                if (adr != null)
+                string sentRepresentingEmailAddress = message.SentRepresentingEmailAddress;
+                if (sentRepresentingEmailAddress != null)
                 {
-                    if (!li.Contains(adr))
+                    if (!li.Contains(sentRepresentingEmailAddress))
                     {
-                        li.Add(adr);
-                        add_address_to_list(adr, "From");
+                        li.Add(sentRepresentingEmailAddress);
+                        add_address_to_list(sentRepresentingEmailAddress, "From");
                     }
                 }
-                string adrs = msg_.SentRepresentingSmtpAddress;
-                if (adrs != null)
+                string sentRepresentingSmtpAddress = message.SentRepresentingSmtpAddress;
+                if (sentRepresentingSmtpAddress != null)
                 {
-                    if (!li.Contains(adrs))
+                    if (!li.Contains(sentRepresentingSmtpAddress))
                     {
-                        li.Add(adrs);
-                        add_address_to_list(adrs, "From");
+                        li.Add(sentRepresentingSmtpAddress);
+                        add_address_to_list(sentRepresentingSmtpAddress, "From");
                     }
                 }
-                string adrss = msg_.SenderName;
-                if (adrss != null)
+                string senderName = message.SenderName;
+                if (senderName != null)
                 {
-                    if (!li.Contains(adrss))
+                    if (!li.Contains(senderName))
                     {
-                        li.Add(adrss);
-                        add_address_to_list(adrss, "From");
+                        li.Add(senderName);
+                        add_address_to_list(senderName, "From");
                     }
                 }
             }
