@@ -35,7 +35,7 @@ namespace BelsaNor
         public static List<string> EACC = new List<string>();
         public static List<string> EAMH = new List<string>();
         public static List<string> EAMB = new List<string>();
-        public static List<string> EAJornal = new List<string>();
+        public static List<string> EAJournal = new List<string>();
 
         /// <summary>
         /// Options shared through static fields, so every instance and caller sees the same values;

@@ -41,7 +41,7 @@ namespace BelsaNor
         public static List<string> EACC = new List<string>();
         public static List<string> EAMH = new List<string>();
         public static List<string> EAMB = new List<string>();
-        public static List<string> EAJornal = new List<string>();
+        public static List<string> EAJournal = new List<string>();
 
         public static bool m_BoolFolderOpen = false;
 

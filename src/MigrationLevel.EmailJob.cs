@@ -53,7 +53,7 @@ namespace BelsaNor
                 // All ten buckets and the counter start empty on every run. When
                 // m_BoolFilePerFolder is off, this is the only clearing, so addresses from every
                 // ticked node pile up into one result.
-                EAJornal.Clear();
+                EAJournal.Clear();
                 EABCC.Clear();
                 EACalendar.Clear();
                 EACC.Clear();
@@ -202,7 +202,7 @@ namespace BelsaNor
                             EAFrom.Clear();
                             EAMH.Clear();
                             EAMB.Clear();
-                            EAJornal.Clear();
+                            EAJournal.Clear();
                             emailAddressesCounter.Clear();
                         }
 

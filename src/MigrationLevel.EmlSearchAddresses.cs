@@ -57,7 +57,7 @@ namespace BelsaNor
                         EAFrom.Clear();
                         EAMH.Clear();
                         EAMB.Clear();
-                        EAJornal.Clear();
+                        EAJournal.Clear();
                         emailAddressesCounter.Clear();
                     }
                     labelMigratingFolder.Invoke(new Action(() =>
@@ -429,7 +429,7 @@ namespace BelsaNor
                         EAFrom.Clear();
                         EAMH.Clear();
                         EAMB.Clear();
-                        EAJornal.Clear();
+                        EAJournal.Clear();
                         emailAddressesCounter.Clear();
                     }
                     labelMigratingFolder.Invoke(new Action(() =>

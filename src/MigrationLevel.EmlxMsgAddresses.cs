@@ -43,7 +43,7 @@ namespace BelsaNor
                             EAFrom.Clear();
                             EAMH.Clear();
                             EAMB.Clear();
-                            EAJornal.Clear();
+                            EAJournal.Clear();
                             emailAddressesCounter.Clear();
                         }
                         labelMigratingFolder.Invoke(new Action(() => { labelMigratingFolder.Text = objSubNode.Path; }));
@@ -464,7 +464,7 @@ namespace BelsaNor
                             EAFrom.Clear();
                             EAMH.Clear();
                             EAMB.Clear();
-                            EAJornal.Clear();
+                            EAJournal.Clear();
                             emailAddressesCounter.Clear();
                         }
                         labelMigratingFolder.Invoke(new Action(() => { labelMigratingFolder.Text = tr.FullPath; }));

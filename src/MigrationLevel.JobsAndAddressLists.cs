@@ -90,7 +90,7 @@ namespace BelsaNor
                 new KeyValuePair<string, List<string>>("From", EAFrom), new KeyValuePair<string, List<string>>("To", EATo),
                 new KeyValuePair<string, List<string>>("Cc", EACC), new KeyValuePair<string, List<string>>("Bcc", EABCC),
                 new KeyValuePair<string, List<string>>("Contact", EAContact), new KeyValuePair<string, List<string>>("Calendar", EACalendar),
-                new KeyValuePair<string, List<string>>("Task", EATask), new KeyValuePair<string, List<string>>("Journal", EAJornal)
+                new KeyValuePair<string, List<string>>("Task", EATask), new KeyValuePair<string, List<string>>("Journal", EAJournal)
             };
         }
 

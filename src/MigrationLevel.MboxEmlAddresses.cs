@@ -26,7 +26,7 @@ namespace BelsaNor
                 if (ExtractEmailAddresses.m_BoolFilePerFolder)
                 {
                     EABCC.Clear(); EACalendar.Clear(); EACC.Clear(); EATask.Clear(); EAContact.Clear();
-                    EATo.Clear(); EAFrom.Clear(); EAMH.Clear(); EAMB.Clear(); EAJornal.Clear();
+                    EATo.Clear(); EAFrom.Clear(); EAMH.Clear(); EAMB.Clear(); EAJournal.Clear();
                     emailAddressesCounter.Clear();
                 }
 
@@ -374,7 +374,7 @@ namespace BelsaNor
                     if (ExtractEmailAddresses.m_BoolFilePerFolder)
                     {
                         EABCC.Clear(); EACalendar.Clear(); EACC.Clear(); EATask.Clear(); EAContact.Clear();
-                        EATo.Clear(); EAFrom.Clear(); EAMH.Clear(); EAMB.Clear(); EAJornal.Clear();
+                        EATo.Clear(); EAFrom.Clear(); EAMH.Clear(); EAMB.Clear(); EAJournal.Clear();
                         emailAddressesCounter.Clear();
                     }
 

@@ -58,7 +58,7 @@ namespace BelsaNor
                         EAFrom.Clear();
                         EAMH.Clear();
                         EAMB.Clear();
-                        EAJornal.Clear();
+                        EAJournal.Clear();
                         emailAddressesCounter.Clear();
                     }
                     // The label and tooltip are set through Invoke so that the change runs on the
@@ -907,7 +907,7 @@ namespace BelsaNor
                     EAFrom.Clear();
                     EAMH.Clear();
                     EAMB.Clear();
-                    EAJornal.Clear();
+                    EAJournal.Clear();
                     emailAddressesCounter.Clear();
                 }
                 // Colons are removed only from the node path, then the string is split on

@@ -32,7 +32,7 @@ namespace BelsaNor
         public static List<string> EACC = new List<string>();
         public static List<string> EAMH = new List<string>();
         public static List<string> EAMB = new List<string>();
-        public static List<string> EAJornal = new List<string>();
+        public static List<string> EAJournal = new List<string>();
 
         public static bool m_BoolContact = false;
         public static bool m_BoolJournal = false;
@@ -567,7 +567,7 @@ namespace BelsaNor
                 EAFrom.Clear();
                 EAMH.Clear();
                 EAMB.Clear();
-                EAJornal.Clear();
+                EAJournal.Clear();
                 emailAddressesCounter.Clear();
             }
             try

@@ -379,7 +379,7 @@ namespace BelsaNor
                     EAFrom.Clear();
                     EAMH.Clear();
                     EAMB.Clear();
-                    EAJornal.Clear();
+                    EAJournal.Clear();
                     emailAddressesCounter.Clear();
                 }
                 if (m_bool == true)

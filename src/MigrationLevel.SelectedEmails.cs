@@ -60,7 +60,7 @@ namespace BelsaNor
                         }
                     }
                 }
-                EAJornal.Clear();
+                EAJournal.Clear();
                 EABCC.Clear();
                 EACalendar.Clear();
                 EACC.Clear();

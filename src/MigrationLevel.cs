@@ -38,7 +38,7 @@ namespace BelsaNor
 					EAFrom.Clear();
 					EAMH.Clear();
 					EAMB.Clear();
-					EAJornal.Clear();
+					EAJournal.Clear();
 					emailAddressesCounter.Clear();
 				}
 				foreach (string folderName in folderNames)

@@ -38,7 +38,7 @@ namespace BelsaNor.Tests
             ExtractEmailAddresses.m_BoolFilePerFolder = false;
             ExtractEmailAddresses.m_BoolEmptyFolder = false;
             ExtractEmailAddresses.m_BoolFolderOpen = false;
-            foreach (List<string> bucket in new[] { MigrationLevel.EAFrom, MigrationLevel.EATo, MigrationLevel.EACC, MigrationLevel.EABCC, MigrationLevel.EAContact, MigrationLevel.EACalendar, MigrationLevel.EATask, MigrationLevel.EAJornal })
+            foreach (List<string> bucket in new[] { MigrationLevel.EAFrom, MigrationLevel.EATo, MigrationLevel.EACC, MigrationLevel.EABCC, MigrationLevel.EAContact, MigrationLevel.EACalendar, MigrationLevel.EATask, MigrationLevel.EAJournal })
                 bucket.Clear();
         }
 
