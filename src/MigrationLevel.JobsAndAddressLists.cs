@@ -194,6 +194,12 @@ namespace BelsaNor
             {
                 return strPath;
             }
+            return funToLongPathPrefix(strPath);
+        }
+
+        // Puts the long-path prefix before a path: \\?\UNC\ for a share (its leading \\ dropped), \\?\ for any other.
+        static string funToLongPathPrefix(string strPath)
+        {
             return strPath.StartsWith("\\\\") ? "\\\\?\\UNC\\" + strPath.Substring(2) : "\\\\?\\" + strPath;
         }
 

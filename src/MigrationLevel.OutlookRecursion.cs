@@ -149,11 +149,11 @@ namespace BelsaNor
                                         if (strDirCopy.Contains(@"\\?\"))
                                         {
                                             strDirCopy = strDirCopy.Replace(@"\\?\", "");
-                                            DirCopy = strDirCopy.StartsWith(@"\\") ? @"\\?\UNC\" + strDirCopy.Substring(2) : @"\\?\" + strDirCopy;
+                                            DirCopy = funToLongPathPrefix(strDirCopy);
                                         }
                                         else
                                         {
-                                            DirCopy = strDirCopy.StartsWith(@"\\") ? @"\\?\UNC\" + strDirCopy.Substring(2) : @"\\?\" + strDirCopy;
+                                            DirCopy = funToLongPathPrefix(strDirCopy);
                                         }
                                         foreach (var invalidPathChar in System.IO.Path.GetInvalidPathChars())
                                         {
@@ -227,11 +227,11 @@ namespace BelsaNor
                                     if (strDirCopy.Contains(@"\\?\"))
                                     {
                                         strDirCopy = strDirCopy.Replace(@"\\?\", "");
-                                        DirCopy = strDirCopy.StartsWith(@"\\") ? @"\\?\UNC\" + strDirCopy.Substring(2) : @"\\?\" + strDirCopy;
+                                        DirCopy = funToLongPathPrefix(strDirCopy);
                                     }
                                     else
                                     {
-                                        DirCopy = strDirCopy.StartsWith(@"\\") ? @"\\?\UNC\" + strDirCopy.Substring(2) : @"\\?\" + strDirCopy;
+                                        DirCopy = funToLongPathPrefix(strDirCopy);
                                     }
                                     foreach (var invalidPathChar in System.IO.Path.GetInvalidPathChars())
                                     {
@@ -483,11 +483,11 @@ namespace BelsaNor
                                             if (strDirCopy.Contains(@"\\?\"))
                                             {
                                                 strDirCopy = strDirCopy.Replace(@"\\?\", "");
-                                                DirCopy = strDirCopy.StartsWith(@"\\") ? @"\\?\UNC\" + strDirCopy.Substring(2) : @"\\?\" + strDirCopy;
+                                                DirCopy = funToLongPathPrefix(strDirCopy);
                                             }
                                             else
                                             {
-                                                DirCopy = strDirCopy.StartsWith(@"\\") ? @"\\?\UNC\" + strDirCopy.Substring(2) : @"\\?\" + strDirCopy;
+                                                DirCopy = funToLongPathPrefix(strDirCopy);
                                             }
                                             foreach (var invalidPathChar in System.IO.Path.GetInvalidPathChars())
                                             {
@@ -561,11 +561,11 @@ namespace BelsaNor
                                         if (strDirCopy.Contains(@"\\?\"))
                                         {
                                             strDirCopy = strDirCopy.Replace(@"\\?\", "");
-                                            DirCopy = strDirCopy.StartsWith(@"\\") ? @"\\?\UNC\" + strDirCopy.Substring(2) : @"\\?\" + strDirCopy;
+                                            DirCopy = funToLongPathPrefix(strDirCopy);
                                         }
                                         else
                                         {
-                                            DirCopy = strDirCopy.StartsWith(@"\\") ? @"\\?\UNC\" + strDirCopy.Substring(2) : @"\\?\" + strDirCopy;
+                                            DirCopy = funToLongPathPrefix(strDirCopy);
                                         }
                                         foreach (var invalidPathChar in System.IO.Path.GetInvalidPathChars())
                                         {

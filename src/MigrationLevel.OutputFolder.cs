@@ -128,11 +128,11 @@ namespace BelsaNor
                                         if (strDownload.Contains("\\\\?\\"))
                                         {
                                             strDownload = strDownload.Replace("\\\\?\\", "");
-                                            formattedString = strDownload.StartsWith("\\\\") ? "\\\\?\\UNC\\" + strDownload.Substring(2) : "\\\\?\\" + strDownload;
+                                            formattedString = funToLongPathPrefix(strDownload);
                                         }
                                         else
                                         {
-                                            formattedString = strDownload.StartsWith("\\\\") ? "\\\\?\\UNC\\" + strDownload.Substring(2) : "\\\\?\\" + strDownload;
+                                            formattedString = funToLongPathPrefix(strDownload);
                                         }
 
                                         // VERY CRITICAL: Added this to fix errors.
@@ -284,11 +284,11 @@ namespace BelsaNor
                                     if (strDownload.Contains("\\\\?\\"))
                                     {
                                         strDownload = strDownload.Replace("\\\\?\\", "");
-                                        formattedString = strDownload.StartsWith("\\\\") ? "\\\\?\\UNC\\" + strDownload.Substring(2) : "\\\\?\\" + strDownload;
+                                        formattedString = funToLongPathPrefix(strDownload);
                                     }
                                     else
                                     {
-                                        formattedString = strDownload.StartsWith("\\\\") ? "\\\\?\\UNC\\" + strDownload.Substring(2) : "\\\\?\\" + strDownload;
+                                        formattedString = funToLongPathPrefix(strDownload);
                                     }
 
                                     // VERY CRITICAL: Added this to fix errors.

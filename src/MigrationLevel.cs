@@ -132,11 +132,11 @@ namespace BelsaNor
 										if (targetPath.Contains("\\\\?\\"))
 										{
 											targetPath = targetPath.Replace("\\\\?\\", "");
-											uncPath = targetPath.StartsWith("\\\\") ? "\\\\?\\UNC\\" + targetPath.Substring(2) : "\\\\?\\" + targetPath;
+											uncPath = funToLongPathPrefix(targetPath);
 										}
 										else
 										{
-											uncPath = targetPath.StartsWith("\\\\") ? "\\\\?\\UNC\\" + targetPath.Substring(2) : "\\\\?\\" + targetPath;
+											uncPath = funToLongPathPrefix(targetPath);
 										}
 										char[] invalidPathChars = Path.GetInvalidPathChars();
 										foreach (char c3 in invalidPathChars)
@@ -212,11 +212,11 @@ namespace BelsaNor
 									if (targetPath.Contains("\\\\?\\"))
 									{
 										targetPath = targetPath.Replace("\\\\?\\", "");
-										uncPath = targetPath.StartsWith("\\\\") ? "\\\\?\\UNC\\" + targetPath.Substring(2) : "\\\\?\\" + targetPath;
+										uncPath = funToLongPathPrefix(targetPath);
 									}
 									else
 									{
-										uncPath = targetPath.StartsWith("\\\\") ? "\\\\?\\UNC\\" + targetPath.Substring(2) : "\\\\?\\" + targetPath;
+										uncPath = funToLongPathPrefix(targetPath);
 									}
 									char[] invalidPathChars = Path.GetInvalidPathChars();
 									foreach (char c5 in invalidPathChars)
