@@ -766,13 +766,20 @@ namespace BelsaNor
                                         List<int> index = new List<int>();
                                         for (int i = 0; i < length; i++)
                                         {
-                                            global::Aspose.Email.MsgLoadOptions loadOptions = new global::Aspose.Email.MsgLoadOptions();
-                                            loadOptions.PreserveTnefAttachments = true;
-                                            global::Aspose.Email.Mapi.MapiMessage mI = global::Aspose.Email.Mapi.MapiMessage.Load(fileList[i].FullName, loadOptions);
-                                            if (FunToCheckFilterMailItemAll(mI))
+                                            try
                                             {
-                                                listMail.Add(mI);
-                                                path.Add(fileList[i].FullName);
+                                                global::Aspose.Email.MsgLoadOptions loadOptions = new global::Aspose.Email.MsgLoadOptions();
+                                                loadOptions.PreserveTnefAttachments = true;
+                                                global::Aspose.Email.Mapi.MapiMessage mI = global::Aspose.Email.Mapi.MapiMessage.Load(fileList[i].FullName, loadOptions);
+                                                if (FunToCheckFilterMailItemAll(mI))
+                                                {
+                                                    listMail.Add(mI);
+                                                    path.Add(fileList[i].FullName);
+                                                }
+                                            }
+                                            catch (Exception ex)
+                                            {
+                                                WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                             }
                                         }
                                         dataGridView1.Invoke(new Action(() =>
@@ -1116,13 +1123,20 @@ namespace BelsaNor
                                         List<int> index = new List<int>();
                                         for (int i = 0; i < length; i++)
                                         {
-                                            global::Aspose.Email.MsgLoadOptions loadOptions = new global::Aspose.Email.MsgLoadOptions();
-                                            loadOptions.PreserveTnefAttachments = true;
-                                            global::Aspose.Email.Mapi.MapiMessage mI = global::Aspose.Email.Mapi.MapiMessage.Load(fileArray[i], loadOptions);
-                                            if (FunToCheckFilterMailItemAll(mI))
+                                            try
                                             {
-                                                listMail.Add(mI);
-                                                path.Add(fileArray[i]);
+                                                global::Aspose.Email.MsgLoadOptions loadOptions = new global::Aspose.Email.MsgLoadOptions();
+                                                loadOptions.PreserveTnefAttachments = true;
+                                                global::Aspose.Email.Mapi.MapiMessage mI = global::Aspose.Email.Mapi.MapiMessage.Load(fileArray[i], loadOptions);
+                                                if (FunToCheckFilterMailItemAll(mI))
+                                                {
+                                                    listMail.Add(mI);
+                                                    path.Add(fileArray[i]);
+                                                }
+                                            }
+                                            catch (Exception ex)
+                                            {
+                                                WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                             }
                                         }
                                         dataGridView1.Invoke(new Action(() =>

@@ -225,25 +225,31 @@ namespace BelsaNor.Tests
             Assert.That(mails.Where(main.FunToCheckFilterMailItemAll).Select(m => m.Subject), Is.EqualTo(new[] { "cc bob" }), "CC");
         }
 
-        // The whole job on an MBOX folder node (its files[] are EML messages): filter button, dialog, re-listed grid, reset.
-        [Test]
-        public void FilterButton_OnMboxFolder_KeepsMatchingRows_AndResetListsAllAgain()
+        // The whole job on a folder node: filter button, dialog, re-listed grid, reset. An MBOX folder node's files[] are EML
+        // messages; an MSG folder's .msg files are listed from the disk, and one that can't be read has its error shown by
+        // each listing and is skipped by the filter.
+        [TestCase("MBOX Folder", ".eml", 0)]
+        [TestCase("MSG Folder", ".msg", 2)]
+        public void FilterButton_OnAFolder_KeepsMatchingRows_AndResetListsAllAgain(string type, string ext, int listingErrors)
         {
             const BindingFlags np = BindingFlags.NonPublic | BindingFlags.Instance;
             Func<string, object> field = n => typeof(MainFormCustom).GetField(n, np).GetValue(main);
             var grid = (DataGridView)field("dataGridView1");
-            string[] files = new[] { "a", "b", "c" }.Select(n => Path.Combine(dir, n + ".eml")).ToArray();
-            Eml("a", "Alice <alice@example.com>", "bob@example.com", null, "one", new DateTime(2024, 6, 10, 9, 0, 0));
-            Eml("b", "Carol <carol@example.com>", "bob@example.com", null, "two", new DateTime(2024, 6, 11, 9, 0, 0));
-            Eml("c", "Alice <alice@example.com>", "bob@example.com", null, "three", new DateTime(2024, 6, 12, 9, 0, 0));
-            var node = new TreeNode("mbox") { Tag = new FolderIdGetSet { Name = "mbox", Type = "MBOX Folder", Path = dir, RootID = dir, files = files } };
+            string[] files = new[] { "a", "b", "c" }.Select(n => Path.Combine(dir, n + ext)).ToArray();
+            MapiMessage[] mails =
+            {
+                Eml("a", "Alice <alice@example.com>", "bob@example.com", null, "one", new DateTime(2024, 6, 10, 9, 0, 0)),
+                Eml("b", "Carol <carol@example.com>", "bob@example.com", null, "two", new DateTime(2024, 6, 11, 9, 0, 0)),
+                Eml("c", "Alice <alice@example.com>", "bob@example.com", null, "three", new DateTime(2024, 6, 12, 9, 0, 0)),
+            };
+            if (ext == ".msg")
+            {
+                for (int i = 0; i < mails.Length; i++) mails[i].Save(files[i], SaveOptions.DefaultMsgUnicode);
+                File.WriteAllBytes(Path.Combine(dir, "broken.msg"), File.ReadAllBytes(files[0]).Take(1024).ToArray());
+            }
+            var node = new TreeNode("folder") { Tag = new FolderIdGetSet { Name = "folder", Type = type, Path = dir, RootID = dir, files = files } };
             ((TreeView)field("treeView1")).Nodes.Add(node);
             main.Show();
-            typeof(MainFormCustom).GetField("m_Treebases", np).SetValue(main, new TreeViewEventArgs(node));
-            var lister = new Thread(main.NodeDualclick);
-            lister.Start();
-            while (lister.IsAlive) { Application.DoEvents(); Thread.Sleep(10); }
-            Assert.That(grid.Rows.Count, Is.EqualTo(3));
 
             // A timer drives the dialog the filter button opens and answers (and counts) any message box.
             Action<FilterMailItem> pending = null;
@@ -256,6 +262,11 @@ namespace BelsaNor.Tests
                     else if (!(f is MainFormCustom || f is WaitForm || f is FilterMailItem) && f.Controls.OfType<Button>().FirstOrDefault() is Button b) { boxes++; b.PerformClick(); }
             };
             driver.Start();
+            typeof(MainFormCustom).GetField("m_Treebases", np).SetValue(main, new TreeViewEventArgs(node));
+            var lister = new Thread(main.NodeDualclick);
+            lister.Start();
+            while (lister.IsAlive) { Application.DoEvents(); Thread.Sleep(10); }
+            Assert.That(grid.Rows.Count, Is.EqualTo(3));
             Action<Action<FilterMailItem>, bool> filter = (fill, reset) =>
             {
                 pending = d => { fill(d); (reset ? d.buttonReset : d.buttonApply).PerformClick(); };
@@ -268,7 +279,7 @@ namespace BelsaNor.Tests
             Assert.That(grid.Rows.Count, Is.EqualTo(3), "reset");
             filter(d => d.textBoxSubject.Text = "no such subject", false);
             Assert.That(grid.Rows.Count, Is.EqualTo(0), "nothing matches");
-            Assert.That(boxes, Is.EqualTo(0), "no error box");
+            Assert.That(boxes, Is.EqualTo(listingErrors), "no error box from the filter");
         }
 
         [Test]
