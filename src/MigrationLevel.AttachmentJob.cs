@@ -90,6 +90,8 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 LogExtractAttachmentError(ex);
+                label1.Invoke(new Action(() => label1.Text = "Extraction stopped due to an error."));
+                button1.Invoke(new Action(() => button1.Text = "Done"));
             }
         }
 
@@ -384,12 +386,21 @@ namespace BelsaNor
                 }
                 progressBar1.Invoke(new Action(() => progressBar1.Value = ifor));
                 label1.Invoke(new Action(() => label1.Text = string.Concat("Extracting item No.- ", ifor.ToString(), " of ", iTotal.ToString())));
-                MapiMessage message = m_OLM.ExtractMapiMessage(messages[ifor]);
-                MailConversionOptions options = new MailConversionOptions();
-                options.KeepOriginalEmailAddresses = true;
-                options.PreserveEmbeddedMessageFormat = true;
-                options.PreserveRtfContent = true;
-                AttachmentCollection attachments = message.ToMailMessage(options).Attachments;
+                AttachmentCollection attachments;
+                try
+                {
+                    MapiMessage message = m_OLM.ExtractMapiMessage(messages[ifor]);
+                    MailConversionOptions options = new MailConversionOptions();
+                    options.KeepOriginalEmailAddresses = true;
+                    options.PreserveEmbeddedMessageFormat = true;
+                    options.PreserveRtfContent = true;
+                    attachments = message.ToMailMessage(options).Attachments;
+                }
+                catch (Exception ex)
+                {
+                    LogExtractAttachmentError(ex);
+                    continue;
+                }
                 foreach (Attachment attachment in attachments)
                 {
                     if (string.IsNullOrEmpty(attachment.Name) || !ExtractAttachmentIsWanted(attachment.Name))

@@ -305,18 +305,20 @@ namespace BelsaNor
                             {
                                 // Builds the output folder for an MBOX node from
                                 // MainFormCustom.m_MainPath plus the tree path, with colons taken
-                                // out of the tree path. An empty segment resets strPath to a
-                                // single backslash, which keeps a UNC prefix. With \\srv\share as
-                                // the main path and Box\Inbox as the tree path, the segments are
-                                // "", "", "srv", "share", "Box", "Inbox", and the result is
-                                // \\srv\share\Box\Inbox.
+                                // out of the tree path. An empty segment at the start sets strPath
+                                // to a single backslash, which keeps a UNC prefix; a later one, as
+                                // after a main path that ends in a separator, is dropped. With
+                                // \\srv\share as the main path and Box\Inbox as the tree path, the
+                                // segments are "", "", "srv", "share", "Box", "Inbox", and the
+                                // result is \\srv\share\Box\Inbox.
                                 string strPath = "";
                                 string[] strarraypath = (MainFormCustom.m_MainPath + "\\" + tr2.FullPath.Replace(":", "")).Split('\\');
                                 foreach (var strdata in strarraypath)
                                 {
                                     if (strdata == "")
                                     {
-                                        strPath = "\\";
+                                        if (strPath == "" || strPath == "\\")
+                                            strPath = "\\";
                                     }
                                     else if (strPath == "")
                                     {
@@ -621,8 +623,8 @@ namespace BelsaNor
                                                         string messageClass = obj.MessageClass;
                                                         // Classes are matched exactly. A class with a
                                                         // suffix, such as a signed note, or any other class,
-                                                        // fits no branch here, and the item is skipped
-                                                        // without error, since this branch has no fallback.
+                                                        // such as a meeting request, is read as mail by the
+                                                        // fallback at the end, as in RecursePSTAdd.
                                                         if (messageClass.Equals("IPM.Note") || messageClass.Equals("IPM.NOTE") || messageClass.Equals("IPM.Post"))
                                                         {
                                                             // Plain mail and posts are always read, whatever the
@@ -866,6 +868,11 @@ namespace BelsaNor
                                                                     string strMessage = exxx.Message;
                                                                 }
                                                             }
+                                                        }
+                                                        else
+                                                        {
+                                                            MapiMessage msg = objPST1.ExtractMessage(obj);
+                                                            GetEmailFromMapimessage(msg);
                                                         }
                                                     }
                                                     catch (Exception exx)
@@ -2005,11 +2012,13 @@ namespace BelsaNor
                                                 iEnd = iStart + 1000;
                                             }
 
-                                            // This loop has no try around each message, so an
-                                            // exception from one OLM message leaves the loop and
-                                            // is caught only by the method-level handler.
+                                            // Each message has its own try, so one unreadable
+                                            // message is logged and the loop moves on to the
+                                            // next.
                                             for (int i = iStart; i < iEnd; i++)
                                             {
+                                                try
+                                                {
                                                 if (m_bool)
                                                     break;
 
@@ -2243,6 +2252,11 @@ namespace BelsaNor
                                                             string strMessage = exxx.Message;
                                                         }
                                                     }
+                                                }
+                                                }
+                                                catch (Exception exx)
+                                                {
+                                                    WriteLog(DateTime.Now.ToString() + "___" + exx.Message + "\n" + exx.StackTrace + "\n______________________________________\n\n\n");
                                                 }
                                             }
                                         }
@@ -3761,7 +3775,7 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 // Last-resort handler for anything not caught inside the loops, such as a failure
-                // in the OLM item loop or in opening a live folder. Both arms log the message and
+                // in opening an OLM archive or a live folder. Both arms log the message and
                 // stack trace, and the dialog is then marked as stopped so that it can be closed.
                 if (ex.Message.Contains("is not supported by now") || ex.Message == "Unable to read beyond the end of the stream." || ex.Message.Contains("Invalid"))
                 {

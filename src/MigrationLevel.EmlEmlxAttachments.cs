@@ -296,7 +296,8 @@ namespace BelsaNor
                 {
                     if (strVal == "")
                     {
-                        path = "\\";
+                        if (path == "" || path == "\\")
+                            path = "\\";
                     }
                     else
                     {
@@ -534,7 +535,8 @@ namespace BelsaNor
                 {
                     if (strVal == "")
                     {
-                        path = "\\";
+                        if (path == "" || path == "\\")
+                            path = "\\";
                     }
                     else
                     {

@@ -29,7 +29,8 @@ namespace BelsaNor
                 {
                     if (sPathN == "")
                     {
-                        destPath = "\\";
+                        if (destPath == "" || destPath == "\\")
+                            destPath = "\\";
                     }
                     else
                     {
@@ -401,7 +402,8 @@ namespace BelsaNor
                 {
                     if (sPathN == "")
                     {
-                        destPath = "\\";
+                        if (destPath == "" || destPath == "\\")
+                            destPath = "\\";
                     }
                     else
                     {

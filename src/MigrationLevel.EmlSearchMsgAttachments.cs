@@ -23,7 +23,8 @@ public partial class MigrationLevel : Form
 			{
 				if (part == "")
 				{
-					destDir = "\\";
+					if (destDir == "" || destDir == "\\")
+						destDir = "\\";
 				}
 				else if (destDir == "")
 				{
@@ -239,7 +240,8 @@ public partial class MigrationLevel : Form
 			{
 				if (part == "")
 				{
-					destDir = "\\";
+					if (destDir == "" || destDir == "\\")
+						destDir = "\\";
 				}
 				else if (destDir == "")
 				{
@@ -453,7 +455,8 @@ public partial class MigrationLevel : Form
 			{
 				if (part == "")
 				{
-					dDir = "\\";
+					if (dDir == "" || dDir == "\\")
+						dDir = "\\";
 				}
 				else if (dDir == "")
 				{

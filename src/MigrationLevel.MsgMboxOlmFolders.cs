@@ -59,7 +59,8 @@ namespace BelsaNor
                 {
                     if (rr1.Equals(""))
                     {
-                        strfullMSG = "\\";
+                        if (strfullMSG == "" || strfullMSG == "\\")
+                            strfullMSG = "\\";
                     }
                     else
                     {
@@ -304,7 +305,8 @@ namespace BelsaNor
                 {
                     if (rr1.Equals(""))
                     {
-                        strfullMSG = "\\";
+                        if (strfullMSG == "" || strfullMSG == "\\")
+                            strfullMSG = "\\";
                     }
                     else
                     {
@@ -687,6 +689,8 @@ namespace BelsaNor
                         }
                         for (int i = tempStartPosition; i < tempEndPosition; i++)
                         {
+                            try
+                            {
                             if (m_bool == true)
                             {
                                 break;
@@ -906,6 +910,11 @@ namespace BelsaNor
                                     }
                                 }
                             }
+                            }
+                            catch (Exception exItem)
+                            {
+                                WriteLog(DateTime.Now.ToString() + "___" + exItem.Message + "\n" + exItem.StackTrace + "\n______________________________________\n\n\n");
+                            }
                         }
                     }
                     if (ExtractEmailAddresses.m_BoolFilePerFolder == true)
@@ -948,7 +957,8 @@ namespace BelsaNor
                 {
                     if (rr1.Equals(""))
                     {
-                        strfullEML = "\\";
+                        if (strfullEML == "" || strfullEML == "\\")
+                            strfullEML = "\\";
                     }
                     else
                     {
@@ -984,7 +994,8 @@ namespace BelsaNor
                 {
                     if (rr1.Equals(""))
                     {
-                        strfullEML = "\\";
+                        if (strfullEML == "" || strfullEML == "\\")
+                            strfullEML = "\\";
                     }
                     else
                     {

@@ -664,10 +664,10 @@ namespace BelsaNor
                                                             "\\Picture (Device Independent Bitmap).dib", "Outlook", item2.Attachments[i]);
                         }
                 }
-                else if (item.MessageClass.ToUpper().Contains("IPM.meeting".ToUpper()))
+                else if (item.MessageClass.ToUpper().Contains("IPM.Schedule.Meeting".ToUpper()))
                 {
-                    // Items whose class contains "IPM.MEETING" are cast to RDOMeetingItem; a class
-                    // that lacks this substring and matches no other test is not handled by any
+                    // Meeting requests and responses, whose classes contain "IPM.SCHEDULE.MEETING",
+                    // are cast to RDOMeetingItem; a class that matches no test is not handled by any
                     // branch.
                     var item2 = item as RDOMeetingItem;
                     // Meeting attachments are walked with the same index range.

@@ -46,6 +46,9 @@ namespace BelsaNor.Tests
         public void TearDown()
         {
             MainFormCustom.m_logFilePath = "";
+            if (MainFormCustom.m_NS != null && MainFormCustom.m_NS.LoggedOn)
+                MainFormCustom.m_NS.Logoff();
+            Environment.SetEnvironmentVariable("BELSANOR_OUTLOOK_PROFILES", null);
             tree.Dispose();
             main?.Dispose();
             main = null;
@@ -91,7 +94,8 @@ namespace BelsaNor.Tests
             return root;
         }
 
-        // An OLM archive added through the main window's own code, every node checked.
+        // An OLM archive added through the main window's own code, every node checked. Each folder also holds an
+        // empty message, read first, which can't be read.
         TreeNode Olm()
         {
             string file = Path.Combine(dir, "Mail.olm");
@@ -99,9 +103,17 @@ namespace BelsaNor.Tests
             {
                 for (int i = 0; i < Mails.Length; i++)
                     using (StreamWriter w = new StreamWriter(zip.CreateEntry((i == 2 ? "Inbox/Projects/" : "Inbox/") + "mail" + i + ".eml").Open())) w.Write(Mails[i]);
+                zip.CreateEntry("Inbox/empty.eml");
+                zip.CreateEntry("Inbox/Projects/empty.eml");
             }
+            return Added(m => m.funToAddOLM(new[] { file }));
+        }
+
+        // The first root that add puts in a new main window's tree, every node checked.
+        TreeNode Added(Action<MainFormCustom> add)
+        {
             main = new MainFormCustom();
-            main.funToAddOLM(new[] { file });
+            add(main);
             TreeView mainTree = (TreeView)typeof(MainFormCustom).GetField("treeView1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(main);
             TreeNode root = mainTree.Nodes[0];
             Check(root);
@@ -114,20 +126,35 @@ namespace BelsaNor.Tests
             foreach (TreeNode child in node.Nodes) Check(child);
         }
 
-        TreeNode Source(string type) => type == "EML Folder" ? EmlFolder() : type == "OLM" ? Olm() : Pst();
+        TreeNode Source(string type) => type == "EML Folder" ? EmlFolder() : type == "OLM" ? Olm()
+            : type == "Outlook" ? Outlook() : Added(m => m.funToAddPST(new[] { Pst(dir) }));
 
-        TreeNode Pst()
+        // The second mail is stored as a meeting request.
+        string Pst(string folder)
         {
-            string file = Path.Combine(dir, "Mail.pst");
-            string rootId;
+            string file = Path.Combine(folder, "Mail.pst");
             using (PersonalStorage pst = PersonalStorage.Create(file, FileFormatVersion.Unicode))
             {
                 FolderInfo inbox = pst.RootFolder.AddSubFolder("Inbox", "IPF.Note");
                 FolderInfo projects = inbox.AddSubFolder("Projects", "IPF.Note");
-                for (int i = 0; i < Mails.Length; i++) (i == 2 ? projects : inbox).AddMessage(MapiMessage.FromMailMessage(MailMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(Mails[i])), new EmlLoadOptions())));
-                rootId = pst.RootFolder.EntryIdString;
+                for (int i = 0; i < Mails.Length; i++)
+                {
+                    MapiMessage message = MapiMessage.FromMailMessage(MailMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(Mails[i])), new EmlLoadOptions()));
+                    if (i == 1)
+                        typeof(MapiMessage).GetProperty("MessageClass").SetValue(message, "IPM.Schedule.Meeting.Request");
+                    (i == 2 ? projects : inbox).AddMessage(message);
+                }
             }
-            return Root("Mail.pst", "OST/PST", file, rootId);
+            return file;
+        }
+
+        // The same store as the one store of the Outlook profile "Work", loaded by the main window's own code.
+        TreeNode Outlook()
+        {
+            Pst(Directory.CreateDirectory(Path.Combine(dir, "profiles", "Work")).FullName);
+            Environment.SetEnvironmentVariable("BELSANOR_OUTLOOK_PROFILES", Path.Combine(dir, "profiles"));
+            MainFormCustom.m_ChoosedProfile = "Work";
+            return Added(m => { m.Show(); m.ConfRedemption(); });
         }
 
         // Opens the progress window as the dialogs do and waits for its worker, pumping the messages it invokes.
@@ -158,15 +185,17 @@ namespace BelsaNor.Tests
         [TestCase("EML Folder")]
         [TestCase("OST/PST")]
         [TestCase("OLM")]
+        [TestCase("Outlook")]
         public void ExtractAttachmentsSavesFilteredFilesUnderTheFolderLayout(string type)
         {
             ExtractAttachments.m_BoolFilter = true;
             ExtractAttachments.m_BoolInclude = true;
             ExtractAttachments.m_BoolExclude = false;
             ExtractAttachments.m_ExtFilter = ExtractAttachments.funToParseExtensions("pdf, *.txt");
-            Run("Attachment", Source(type));
+            TreeNode root = Source(type);
+            Run("Attachment", root);
 
-            string folder = type == "EML Folder" ? Path.Combine(output, "Mail") : Path.Combine(output, "Mail." + (type == "OLM" ? "olm" : "pst"), "Inbox");
+            string folder = type == "EML Folder" ? Path.Combine(output, "Mail") : Path.Combine(output, root.Text, "Inbox");
             Assert.That(Directory.Exists(folder), Log);
             Assert.That(Files(folder), Is.EqualTo(new[] { "notes.TXT", "report(1).pdf", "report.pdf" }), Log);
             Assert.That(Files(Path.Combine(folder, "Projects")), Is.EqualTo(new[] { "agenda.pdf" }), Log);
@@ -199,16 +228,23 @@ namespace BelsaNor.Tests
 
         [TestCase("EML Folder", "text")]
         [TestCase("OLM", "outlook")]
+        [TestCase("OST/PST", "text")]
         public void ExtractEmailAddressesPerFolderWritesAListInEachOutputFolder(string type, string format)
         {
             ExtractEmailAddresses.m_BoolFilePerFolder = true;
-            Run("Email", Source(type), ml =>
+            // A main path that ends in its separator, as a drive root does, gives the same folders.
+            MainFormCustom.m_MainPath = output + "\\";
+            TreeNode root = Source(type);
+            // An Inbox checked without its sub-folder is read message by message; Projects stays checked.
+            if (type != "EML Folder")
+                root.StateImageIndex = root.Nodes[0].StateImageIndex = 2;
+            Run("Email", root, ml =>
             {
                 ml.m_BoolFrom = true;
                 ml.m_SaveFormat = format;
             });
 
-            string folder = Path.Combine(output, type == "OLM" ? "Mail.olm/Inbox" : "Mail");
+            string folder = type == "EML Folder" ? Path.Combine(output, "Mail") : Path.Combine(output, root.Text, "Inbox");
             if (format == "text")
             {
                 string[] lines = File.ReadAllLines(Path.Combine(folder, "EmailAddresses.txt"));
